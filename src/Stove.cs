@@ -1,0 +1,25 @@
+using CocosSharp;
+
+namespace BriroVia
+{
+	public class Stove : ParticleView
+	{
+		public Stove (CCPoint point, ParticleEmitter parent) : base(point, parent)
+		{
+			Alpha = 1.0f;
+			float height = 6 + (Utils.arc4random () % 10);
+			Bounds = new CGRect (0, 0, 6, height);
+		}
+		public override void Reset ()
+		{
+			Vector_x = 0;
+			Vector_y = -30;
+			Position = new CCPoint (start.X + (Utils.arc4random () % 22)-11, start.Y);
+			Update ();
+		}
+		public override void Update ()
+		{
+			Position = new CCPoint (Position.X + vector_x, Position.Y + vector_y + (Utils.arc4random () % 3));
+		}
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+
+namespace BriroVia
+{
+    internal partial class Animations
+    {
+        public static void AnimateCarRoomLight(ObjectView car)
+        {
+            var f = car.RoomView.eSs6nPxawQ(Localization.ResourceStrings.DecryptResourceString(12708), true);
+            f.Position = car.Object.Value(Localization.ResourceStrings.DecryptResourceString(15352));
+            f.lthojbeMH5(true);
+            var n = f.Volume;
+            if (car.Object.Bool(Localization.ResourceStrings.DecryptResourceString(12152)))
+            {
+                n = f.Position - 0.5f;
+                if (n > f.Volume)
+                {
+                    n = f.Volume + 0.05f;
+                }
+            }
+            else
+            {
+                n -= 0.01f;
+                f.Position = n + 0.5f;
+            }
+
+            n = Math.Min(n, 1);
+            n = Math.Max(n, 0);
+
+            f.Volume = n;
+        }
+    }
+}
