@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BriroVia;
-using BriroVia.Data;
-using BriroVia.Manager;
 using CocosSharp;
 using ExtensionMethods;
 using App.Animation;
@@ -10,7 +8,7 @@ using Randomness;
 using Collections2;
 using GameItems;
 using Nodes;
-using ResourceCaching;
+using UccuobJueCRamR7FGBS;
 using Audio;
 using Localization;
 

@@ -9,8 +9,7 @@ using PointModels;
 using Localization;
 using Randomness;
 using Fetchers;
-using Caching;
-using Values;
+using UccuobJueCRamR7FGBS;
 using Serialization;
 
 namespace BriroVia

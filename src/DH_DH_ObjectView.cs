@@ -5,8 +5,6 @@ using IO = System.IO;
 using ExtensionMethods;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using BriroVia.Globals;
-using Languages;
 using App.Animation;
 using Audio;
 using Audio2;

@@ -58,9 +58,9 @@ namespace BriroVia
                 }
                 emitter.ParentObjectView.Object.NumberValue("scare",scareTime-1);
             }
-            else if ((hunger == 0) && (emitter.ParentObjectView.Object.ObjectValue("food") is Claunia.PropertyList.NSDate))
+            else if ((hunger == 0) && (emitter.ParentObjectView.Object.ObjectValue("food") is Timestamps.TimeStamp))
             {
-                var foodDate = ((Claunia.PropertyList.NSDate)emitter.ParentObjectView.Object.ObjectValue("food")).Date;
+                var foodDate = ((Timestamps.TimeStamp)emitter.ParentObjectView.Object.ObjectValue("food")).ToDateTime();
                 if (foodDate.Subtract(DateTime.UtcNow).TotalSeconds > -10)
                 {
                     eating = true;

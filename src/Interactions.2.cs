@@ -319,5 +319,78 @@ namespace BriroVia
             Object.Object.Vector_y = 0;
             return false;
         }
+
+        /// <summary>The person going down the yellow slide: leans back or (a ball) rolls, slides down to its foot, and sits up there.</summary>
+        private sealed class SlideContext
+        {
+            public ObjectView Target;
+            public ObjectView SecondaryTarget;
+
+            internal void NudgeTargetValue()
+            {
+                Target.SetRotationValue(Target.GetRotationValue() + 30f);
+            }
+
+            internal void ResetTargetValue()
+            {
+                Target.SetRotationValue(0f);
+            }
+
+            internal void MoveSecondaryToCorner()
+            {
+                SecondaryTarget.ApplyPosition(new CocosSharp.CCPoint(SecondaryTarget.Object.Width / 2f, SecondaryTarget.Object.Height / 2f));
+            }
+
+            internal void SeatTargetInRoom(bool f)
+            {
+                Target.Object.Position_state = "";
+                Target.UpdateImage();
+            }
+
+            internal void MoveTargetToScreenPosition()
+            {
+                Target.ApplyPosition(new CocosSharp.CCPoint(Target.GetPositionValue().X + 120f, Target.GetPositionValue().Y + 90f));
+            }
+
+            internal void UpdateTargetSeating(bool f)
+            {
+                Target.Object.StopMoving();
+                Target.SetScaleXValue(1f);
+                Target.SetPendingRemoval(true);
+                Target.Object.Center = Target.GetPositionValue();
+            }
+        }
+
+        /// <summary>The person going down the tube slide: slides out at its end and settles there upright.</summary>
+        private sealed class TubeSlideContext
+        {
+            public ObjectView Target;
+
+            internal void MoveTargetToCorner()
+            {
+                Target.ApplyPosition(new CocosSharp.CCPoint(Target.GetPositionValue().X + 120f, 160));
+            }
+
+            internal void TweenTargetInPlace(bool f)
+            {
+                Target.Object.StopMoving();
+                Target.Object.Position_state = "";
+                Target.UpdateImage();
+                Target.SetPendingRemoval(true);
+                Target.Object.Center = Target.GetPositionValue();
+                UiView.Animate(0.3, Target.ResetTransform);
+            }
+        }
+
+        /// <summary>A puff of spray on the glass shrinks as it settles.</summary>
+        private sealed class SprayContext
+        {
+            public ObjectView Target;
+
+            internal void ScaleTargetDown()
+            {
+                Target.SetScaleXValue(0.3f);
+            }
+        }
     }
 }

@@ -253,6 +253,64 @@ namespace BriroVia
 
 		}
 
+		/// <summary>The bottle tips over the cup, then stands up again, ready to pour once more.</summary>
+		private sealed class AnimatedFlipAction
+		{
+			public ObjectView TargetView;
+
+			internal void TiltDown()
+			{
+				TargetView.SetRotationValue(-90f);
+			}
+
+			internal void AnimateFlip(bool f)
+			{
+				Nodes.UiView.Schedule(0.15, 0.3d, AnimationOptions.EaseType.EaseInOut, new Action(StandUp), new Action<bool>(PourDone));
+			}
+
+			internal void StandUp()
+			{
+				TargetView.SetRotationValue(0f);
+			}
+
+			internal void PourDone(bool f)
+			{
+				TargetView.Object.BoolValue(Names.Attribute.poured, false);
+			}
+		}
+
+		/// <summary>The can tips over the pot and turns back; what it held drops into the pot and is gone.</summary>
+		private sealed class FlipAndDestroyAction
+		{
+			public ObjectView FirstTargetView;
+			public ObjectView SecondTargetView;
+
+			internal void TiltUp()
+			{
+				FirstTargetView.SetRotationValue(-120f);
+			}
+
+			internal void AnimateFlipDown(bool f)
+			{
+				Nodes.UiView.Schedule(0.15, 0.2d, AnimationOptions.EaseType.EaseInOut, new Action(FlipDown), null);
+			}
+
+			internal void FlipDown()
+			{
+				FirstTargetView.SetRotationValue(0f);
+			}
+
+			internal void CenterAndShrink()
+			{
+				SecondTargetView.ApplyPosition(SecondTargetView.Object.Center);
+				SecondTargetView.SetScaleXValue(0.1f);
+			}
+
+			internal void DestroyAfterFlip(bool f)
+			{
+				SecondTargetView.Destroy();
+			}
+		}
     }
 
 }

@@ -224,6 +224,7 @@ namespace Nodes
 		{
 			pendingRemoval = value;
 		}
+		public void SetInteractive(bool value) => SetPendingRemoval(value);
 		public UiView GetParentView()
 		{
 			return parentView;
@@ -657,6 +658,8 @@ namespace Nodes
 		{
 			view.MoveToIndex(view.FindSuperview().subviews.Count - 1);
 		}
+		public void BringSubviewToFront(UiView view) => BringToFront(view);
+		public void BringToFront() => BringToFront(this);
 		public void SendToBack(UiView view)
 		{
 			view.MoveToIndex(0);
@@ -865,10 +868,10 @@ namespace Nodes
 				{
 					TargetNode = item
 				};
-				tracker.xUJHTVAIPS(phase);
-				tracker.WXPHYvMxiW(touch);
-				tracker.DyOHlGulVZ(touch.Location);
-				tracker.LoQHkAgVoA(touch.PreviousLocation);
+				tracker.SetState(phase);
+				tracker.SetTouch(touch);
+				tracker.SetOriginPoint(touch.Location);
+				tracker.SetLastPoint(touch.PreviousLocation);
 				return tracker;
 			}
         }
@@ -1004,6 +1007,10 @@ namespace Nodes
 		{
 			AnimateInternal(duration, 0, AnimationOptions.EaseType.CurveEaseInOut, animation, completion);
 		}
+		public static void RunTween(double duration, Action animation, Action<bool> completion) => AnimateWithCompletion(duration, animation, completion);
+		public static void AnimateDelayed(double duration, Action animation) => Animate(duration, animation);
+		public static void Schedule(double duration, double delay, AnimationOptions.EaseType options, Action animation, Action<bool> completion) => AnimateInternal(duration, delay, options, animation, completion);
+		public static void ScheduleOnce(double delay, Action action) => new Scheduling.DelayedInvoker<UiView>(action, (float)delay);
 
 		/// <summary>
 		/// Animation

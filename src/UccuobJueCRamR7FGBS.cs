@@ -9,6 +9,10 @@ namespace UccuobJueCRamR7FGBS {
     {
         private partial struct PathLoadStateMachine : IAsyncStateMachine
         {
+            public int State;
+            public AsyncVoidMethodBuilder Builder;
+            private TaskAwaiter<String> Awaiter;
+
             void IAsyncStateMachine.MoveNext()
             {
                 int state = this.State;

@@ -5,7 +5,7 @@ using Localization;
 using Randomness;
 using ExtensionMethods;
 using GameItems;
-using ResourceCaching;
+using UccuobJueCRamR7FGBS;
 using Nodes;
 using AnimationOptions;
 using Collections2;
@@ -54,7 +54,7 @@ namespace BriroVia
             var os = straw.RoomView.GetRoom().ObjectsNamed(straw.Object.Name).OrderBy<DHObject, object>(SortKeys.Shared.GetObjectValueE).ToList();
 
             while (os.Count > 7) {
-                var effect = new DestroyViewEffect();
+                var effect = new ClearViewEffect();
                 DHObject o = os[0];
                 effect.view = straw.RoomView.ViewFor(o);
                 if (effect.view != null) {
@@ -279,6 +279,32 @@ namespace BriroVia
         public static void Sm_magic_door_mat_init(ObjectView mat)
         {
             mat.Object.BoolValue("is_running", false);
+        }
+
+        private sealed class CenterViewEffect
+        {
+            public ObjectView target;
+            public ObjectView view;
+
+            internal void Center()
+            {
+                view.ApplyPosition(view.Object.Center);
+            }
+
+            internal void Recenter()
+            {
+                view.ApplyPosition(view.Object.Center);
+            }
+
+            internal void OnComplete(bool f)
+            {
+                target.Object.BoolValue(ResourceStrings.DecryptResourceString(5942), false);
+            }
+
+            internal void Run(bool f)
+            {
+                target.Object.BoolValue(ResourceStrings.DecryptResourceString(5942), false);
+            }
         }
     }
 }

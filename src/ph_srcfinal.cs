@@ -1,6 +1,6 @@
 using System;
 using App.Animation;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using ExtensionMethods;
 using Localization;

@@ -40,13 +40,13 @@ namespace BriroVia
 
             scales.Object.ValueValue("displayed", a);
 
-            Labels.ScalingLabel label = scales.Object.TempObject("label") as Labels.ScalingLabel;
+            ScalingLabel label = scales.Object.TempObject("label") as ScalingLabel;
             if (label == null)
                 return;
 
             label.SetText(a.ToString("#.##"));
 
-            label = scales.Object.TempObject("label2") as Labels.ScalingLabel;
+            label = scales.Object.TempObject("label2") as ScalingLabel;
             if (label == null)
                 return;
 
@@ -60,7 +60,7 @@ namespace BriroVia
 
         public static void Beaker_smoke_init(ObjectView view)
         {
-            DHObject beaker_smoke = Caching.ResourceCache.GetCachedObject("beaker_smoke");
+            DHObject beaker_smoke = ResourceCache.GetCachedObject("beaker_smoke");
             if (beaker_smoke == null)
             {
                 Dictionaries.PropertyBag config = new Dictionaries.PropertyBag();
@@ -88,7 +88,7 @@ namespace BriroVia
             ParticleEmitter emitter = new ParticleEmitter(CGRect.Make(-500, -500, 2048, 1536));
             view.AddSubview(emitter);
 
-            if (Caching.ResourceCache.GetDefaultCount() > 1)
+            if (ResourceCache.GetDefaultCount() > 1)
             {
                 emitter.StartAtParticle(new CCPoint(1024, 768), typeof(TrailParticles.TrailFadeParticle), 55, 0.1f, null);
             }
@@ -102,7 +102,7 @@ namespace BriroVia
             emitter = new ParticleEmitter(CGRect.Make(-500, -500, 2048, 1536));
             view.AddSubview(emitter);
 
-            if (Caching.ResourceCache.GetDefaultCount() > 1)
+            if (ResourceCache.GetDefaultCount() > 1)
             {
                 emitter.StartAtParticle(new CCPoint(1024, 768), typeof(SingletonParticles.SingletonFadeParticle), 55, 0.1f, null);
             }
@@ -116,7 +116,7 @@ namespace BriroVia
 
         public static void Beaker_smoke(ObjectView view)
         {
-            DHObject beaker2 = Caching.ResourceCache.GetCachedObject("beaker");
+            DHObject beaker2 = ResourceCache.GetCachedObject("beaker");
             if (beaker2 == null)
                 return;
 
@@ -165,13 +165,13 @@ namespace BriroVia
 
             emitter.Start();
 
-            if (Caching.ResourceCache.GetDefaultCount() > 1)
+            if (ResourceCache.GetDefaultCount() > 1)
                 emitter.JumpFrames(500);
         }
 
         public static void Ps_atm_init(ObjectView atm)
         {
-            Labels.ScalingLabel label = new Labels.ScalingLabel(CGRect.Make(28, 65, 30, 12));
+            ScalingLabel label = new ScalingLabel(CGRect.Make(28, 65, 30, 12));
             label.SetWordWrap(false);
             label.SetFont(FontSpecs.FontSpec.Create("font.ttf", 11));
             label.SetTextColor(Display2.Colors.Gray());
@@ -191,7 +191,7 @@ namespace BriroVia
                 return;
 
             int value = (int)atm.Object.Value("value");
-            state.Player = atm.Object.TempObject("label") as Labels.ScalingLabel;
+            state.Player = atm.Object.TempObject("label") as ScalingLabel;
             if (state.Player == null)
                 return;
 

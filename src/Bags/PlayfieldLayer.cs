@@ -52,6 +52,15 @@ namespace Bags
 			get { return model; }
 		}
 
+		public Room2 GetRoom() => Model;
+		public Room2 GetScene() => Model;
+		public Room2 GetFrame() => Model;
+		public Room2 GetGroups() => Model;
+		public Room2 GetObjectIndex() => Model;
+		public Room2 GetObjectStore() => Model;
+		public Room2 Player() => Model;
+		public Room2 t8sTpBURDi() => Model;
+
 		public bool IsPaused
 		{
 			get { return isPaused; }
@@ -116,6 +125,18 @@ namespace Bags
 			return null;
 		}
 
+		public ObjectView FindObjectView(DHObject obj) => FindViewForObject(obj);
+		public ObjectView GetObjectView(DHObject obj) => FindViewForObject(obj);
+		public ObjectView FindObject(DHObject obj) => FindViewForObject(obj);
+		public ObjectView ViewForObject(DHObject obj) => FindViewForObject(obj);
+		public ObjectView ViewFor(DHObject obj) => FindViewForObject(obj);
+		public ObjectView ObjectViewForDHObject(DHObject obj) => FindViewForObject(obj);
+		public ObjectView ObjectViewWithObject(DHObject obj) => FindViewForObject(obj);
+		public ObjectView GetViewFor(DHObject obj) => FindViewForObject(obj);
+		public ObjectView ImageView(DHObject obj) => FindViewForObject(obj);
+		public ObjectView AudioForObject(DHObject obj) => FindViewForObject(obj);
+		public ObjectView ott6R7Eb10(DHObject obj) => FindViewForObject(obj);
+
 		public ObjectView GetViewByName(string name)
 		{
 			if (name == null)
@@ -140,6 +161,29 @@ namespace Bags
 			return result;
 		}
 
+		public ObjectView FindObjectView(string name) => GetViewByName(name);
+		public ObjectView GetObjectView(string name) => GetViewByName(name);
+		public ObjectView getObjectView(string name) => GetViewByName(name);
+		public ObjectView FindObject(string name) => GetViewByName(name);
+		public ObjectView FindView(string name) => GetViewByName(name);
+		public ObjectView Find_View(string name) => GetViewByName(name);
+		public ObjectView FindViewByName(string name) => GetViewByName(name);
+		public ObjectView FindObjectViewByTag(string name) => GetViewByName(name);
+		public ObjectView NodeByName(string name) => GetViewByName(name);
+		public ObjectView GetChildByName(string name) => GetViewByName(name);
+		public ObjectView GetFoundView(string name) => GetViewByName(name);
+		public ObjectView GetViewControllerByKey(string name) => GetViewByName(name);
+		public ObjectView GetObject(string name) => GetViewByName(name);
+		public ObjectView GetObjectViewById(string name) => GetViewByName(name);
+		public ObjectView GetLevel(string name) => GetViewByName(name);
+		public ObjectView ObjView(string name) => GetViewByName(name);
+		public ObjectView Subview(string name) => GetViewByName(name);
+		public ObjectView ViewWithTitle(string name) => GetViewByName(name);
+		public ObjectView CreateImageView(string name) => GetViewByName(name);
+		public ObjectView CreateNewObject(string name) => GetViewByName(name);
+		public ObjectView tryGetSecond(string name) => GetViewByName(name);
+		public ObjectView sMc6cmhKoQ(string name) => GetViewByName(name);
+
 		public ObjectView FindFirstViewNamed(string name)
 		{
 			foreach (UiView child in GetSubviewList())
@@ -149,6 +193,8 @@ namespace Bags
 			}
 			return null;
 		}
+
+		public ObjectView getFirstObject(string name) => FindFirstViewNamed(name);
 
 		public override void LayoutSubviews()
 		{
@@ -250,6 +296,13 @@ namespace Bags
 			}
 		}
 
+		public void RefreshViews() => UpdateObjectViews();
+		public void RefreshRoom() => UpdateObjectViews();
+		public void Refresh() => UpdateObjectViews();
+		public void SyncObjects() => UpdateObjectViews();
+		public void JumpToLastFrame() => UpdateObjectViews();
+		public void removeFromParent() => UpdateObjectViews();
+
 		public void Deactivate()
 		{
 			Active = false;
@@ -276,6 +329,37 @@ namespace Bags
 			return player;
 		}
 
+		public AudioPlayer PlaySound(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer GetSound(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer GetPlayer(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer GetOnMapObjectView(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer PlayRoomSound(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer PlayAnimation(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer eSs6nPxawQ(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer SoundPlay(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer PlaySystem(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer PerformSelector(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer BoolValue(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer SetBool(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer SetBoolValue(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer SetFlag(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer SetLevel(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer SetSpecialState(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer SetObjectActive(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer SetTargetState(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer SetAnimationEnabled(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer setHidden(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer setAreaAnimation(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer updateCoveredUserLocation(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer TriggerEvent(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer NotifyRoom(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer TintLights(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer VideoFinished(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer AddObject(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer delay_add_object(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer RemoveRoomObject(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer RemoveViewsNamed(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+
 		private AudioPlayer LoadSound(string name, bool skipIfPlaying)
 		{
 			if (name == null)
@@ -299,6 +383,12 @@ namespace Bags
 			if (player != null)
 				player.Stop();
 		}
+
+		public void StopSound(string name) => PauseSound(name);
+		public void ClearFlag(string name) => PauseSound(name);
+		public void RemoveEntry(string name) => PauseSound(name);
+		public void PlayEffect(string name) => PauseSound(name);
+		public void Trigger(string name) => PauseSound(name);
 
 		public void FadeVolume(double level)
 		{
@@ -333,6 +423,11 @@ namespace Bags
 			base.AddSubview(view);
 		}
 
+		public void AddObjectView(ObjectView view) => AddChildView(view);
+		public void AddView(ObjectView view) => AddChildView(view);
+		public void addSubview(ObjectView view) => AddChildView(view);
+		public void oBQ69FjKC9(ObjectView view) => AddChildView(view);
+
 		public SoundPlayer CreateAnimator(string path)
 		{
 			SoundPlayer player = new SoundPlayer();
@@ -343,6 +438,8 @@ namespace Bags
 			return CurrentAnimator;
 		}
 
+		public SoundPlayer PlayTimeline(string path) => CreateAnimator(path);
+
 		public void ReleaseAnimator()
 		{
 			if (CurrentAnimator != null)
@@ -351,6 +448,8 @@ namespace Bags
 				CurrentAnimator.Release();
 			CurrentAnimator = null;
 		}
+
+		public void StopTimeline() => ReleaseAnimator();
 
 		public bool IsFrontmostAmong(ObjectView target, CGRect rect, ObjectView ignored)
 		{
@@ -434,6 +533,9 @@ namespace Bags
 
 			return (int)topmost.Object.Z;
 		}
+
+		public int GetFloorY(CCPoint point) => GetDepthAtPoint(point);
+		public int ReturnRoomHeight(CCPoint point) => GetDepthAtPoint(point);
 
 		public override UiView HitTest(CCPoint point)
 		{
@@ -539,6 +641,9 @@ namespace Bags
 			body.SetType(b2BodyType.b2_dynamicBody);
 			view.B2Body = body;
 		}
+
+		public void RemoveSubview(ObjectView view) => CreateBody(view);
+		public void ResetView(ObjectView view) => CreateBody(view);
 
 		public void StepPhysics()
 		{

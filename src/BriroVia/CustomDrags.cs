@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using Collections2;
 using ExtensionMethods;

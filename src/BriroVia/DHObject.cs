@@ -1,10 +1,9 @@
 using Box2D.Dynamics;
 using CocosSharp;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using ExtensionMethods;
 using GeometryModels;
 using Localization;
-using ValueTypes;
 
 namespace BriroVia
 {

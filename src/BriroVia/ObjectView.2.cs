@@ -17,7 +17,7 @@ using System.Runtime.CompilerServices;
 using System.Numerics;
 using AnimationOptions;
 using Bags;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Collections2;
 using Dictionaries;
 using Game;
@@ -112,7 +112,7 @@ namespace BriroVia
                 return;
 
             PropertyBag relatable = action.Target.Object.ObjectValue(ResourceStrings.DecryptResourceString(28156)) as PropertyBag;
-            ExtensionMethods.MyExtensions.SetObjectForKey(ObjectView.TryWearing,
+            ExtensionMethods.MyExtensions.SetObjectForKey(TryWearing,
                 action.Target.Object,
                 relatable.ValueForKey(ResourceStrings.DecryptResourceString(2658)).ToString());
             MarkNeedsLayout();
@@ -128,7 +128,7 @@ namespace BriroVia
                 return;
 
             PropertyBag relatable = action.Target.Object.ObjectValue(ResourceStrings.DecryptResourceString(28156)) as PropertyBag;
-            ObjectView.TryWearing.Remove(relatable.ValueForKey(ResourceStrings.DecryptResourceString(2658)).ToString());
+            TryWearing.Remove(relatable.ValueForKey(ResourceStrings.DecryptResourceString(2658)).ToString());
             MarkNeedsLayout();
             EventRelay.NotifyEventStarted(this);
             UiView.AnimateInternal(0.3, 0d, EaseType.EaseOut, new Action(action.ApplyFullScaleUpdate), null);
@@ -136,7 +136,7 @@ namespace BriroVia
 
         public void Wear(ObjectView thingview)
         {
-            ExtensionMethods.MyExtensions.RemoveAllObjects(ObjectView.TryWearing);
+            ExtensionMethods.MyExtensions.RemoveAllObjects(TryWearing);
             DHObject dhObject = this.Object.Wear(thingview.Object);
 
             if (dhObject != null)
@@ -345,6 +345,27 @@ namespace BriroVia
                  this.IsTransparentAtXAndY((int) point.X, (int) point.Y))
             ? (UiView) this
             : null;
+    }
+
+    /// <summary>The clothes tried on are shown faded while the person wears them in preview.</summary>
+    private sealed class HalfScaleAction
+    {
+        public ObjectView Target;
+
+        internal void ApplyHalfScale()
+        {
+            Target.SetOpacityValue(0.5f);
+        }
+    }
+
+    private sealed class FullScaleUpdater
+    {
+        public ObjectView Target;
+
+        internal void ApplyFullScaleUpdate()
+        {
+            Target.SetOpacityValue(1f);
+        }
     }
     }
 }

@@ -6,7 +6,7 @@ using Android.Media;
 using System.Reflection;
 using App.Animation;
 using Bags;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using ExtensionMethods;
 using Game;
 using Localization;
@@ -44,7 +44,7 @@ namespace BriroVia
 			that.FindSuperview().BringSubviewToFront(that);
 			bool is_landed = true;
 			CCPoint new_position = new CCPoint(that.GetPositionValue().X, that.GetPositionValue().Y + this_object.Height / 2f);
-			float ceiling_height = (that.attachment.GetWidth() / 200);
+			float ceiling_height = (that.attachment.GetLayer() / 200);
 
 			if (that.Object.IsType("4BROMlXibNhTqLfj"))
 			{
@@ -234,6 +234,34 @@ namespace BriroVia
 			full_scale.Target.SetOpacityValue(0f);
 			UiView.AnimateInternal(1, 0, AnimationOptions.EaseType.CurveEaseInOut, full_scale.ApplyFullScale, null);
 		}
+
+		public void DestroyObjectView() => Destroy();
+
+		/// <summary>Stops the animations queued for this view every frame.</summary>
+		public void ClearAnimations() => AnimationQueue.GetInstance().RemoveEntriesFor(this);
+
+		/// <summary>Shows a part of an image as the view's picture.</summary>
+		public void SetSprite(string file, CCRect rect, bool rotated)
+		{
+			if (GetContentNode() != null)
+				GetContentNode().RemoveFromParent(true);
+			SetContentNode(new Sprites.RotatedSprite(file, rect));
+			GetContentNode().FlipY = true;
+			AddChildNode(GetContentNode());
+			GetContentNode().AnchorPoint = new CCPoint(0.5f, 0.5f);
+			GetContentNode().ZOrder = -1;
+		}
+
+		/// <summary>Puts the picture's anchor at a point of the picture, in pixels.</summary>
+		public void SetAnchor(float x, float y)
+		{
+			GetContentNode().AnchorPoint = new CCPoint(x / GetContentNode().ContentSize.Width, y / GetContentNode().ContentSize.Height);
+		}
+
+		/// <summary>A subview that shows what it holds through its master frame (a glass over its drink) is drawn over the view.</summary>
+		public void SetMaskView(UiView mask) => BringToFront(mask);
+
+		public void AttachOverlay(UiView overlay) => BringToFront(overlay);
 
 		public void Destroy(float f)
 		{
@@ -437,6 +465,17 @@ namespace BriroVia
 
 			GetContentNode().Camera.CenterInWorldspace = new CCPoint3(ex - (my_ox * AffineWorldTransform.ScaleX), ay, (float)(1461 * Math.Cos(angle)));
 			GetContentNode().Camera.TargetInWorldspace = new CCPoint3(ax - (my_ox * AffineWorldTransform.ScaleX), ay, 0);
+		}
+
+		/// <summary>The object's view, put back where it started, fades in.</summary>
+		private sealed class FullScaleAction
+		{
+			public ObjectView Target;
+
+			internal void ApplyFullScale()
+			{
+				Target.SetOpacityValue(1f);
+			}
 		}
 	}
 }

@@ -1,5 +1,5 @@
 using System;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Collections2;
 using Dictionaries;
 using Drawing;
@@ -355,6 +355,11 @@ namespace BriroVia
 		public float Value(string key)
 		{
 			return ExtensionMethods.MyExtensions.FloatValue(values.ObjectForKey(key));
+		}
+
+		public int Int(string key)
+		{
+			return ExtensionMethods.MyExtensions.IntValue(values.ObjectForKey(key));
 		}
 
 		public float ValueValue(string key)

@@ -2,9 +2,10 @@ using Box2D.Collision;
 using Box2D.Common;
 using Box2D.Dynamics;
 using Box2D.Dynamics.Joints;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using Input.Touch;
+using Localization;
 using System;
 
 namespace BriroVia
@@ -32,13 +33,13 @@ namespace BriroVia
 				ObjectView balloonholder = objectView.RoomView.FindObjectView(objectView.Object.String("held_by"));
 				if (balloonholder != null && balloonholder.Object.Held)
 				{
-					b2MouseJoint b2MouseJoint = (b2MouseJoint)balloonholder.Object.TempObject("MouseJoint");
+					b2MouseJoint b2MouseJoint = (b2MouseJoint)balloonholder.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 					b2MouseJoint.SetMaxForce(4400f);
 					objectView.Object.BoolValue("held_by", false);
 					body.SetFixedRotation(false);
 				}
 				body.SetAwake(true);
-				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)objectView.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)objectView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint2.SetMaxForce(200f);
 				b2MouseJoint2.SetTarget(new b2Vec2(num, num2));
 				body.SetTransform(body.Position, 0);
@@ -47,13 +48,13 @@ namespace BriroVia
 			if (touch.State() == TouchPhase.TouchPhase.Moved)
 			{
 				b2Vec2 target = new b2Vec2(num, num2);
-				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)objectView.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)objectView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint2.SetTarget(target);
 				return false;
 			}
 			if (touch.State() == TouchPhase.TouchPhase.Ended || touch.State() == TouchPhase.TouchPhase.Canceled)
 			{
-				b2MouseJoint b2MouseJoint3 = (b2MouseJoint)objectView.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint3 = (b2MouseJoint)objectView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint3.SetMaxForce(0f);
 				objectView.Object.BoolValue("held_by", true);
 				ObjectView balloonholder2 = objectView.RoomView.FindObjectView(objectView.Object.String("held_by"));
@@ -85,7 +86,7 @@ namespace BriroVia
 					objectView.StartMoving();
 				}
 				body.SetAwake(true);
-				b2MouseJoint b2MouseJoint = (b2MouseJoint)objectView.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint = (b2MouseJoint)objectView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				if (b2MouseJoint != null)
 				{
 					b2MouseJoint.SetMaxForce(300f);
@@ -98,13 +99,13 @@ namespace BriroVia
 			if (touch.State() == TouchPhase.TouchPhase.Moved)
 			{
 				b2Vec2 target = new b2Vec2(num, num2);
-				b2MouseJoint b2MouseJoint = (b2MouseJoint)objectView.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint = (b2MouseJoint)objectView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint.SetTarget(target);
 				return false;
 			}
 			if (touch.State() == TouchPhase.TouchPhase.Ended || touch.State() == TouchPhase.TouchPhase.Canceled)
 			{
-				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)objectView.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)objectView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint2.SetMaxForce(0f);
 				body.SetFixedRotation(false);
 				objectView.Object.StopMoving();
@@ -140,7 +141,7 @@ namespace BriroVia
 			{
 				objectView.Object.StartMoving();
 				body.SetAwake(true);
-				b2MouseJoint b2MouseJoint = (b2MouseJoint)objectView.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint = (b2MouseJoint)objectView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint.SetMaxForce(200f);
 				b2MouseJoint.SetTarget(new b2Vec2(num, num2));
 				body.SetTransform(body.Position, 0);
@@ -149,13 +150,13 @@ namespace BriroVia
 			if (touch.State() == TouchPhase.TouchPhase.Moved)
 			{
 				b2Vec2 target = new b2Vec2(num, num2);
-				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)objectView.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)objectView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint2.SetTarget(target);
 				return false;
 			}
 			if (touch.State() == TouchPhase.TouchPhase.Ended || touch.State() == TouchPhase.TouchPhase.Canceled)
 			{
-				b2MouseJoint b2MouseJoint3 = (b2MouseJoint)objectView.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint3 = (b2MouseJoint)objectView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint3.SetMaxForce(0f);
 				objectView.Object.BoolValue("held_by", true);
 				ObjectView objectView3 = objectView.RoomView.FindObjectView(objectView.Object.String("held_by"));
@@ -195,7 +196,7 @@ namespace BriroVia
 			{
 				Object.Object.StartMoving();
 				body.SetAwake(true);
-				b2MouseJoint b2MouseJoint = (b2MouseJoint)Object.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint = (b2MouseJoint)Object.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint.SetMaxForce(300f);
 				b2MouseJoint.SetTarget(new b2Vec2(num, num2));
 				body.SetFixedRotation(true);
@@ -205,13 +206,13 @@ namespace BriroVia
 			if (touch.State() == TouchPhase.TouchPhase.Moved)
 			{
 				b2Vec2 target = new b2Vec2(num, num2);
-				b2MouseJoint b2MouseJoint = (b2MouseJoint)Object.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint = (b2MouseJoint)Object.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint.SetTarget(target);
 				return false;
 			}
 			if (touch.State() == TouchPhase.TouchPhase.Ended || touch.State() == TouchPhase.TouchPhase.Canceled)
 			{
-				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)Object.Object.TempObject("MouseJoint");
+				b2MouseJoint b2MouseJoint2 = (b2MouseJoint)Object.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
 				b2MouseJoint2.SetMaxForce(0f);
 				body.SetFixedRotation(false);
 				Object.Object.StopMoving();

@@ -189,6 +189,54 @@ namespace BriroVia
 			}
 		}
 
+		/// <summary>Sits this person (or thing) on the seat of the other.</summary>
+		public void Sit (ObjectView seat)
+		{
+			seat.Hold (this, ResourceStrings.DecryptResourceString (10792));
+		}
+
+		/// <summary>
+		/// A thing held by one whose contents stand out in front of it (a drawer in a cabinet: "ghost_offset")
+		/// shows what it holds as ghosts in the room, that are touched and dragged in place of the hidden originals.
+		/// </summary>
+		public void CreateHoldingGhostViews ()
+		{
+			if (RoomView == null || !Object.IsHeld) {
+				return;
+			}
+			int offset = (int)Object.held_by.NumberValue (ResourceStrings.DecryptResourceString (40142));
+			if (offset == 0) {
+				return;
+			}
+			foreach (UiView v in GetSubviewList ()) {
+				ObjectView original = v as ObjectView;
+				if (original == null || original.Ghost != null || original.Object.Moving) {
+					continue;
+				}
+				var ghost = new ObjectView (original.Object, false, GetNameSuffix ());
+				ghost.ApplyPosition (RoomView.ConvertPointFromView (original.GetPositionValue (), this));
+				RoomView.AddChildView (ghost);
+				ghost.attachment.SetLayer (attachment.GetLayer () + offset);
+				ghost.GhostOf = original;
+				original.Ghost = ghost;
+				original.SetHidden (true);
+				original.SetPendingRemoval (false);
+			}
+		}
+
+		/// <summary>Brings a ghost back to the size of the thing it stands for.</summary>
+		private sealed class GhostSyncer
+		{
+			public ObjectView Owner;
+
+			internal void Sync ()
+			{
+				if (Owner.Ghost != null) {
+					Owner.Ghost.SetScaleXValue (Owner.GetScaleXValue ());
+				}
+			}
+		}
+
 		private void StartMovingLocalDrag()
 		{
 			if (ForFetcher) {

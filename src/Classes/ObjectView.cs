@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 
 using CocosSharp;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Collections2;
 using Dictionaries;
 using Frames;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CocosSharp;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Game.Rooms;
 using Localization;
 using Nodes;
@@ -301,6 +301,8 @@ namespace BriroVia{
     }
    }
 
+   internal void Finish () { TiltAndPlace (); }
+
    internal void StartFlyIn (bool f) {
     UiView.AnimateInternal (0.1, 0, AnimationOptions.EaseType.None, new System.Action (PositionViewsCentered), new System.Action <bool> (Play));
    }
@@ -308,6 +310,11 @@ namespace BriroVia{
    internal void PositionViewsCentered () {
     if (LeftView != null) LeftView.ApplyPosition (LeftView.Object.Center);
     if (RightView != null) RightView.ApplyPosition (RightView.Object.Center);
+   }
+
+   internal void Play (bool f) {
+    if (LeftView != null) LeftView.SetRotationValue (0f);
+    if (RightView != null) RightView.SetRotationValue (0f);
    }
   }
   #endregion

@@ -25,6 +25,8 @@ namespace Frames {
 			return sprite;
 		}
 
+		public CCSprite GetNode () => GetSprite();
+
 		void SetSprite (CCSprite a)
 		{
 			sprite = a;
@@ -58,10 +60,16 @@ namespace Frames {
 			GetSprite().IsOpacityCascaded = true;
 			GetSprite().Position = new CCPoint(-0.5f * GetContentBounds().size.Width, -0.5f * GetContentBounds().size.Height);
 		}
+		public void SetTexture (object a) => SetContent(a);
 
 		public CCRawList<FrameNode> GetChildFrames ()
 		{
 			return childFrames;
+		}
+
+		public CCRawList<CCNode> GetParticles ()
+		{
+			return ((ParticleEmitter)view).spriteBatchNode.Children ?? new CCRawList<CCNode>();
 		}
 
 		void SetChildFrames (CCRawList<FrameNode> a)
@@ -121,6 +129,30 @@ namespace Frames {
 				ZOrder = a * 200;
 			}
 		}
+		public void SetZOrder (int a) => SetLayer(a);
+		public void SetDepth (int a) => SetLayer(a);
+		public void SetDrawOrder (int a) => SetLayer(a);
+		public void SetMode (int a) => SetLayer(a);
+		public void riEHubBpqT (int a) => SetLayer(a);
+		public int GetDepth () => GetLayer();
+		public int GetZIndex () => GetLayer();
+		public int GetMarkerId () => GetLayer();
+		public int GetZOrder () => GetLayer();
+		public int GetDrawOrder () => GetLayer();
+		public int GetIndex () => GetLayer();
+		public int GetLayerIndex () => GetLayer();
+		public int GetAnimationState () => GetLayer();
+		public void SetIndex (int a) => SetLayer(a);
+		public void SetOrder (int a) => SetLayer(a);
+		public void SetState (int a) => SetLayer(a);
+		public void SetTiming (int a) => SetLayer(a);
+		public void SetPriority (int a) => SetLayer(a);
+		public void SetZPosition (int a) => SetLayer(a);
+		public void SetDepthOffset (int a) => SetLayer(a);
+		public void SetAnimationState (int a) => SetLayer(a);
+		public void MoveUp (int a) => SetLayer(a);
+		public void RaiseLower (int a) => SetLayer(a);
+		public void ShiftBy (int a) => SetLayer(a);
 
 		public bool GetHidden ()
 		{
@@ -210,6 +242,16 @@ public FrameNode ()
 			}
 
 			return AnchorPoint;
+		}
+		public void SetAnchorPoint (CCPoint a) => SetAnchor(a);
+		public void YkT6QLnM0V (CCPoint a) => SetAnchor(a);
+		public void ChangeAnchor (CCPoint a) => SetAnchor(a);
+		public CCPoint GetAnchorPoint () => GetAnchor();
+
+		public void SetScaleVector (CCPoint a)
+		{
+			ScaleX = a.X;
+			ScaleY = a.Y;
 		}
 
 		public void SetOffset (CCPoint a){offset = a;

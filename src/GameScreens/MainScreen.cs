@@ -150,6 +150,9 @@ namespace GameScreens
             return sceneLayer;
         }
 
+        /// <summary>The view of the house, which takes touches while the game is played.</summary>
+        public UiView GetView() => GetMenuView();
+
         public void ShowSpinner()
         {
             parentButton.SetHidden(true);
@@ -412,7 +415,7 @@ namespace GameScreens
             GetSceneLayer().BringSubviewToFront(GetMenuView());
             GetMenuView().attachment.SetDrawOrder(1000);
             ClearSubviews();
-            GetSceneLayer().ApplyPosition(new CCPoint(440f, 440f));
+            GetSceneLayer().ApplyPosition(new CCPoint(512f, 384f));
             spinner.SetOpacityValue(0f);
             playButton.SetOpacityValue(1f);
             if (!IsTabletLayout())

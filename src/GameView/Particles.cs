@@ -59,6 +59,8 @@ namespace BriroVia
 			}
 		}
 
+		public CGRect Bounds => GetContentRect();
+
 		public ParticleEmitter (CGRect frame) : base(frame)
 		{
 			ParentObjectView = null;
@@ -84,6 +86,8 @@ namespace BriroVia
 		{
 			StartAtParticle(start, particle, max, maxrate, soundfile, null);
 		}
+
+		public void StartAtParticle (CCPoint start, Type particle, int max, float maxrate) => StartAtParticle(start, particle, max, maxrate, null);
 
 		public void StartAtParticle (CCPoint start, Type particle, int max, float maxrate, string soundfile, ObjectView parent)
 		{
@@ -176,7 +180,7 @@ namespace BriroVia
 			if (parentObjectView != null)
 			{
 				PlayfieldLayer roomView = parentObjectView.RoomView;
-				if (roomView == null || !roomView.IsVisible())
+				if (roomView == null || !roomView.IsActive)
 				{
 					if (roomView == null || !ResourceCache.GetCurrentHandler().Contains(roomView.Model))
 						parentObjectView = null;
@@ -242,16 +246,16 @@ namespace BriroVia
 
 			if (Sound != null)
 			{
-				objectView.BackgroundSound.Resume();
+				objectView.BackgroundSound.Play();
 				float volume = 1F * spriteBatchNode.ChildrenCount / max_particles;
-				if (volume != objectView.BackgroundSound.getVolume())
+				if (volume != objectView.BackgroundSound.GetVolume())
 				{
-					objectView.BackgroundSound.setVolume(volume);
+					objectView.BackgroundSound.SetVolume(volume);
 				}
 			}
 		}
 
-		private void RemoveFromSuperview()
+		public override void RemoveFromSuperview()
 		{
 			Unschedule(UpdateParticles);
 		    base.RemoveFromSuperview();

@@ -13,7 +13,7 @@ using Collections2;
 using Randomness;
 namespace BriroVia
 {
-    internal class Animations {
+    internal partial class Animations {
         public static bool Rope_init(ObjectView rope_start,ObjectView rope_end) {
             var room=rope_start.RoomView;
             var rope_name=rope_end.Object.Name+ResourceStrings.DecryptResourceString(18258);

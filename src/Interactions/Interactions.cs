@@ -4,7 +4,7 @@ using ExtensionMethods;
 using Localization;
 using Nodes;
 using Randomness;
-using Caching;
+using UccuobJueCRamR7FGBS;
 
 namespace BriroVia
 {
@@ -483,6 +483,28 @@ namespace BriroVia
             Object.Object.Center = new CCPoint(Object.Object.Center.X, (Object.Object.Center.Y - 2));
 
             return true;
+        }
+
+        /// <summary>The brush over the make-up turns over.</summary>
+        private sealed class OverMakeupState
+        {
+            public ObjectView Target;
+
+            internal void RotateTargetBy180()
+            {
+                Target.SetRotationValue(Target.GetRotationValue() + 180f);
+            }
+        }
+
+        /// <summary>The brush taken off the make-up turns back.</summary>
+        private sealed class OverMakeupStopState
+        {
+            public ObjectView Target;
+
+            internal void ResetTargetRotation()
+            {
+                Target.SetRotationValue(0f);
+            }
         }
     }
 }

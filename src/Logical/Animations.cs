@@ -6,7 +6,7 @@ using UccuobJueCRamR7FGBS;
 
 namespace BriroVia
 {
-	internal class Animations
+	internal partial class Animations
 	{
 		public static void Ambulance_init(ObjectView car)
 		{

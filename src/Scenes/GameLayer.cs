@@ -24,6 +24,8 @@ using Sprites2;
 
 using TouchInput;
 
+using WAEG6ZeT0MPTEfonVPs;
+
 namespace App.DragInteraction
 {
 	partial class GameLayer
@@ -72,6 +74,11 @@ namespace App.DragInteraction
             return IsTransitioning || this.Backdrop2.IsAnimating();
 		}
 
+		/// <summary>Whether the house is moving between rooms (touches wait for it).</summary>
+		public bool HasActiveController() => CanZoomIn();
+
+		public MainScreen GetActiveController() => GetLayout();
+
 		public bool CanZoomOut()
 		{
 			return IsTransitioning && this.Backdrop2.IsAnimating();
@@ -96,6 +103,9 @@ namespace App.DragInteraction
 		{
 			return Sound;
 		}
+
+		/// <summary>The room now shown.</summary>
+		public PlayfieldLayer GetRoomView() => GetViewSet();
 
 		public void ResetStoredViews(ResourceCache cache)
 		{
@@ -147,6 +157,15 @@ namespace App.DragInteraction
 			return Director;
 		}
 
+		/// <summary>The view that holds the game: the director, inside the title screen's house view.</summary>
+		public UiView GetRootView()
+		{
+			UiView root = GetDirector();
+			if (root.FindSuperview() == null)
+				Animator.GetMenuView().AddSubview(root);
+			return root;
+		}
+
 		public void SelectObject(Room2 room)
 		{
 			ShowObject(room, 0);
@@ -188,6 +207,20 @@ namespace App.DragInteraction
 			UiView.AnimateInternal(duration, 0d, AnimationOptions.EaseType.Linear, context.PlayMoveSequence, context.ClearBusy);
 		}
 
+		/// <summary>Goes to a room (the lift, a door, a car driven out of the room, a linked screen).</summary>
+		public void ShowRoom(Room2 room, int index, bool force) => ShowObject(room, index, force);
+
+		public void OpenRoom(Room2 room, int index, bool force) => ShowObject(room, index, force);
+
+		public void LoadRoom(Room2 room, int index, bool force) => ShowObject(room, index, force);
+
+		public void HandleRequest(Room2 room, int index, bool force) => ShowObject(room, index, force);
+
+		/// <summary>Scrolls a wide room by half a screen.</summary>
+		public void ScrollLeft() => AdjustScroll();
+
+		public void ScrollRight() => CenterSelection();
+
 		public void AdjustScroll()
 		{
 			if (IsTransitioning || Backdrop2.IsAnimating())
@@ -226,6 +259,9 @@ namespace App.DragInteraction
 				index = Backdrop2.CurrentIndex();
 			ShowObject(next, index);
 		}
+
+		/// <summary>The arrow at the bottom: the room below.</summary>
+		private void HandleRightButton() => ShowPreviousObject();
 
 		public void ShowPreviousObject()
 		{

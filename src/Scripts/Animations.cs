@@ -10,7 +10,7 @@ using Nodes;
 using AnimationOptions;
 using Collections2;
 using Timestamps;
-using Caching;
+using UccuobJueCRamR7FGBS;
 
 namespace BriroVia
 {

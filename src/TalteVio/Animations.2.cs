@@ -1,10 +1,6 @@
 using CocosSharp;
 using Frames;
 using GameObjects;
-using BriroVia.ExtensionMethods;
-using BriroVia.GameEngineFiles;
-using BriroVia.Objects;
-using BriroVia.UI.Views;
 using System;
 
 namespace BriroVia

@@ -91,7 +91,7 @@ namespace BriroVia
             animator.CenterBounds.Center = new CCPoint(animator.CenterBounds.Center.X,
                 animator.CenterBounds.Center.Y - 13);
 
-            UiView.AnimateInternal(0.12, 0, AnimationOptions.EaseType.Linear, animator.Finish,
+            UiView.AnimateInternal(0.12, 0, AnimationOptions.EaseType.Linear, animator.TiltAndPlace,
                 animator.StartFlyIn);
 
             toaster.Object.ObjectValue("done_time", (object) null);
@@ -333,6 +333,16 @@ namespace BriroVia
             fire.Stop();
             smoke.Stop();
             bbq.Object.BoolValue("fire", false);
+        }
+
+        private sealed class MpcToastAnimationState
+        {
+            public UiView view;
+
+            internal void Run()
+            {
+                view.SetOpacityValue(1f);
+            }
         }
     }
 }

@@ -7,7 +7,7 @@ using CocosSharp;
 
 using AnimationOptions;
 using Audio;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Collections2;
 using ExtensionMethods;
 using Music;
@@ -287,6 +287,48 @@ namespace BriroVia
                 vv.UpdateImage();
 
                 count++;
+            }
+        }
+
+        private sealed class FlashPair
+        {
+            public ObjectView firstView;
+            public ObjectView secondView;
+
+            internal void Flash()
+            {
+                secondView.SetRotationValue(12f);
+                firstView.SetRotationValue(-12f);
+            }
+
+            internal void OnFinished(bool f)
+            {
+                secondView.SetRotationValue(0f);
+                firstView.SetRotationValue(0f);
+            }
+        }
+
+        private sealed class PhotocopierState
+        {
+            public ObjectView view;
+            public DHObject frame;
+            public ObjectView label;
+
+            internal void Show()
+            {
+                view.SetOpacityValue(1f);
+                label.SetHidden(false);
+            }
+
+            internal void Nudge()
+            {
+                label.ApplyPosition(frame.Center);
+                label.SetScaleXValue(1f);
+            }
+
+            internal void Play(bool f)
+            {
+                label.SetPendingRemoval(true);
             }
         }
     }

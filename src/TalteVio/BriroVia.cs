@@ -14,7 +14,7 @@ using Timestamps;
 using Notifications;
 using Localization;
 using Randomness;
-using Caching;
+using UccuobJueCRamR7FGBS;
 namespace BriroVia
 {
 	// This is a class reposible for all objects in the game.

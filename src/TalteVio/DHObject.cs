@@ -10,7 +10,7 @@ using GeometryModels;
 using Interactive;
 using Notifications;
 using Fetchers;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Flags;
 using static Localization.ResourceStrings;
 

@@ -39,6 +39,10 @@ namespace Display2 {
         public static CocosSharp.CCColor4B Silver() {
             return new CocosSharp.CCColor4B(170, 170, 170, 255);
         }
+
+        public static CocosSharp.CCColor4B GetLineColor() {
+            return Green();
+        }
     }
 
 }

@@ -7,7 +7,7 @@ using System;
 using System.Numerics;
 
 namespace BriroVia {
-    class Interactions {
+    partial class Interactions {
         
         public static bool Hold_on_round_tray(ObjectView thing, ObjectView trayView) {
             if (!trayView.GetPendingRemoval())

@@ -148,7 +148,7 @@ namespace App.Animation
                 }
 
                 layer = roomView;
-                if (!layer.IsActive())
+                if (!layer.IsActive)
                     continue;
 
                 var animationMethod = FindAnimation(entry.Item2);
@@ -161,7 +161,7 @@ namespace App.Animation
                 catch (Exception) { }
             }
 
-            if (layer != null && layer.IsActive())
+            if (layer != null && layer.IsActive)
             {
                 layer.StepPhysics();
                 layer.ProcessInteractions();
@@ -173,6 +173,8 @@ namespace App.Animation
             RemoveAllFor(a);
             queue.Add(new Tuple<ObjectView, string>(a, b.Substring(0, 1).ToUpper() + b.Substring(1)));
         }
+        public void LoopAnimation(ObjectView a, string b) => Enqueue(a, b);
+        public void CreateOrUpdateForObject(ObjectView a, string b) => Enqueue(a, b);
         public void OnStateChanged(ObjectView a, ProfileRecord b)
         {
         }

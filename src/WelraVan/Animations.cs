@@ -221,7 +221,7 @@ namespace BriroVia
             {
                 return;
             }
-            UiView.Schedule(0.1, 0, AnimationOptions.EaseType.Shake, alarm.ShakeAndHide, alarm.OnFinished);
+            UiView.Schedule(0.1, 0, AnimationOptions.EaseType.Shake, alarm.ShakeAndHide, alarm.OnShakeFinished);
             Bother_dog(objectView);
         }
 

@@ -79,5 +79,23 @@ namespace BriroVia
 				UiView.Animate(0.2, new Action(state.ClearTargetRotation));
 			}
 		}
+
+		/// <summary>The fork over the meal turns over, ready to pick food.</summary>
+		private sealed class ForkMealState {
+			public ObjectView Target;
+
+			internal void TurnTargetAround () {
+				Target.SetRotationValue (180f);
+			}
+		}
+
+		/// <summary>The fork taken off the meal turns back.</summary>
+		private sealed class ForkMealStopState {
+			public ObjectView Target;
+
+			internal void ClearTargetRotation () {
+				Target.SetRotationValue (0f);
+			}
+		}
 	}
 }

@@ -345,7 +345,7 @@ namespace BriroVia
 												if (!moving)
 													a.Sit(score);
 												else
-													a.attachment.SetDisappearTime(400000);
+													a.attachment.SetLayer(400000);
 
 												a.InteractingWithInteraction(score, ProfileRecord.ParseProfile("tray"));
 

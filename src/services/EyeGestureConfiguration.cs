@@ -1,4 +1,4 @@
-namespace Services {
+namespace UccuobJueCRamR7FGBS {
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -176,6 +176,24 @@ sharedInstance = new ResourceCache();
 return sharedInstance;
 }
 
+public static ResourceCache GetInstance() => GetShared();
+
+public static ResourceCache GetCurrent() => GetShared();
+
+public static ResourceCache SharedManager() => GetShared();
+
+public static ResourceCache GetSharedInstance() => GetShared();
+
+public static ResourceCache GetCurrentCache() => GetShared();
+
+public static ResourceCache GetDefault() => GetShared();
+
+public static ResourceCache Current() => GetShared();
+
+public static ResourceCache Shared() => GetShared();
+
+public static ResourceCache GameInfo() => GetShared();
+
 public static void MarkObjectActive(DHObject obj) {
 if ((obj . Oid) == 0) {
 return ;
@@ -205,6 +223,76 @@ if ((obj . Oid) > 0) {
 ResourceCache . GetShared() . pendingObjects . Add(obj);
 }
 }
+
+public static DHObject GetObjectByIndex(Int32 oid) {
+CCRawList<DHObject> objects = GetShared() . objectList;
+if (oid < 0 || oid >= objects . Count) {
+return null;
+}
+return objects[oid];
+}
+
+public static DHObject FindObjectById(Int32 tempid) {
+DHObject obj = null;
+if (GetShared() . objectsById != null) {
+GetShared() . objectsById . TryGetValue(tempid . ToString(), out obj);
+}
+return obj;
+}
+
+public static Room2 GetRoom(Int32 id) {
+CCRawList<Room2> rooms = GetShared() . renderNodes;
+if (id < 0 || id >= rooms . Count) {
+return null;
+}
+return rooms[id];
+}
+
+// Objects and drawings by their uuid. The references are weak, so a registered object can still be collected;
+// its finalizer unregisters it.
+public static void NoOp(GameItems.ValueFactory obj) {
+String uuid = GetUuid(obj);
+if (uuid == null) {
+return ;
+}
+lock (GetShared() . objectRefCache) {
+GetShared() . objectRefCache[uuid] = new WeakReference(obj);
+}
+}
+
+public static void UnregisterObject(GameItems.ValueFactory obj) {
+String uuid = GetUuid(obj);
+WeakReference entry;
+lock (GetShared() . objectRefCache) {
+if (uuid != null && GetShared() . objectRefCache . TryGetValue(uuid,out entry) && (entry . Target == obj || entry . Target == null)) {
+GetShared() . objectRefCache . Remove(uuid);
+}
+}
+}
+
+public static GameItems.ValueFactory GetRegisteredObject(String uuid) {
+WeakReference entry;
+lock (GetShared() . objectRefCache) {
+if (uuid != null && GetShared() . objectRefCache . TryGetValue(uuid,out entry)) {
+return entry . Target as GameItems.ValueFactory;
+}
+}
+return null;
+}
+
+private static String GetUuid(GameItems.ValueFactory obj) {
+if (obj is DHObject) {
+return ((DHObject)obj) . uuid;
+}
+if (obj is Models.SketchLayer) {
+return ((Models.SketchLayer)obj) . uuid;
+}
+return null;
+}
+
+public static CCSize GetMyImageSize(String path) => GetImageSize(path);
+
+public static CCSize Size(String path) => GetImageSize(path);
 
 public static CCSize GetImageSize(String path) {
 CCSize cachedSize;
@@ -285,6 +373,8 @@ public Boolean GetIsLoaded() {
 return isLoaded;
 }
 
+public Boolean IsLoaded() => GetIsLoaded();
+
 public Boolean GetIsEditMode() {
 return isDirty;
 }
@@ -360,6 +450,8 @@ renderer = value;
 public static Boolean GetIsInitialized() {
 return isInitialized;
 }
+
+public Boolean IsInitialized() => GetIsInitialized();
 
 private static void SetIsInitialized(Boolean value) {
 isInitialized = value;

@@ -290,5 +290,89 @@ namespace BriroVia
                 }
             }
         }
+
+        private sealed class DestroyOnFinish
+        {
+            public ObjectView view;
+
+            internal void Finish()
+            {
+                view.SetOpacityValue(0f);
+                view.Object.Destroyed = true;
+            }
+
+            internal void OnComplete(bool finished)
+            {
+                view.Destroy();
+            }
+        }
+
+        private sealed class HideAndDestroy
+        {
+            public ObjectView view;
+
+            internal void Execute()
+            {
+                view.SetOpacityValue(0f);
+                view.Object.Destroyed = true;
+            }
+
+            internal void OnComplete(bool finished)
+            {
+                view.Destroy();
+            }
+        }
+
+        private sealed class BackdropChangeState
+        {
+            public ObjectView mainView;
+            public ObjectView anchorView;
+            public double phase;
+            public double mode;
+            public ObjectView firstTarget;
+            public ObjectView secondTarget;
+            public ObjectView thirdTarget;
+            public ObjectView fourthTarget;
+
+            internal void Animate()
+            {
+                mainView.SetRotationValue(30f);
+            }
+
+            internal void Start(bool finished)
+            {
+                UiView.AnimateInternal(0.5, 0, AnimationOptions.EaseType.EaseInOut, Release, null);
+            }
+
+            internal void Release()
+            {
+                mainView.SetRotationValue(0f);
+            }
+
+            internal void Update()
+            {
+                Place(firstTarget, 1);
+                Place(secondTarget, 2);
+                Place(thirdTarget, 3);
+                Place(fourthTarget, 4);
+            }
+
+            private void Place(ObjectView target, int stage)
+            {
+                if (target == null)
+                {
+                    return;
+                }
+
+                if (phase == stage)
+                {
+                    target.ApplyPosition(new CCPoint(target.GetPositionValue().X, CGRect.GetMaxY(anchorView.GetContentRect()) - target.Object.Height / 2f));
+                }
+                else
+                {
+                    target.ApplyPosition(new CCPoint(target.GetPositionValue().X, -100));
+                }
+            }
+        }
     }
 }

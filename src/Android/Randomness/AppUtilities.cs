@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using ExtensionMethods;
+using Serilog;
 
 namespace Randomness
 {
@@ -208,6 +209,8 @@ namespace Randomness
 				65535
 			);
 		}
+
+		public static int NextValue() => NextRandomNumber();
 			
 		public static int GetStringHash(string text)
 		{ 

@@ -1,7 +1,7 @@
 using System;
 using App.Animation;
 using Audio;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using Collections2;
 using ExtensionMethods;

@@ -287,6 +287,34 @@ namespace BriroVia
 			}
 		}
 
+		/// <summary>The frame node that orders this view among its siblings.</summary>
+		public Frames.FrameNode Pivot {
+			get {
+				return attachment;
+			}
+		}
+
+		/// <summary>Whether the door is open; setting it turns the door to match.</summary>
+		public bool Open {
+			get {
+				return Object.Open;
+			}
+			set {
+				Object.Open = value;
+				DoCocosDoorTransform();
+			}
+		}
+
+		public void SetPosition(CCPoint point) => ApplyPosition(point);
+
+		public void SetRotation(float angle) => SetRotationValue(angle);
+
+		public void SetVisible(bool visible) => SetHidden(!visible);
+
+		public void ApplyDoorTransform() => DoCocosDoorTransform();
+
+		public void ApplyLinkedDoorTransform() => DoCocosDoorTransform();
+
 		CCSprite overlaysprite;
 		public CCSprite Overlaysprite {
 			get {

@@ -1,5 +1,5 @@
 using App.Animation;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using ExtensionMethods;
 using Game;
@@ -26,13 +26,13 @@ namespace BriroVia
                 return;
 
             var floor = (int)liftController.Value("floor");
-            if (floor != cv.Object.Value("flor"))
+            if (floor != cv.Object.Value("floor"))
             {
                 if (liftController.Bool("setMove"))
                     return;
                 liftController.BoolValue("setMove", true);
                 liftController.BoolValue(ResourceStrings.DecryptResourceString(21438), false);
-                if (cv.Object.Value("flor") != 0)
+                if (cv.Object.Value("floor") != 0)
                     liftController.StringValue("MoveToFloor", ResourceStrings.DecryptResourceString(21610));
                 else
                     liftController.StringValue("MoveToFloor", ResourceStrings.DecryptResourceString(21598));

@@ -422,5 +422,27 @@ namespace BriroVia
 
 			return true;
 		}
+
+        /// <summary>The fork over a plate turns over, ready to pick food.</summary>
+        private sealed class ForkCapture
+        {
+            public ObjectView Target;
+
+            internal void FlipTargetOnce ()
+            {
+                Target.SetRotationValue (180f);
+            }
+        }
+
+        /// <summary>The fork taken off the plate turns back.</summary>
+        private sealed class SubjectCapture
+        {
+            public ObjectView Target;
+
+            internal void ResetTargetRotationOnce ()
+            {
+                Target.SetRotationValue (0f);
+            }
+        }
     }
 }

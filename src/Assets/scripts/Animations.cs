@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using CocosSharp;
 using App.Animation;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Collections2;
 using ExtensionMethods;
 using Nodes;
@@ -429,6 +429,24 @@ namespace BriroVia
 
                 mic.RoomView.GetOrLoadSound("Mic_Off", false);
 
+            }
+
+        }
+
+        private sealed class HideAndRemove
+        {
+
+            public ObjectView TargetView;
+
+            internal void Run()
+            {
+                TargetView.SetOpacityValue(0f);
+                TargetView.Object.Destroyed = true;
+            }
+
+            internal void OnComplete(bool finished)
+            {
+                TargetView.Destroy();
             }
 
         }

@@ -256,6 +256,8 @@ namespace BriroVia {
             set => z = value;
         }
 
+        public float Depth { get => Z; set => Z = value; }
+
         public float HitPriority {
             get {
                 if (held_by == null) {

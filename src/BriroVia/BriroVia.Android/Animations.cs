@@ -1,4 +1,3 @@
-using BriroVia.DataHelpers;
 using System;
 using CocosSharp;
 using ExtensionMethods;
@@ -155,7 +154,7 @@ namespace BriroVia {
             bed.UpdateImage();
         }
         public static void Ecg_init(ObjectView view) {
-            if (Caching.ResourceCache.GetDefaultCount() > 0) {
+            if (ResourceCache.GetDefaultCount() > 0) {
                 var arr = new float[250];
                 view.Object.TempObject("ecgViewPoints", arr);
                 for (int counter = 0; counter < 250; counter++) {

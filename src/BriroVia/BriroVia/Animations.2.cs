@@ -9,7 +9,7 @@ using CocosSharp;
 using NAudio.Wave;
 using RainParticles;
 using Randomness;
-using ResourceCaching;
+using UccuobJueCRamR7FGBS;
 using RingBuffers;
 
 namespace BriroVia

@@ -1,4 +1,3 @@
-using BriroVia.TalteVio;
 using Localization;
 using CocosSharp;
 using System;

@@ -1,7 +1,7 @@
 using Audio;
 using Audio2;
 using Bags;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using Input.Touch;
 using Localization;

@@ -138,7 +138,7 @@ namespace BriroVia
             {
                 var toDestroy = basket[0];
 
-                var animation = new BasketAnimation();
+                var animation = new ClearViewEffect();
                 animation.view = item.RoomView.FindObjectView(toDestroy);
 
                 if (animation.view != null)

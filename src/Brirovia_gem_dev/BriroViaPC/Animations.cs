@@ -6,7 +6,7 @@ using ExtensionMethods;
 using Localization;
 using Nodes;
 using Randomness;
-using Caching;
+using UccuobJueCRamR7FGBS;
 
 namespace BriroVia
 {
@@ -240,10 +240,10 @@ namespace BriroVia
             ride.Object.BoolValue(ResourceStrings.DecryptResourceString(22592), b);
             if (b)
                 ride.PlaySound();
-            Ps_ride_van_anim(ride);
+            Ps_ride_van_anim_gem(ride);
         }
 
-        static private void Ps_ride_van_anim(ObjectView ride)
+        static private void Ps_ride_van_anim_gem(ObjectView ride)
         {
             VanRideEffect effect = new VanRideEffect();
             effect.van = ride;
@@ -266,6 +266,71 @@ namespace BriroVia
             else
                 music.StringValue(ResourceStrings.DecryptResourceString(14382), ResourceStrings.DecryptResourceString(19676));
             Roomsound(v.RoomView.ViewForObject(music));
+        }
+
+        private sealed class DispenserState
+        {
+            public ObjectView view;
+            public ObjectView dropper;
+            public DHObject dropTarget;
+
+            internal void Prepare()
+            {
+                view.SetHidden(false);
+                view.ApplyPosition(view.Object.Center);
+            }
+
+            internal void Run(bool f)
+            {
+                if (dropTarget != null)
+                {
+                    ObjectView old = dropper.FindObjectView(dropTarget);
+                    if (old != null)
+                        old.Destroy();
+                }
+                view.SetPendingRemoval(true);
+            }
+        }
+
+        private sealed class CupState
+        {
+            public ObjectView view;
+
+            internal void Run()
+            {
+                view.ApplyPosition(new CCPoint(view.GetPositionValue().X, view.GetPositionValue().Y + 10));
+            }
+        }
+
+        private sealed class ClearViewEffect
+        {
+            public ObjectView view;
+
+            internal void Run()
+            {
+                view.SetOpacityValue(0f);
+            }
+
+            internal void OnComplete(bool f)
+            {
+                view.Destroy();
+            }
+        }
+
+        private sealed class VanRideEffect
+        {
+            public ObjectView van;
+
+            internal void Bob()
+            {
+                float y = van.GetPositionValue().Y > van.Object.Center.Y ? van.Object.Center.Y : van.Object.Center.Y + 8f;
+                van.ApplyPosition(new CCPoint(van.Object.Center.X, y));
+            }
+
+            internal void Run(bool f)
+            {
+                Ps_ride_van_anim_gem(van);
+            }
         }
 
     }

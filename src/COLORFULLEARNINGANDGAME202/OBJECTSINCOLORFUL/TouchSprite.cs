@@ -5,8 +5,6 @@ using BriroVia;
 using Nodes;
 using GameObjects;
 using Sprites;
-using Controls;
-using Layout;
 using Input3;
 using Input.Touch;
 using Randomness;

@@ -8,6 +8,7 @@ using Microsoft.AppCenter.Analytics;
 using BriroVia;
 using Randomness;
 
+namespace UccuobJueCRamR7FGBS {
 internal partial class ResourceCache
 {
     public static bool RestoreHouseFromDiff()
@@ -194,6 +195,18 @@ internal partial class ResourceCache
 
     }
 
+    private ResourceCache()
+    {
+        roomRefCache = new Dictionary<string, WeakReference>();
+        objectRefCache = new Dictionary<string, WeakReference>();
+        stateRefCache = new Dictionary<string, WeakReference>();
+    }
+
+    static ResourceCache()
+    {
+        imageSizeCache = new Dictionary<string, CocosSharp.CCSize>();
+    }
+
     public List<DHObject> GetStartingRooms()
     {
         List<DHObject> array = new List<DHObject>(5);
@@ -211,11 +224,12 @@ internal partial class ResourceCache
     {
         string realroom = configStore[RoomName].ToString();
 
-        if (realroom == null || GetNamedObjects()[realroom] == null)
+        if (realroom == null || GetNamedObjects().GetValueOrDefault(realroom) == null)
         {
             AppUtilities.InitializeLogging(RoomName + ResourceStrings.DecryptResourceString(37684));
             realroom = RoomName + ResourceStrings.DecryptResourceString(11710);
         }
         return GetNamedObjects()[realroom];
     }
+}
 }

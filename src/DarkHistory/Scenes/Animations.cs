@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 using App.Animation;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using Interactive;
 using Localization;
@@ -148,7 +148,7 @@ namespace BriroVia
                     else if (view.Object.Bool(ResourceStrings.DecryptResourceString(16444)))
                     {
                         AnimationState2 resetState = new AnimationState2();
-                        resetState.View = objectView.RoomView.FindView(ResourceStrings.DecryptResourceString(16412));
+                        resetState.Target = objectView.RoomView.FindView(ResourceStrings.DecryptResourceString(16412));
                         view.Object.BoolValue(ResourceStrings.DecryptResourceString(16444), false);
                         UiView.Animate(0.1, new Action(resetState.ResetScaleY));
                     }

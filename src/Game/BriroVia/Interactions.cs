@@ -328,5 +328,39 @@ namespace BriroVia
 
             return true;
         }
+
+        /// <summary>The notebook taken off the hook settles where it was put down.</summary>
+        private sealed class CenterAndRefreshAction
+        {
+            public ObjectView TargetView;
+
+            internal void CenterAndRefresh()
+            {
+                TargetView.ApplyPosition(TargetView.Object.Center);
+                TargetView.ResetTransform();
+            }
+        }
+
+        /// <summary>The flask, done pouring, stands up again.</summary>
+        private sealed class ResetAngleAction
+        {
+            public ObjectView TargetView;
+
+            internal void ResetAngle()
+            {
+                TargetView.SetRotationValue(0f);
+            }
+        }
+
+        /// <summary>The beaker, done pouring into the sink, stands up again.</summary>
+        private sealed class ClearTiltAction
+        {
+            public ObjectView TargetView;
+
+            internal void ClearTilt()
+            {
+                TargetView.SetRotationValue(0f);
+            }
+        }
     }
 }

@@ -7,7 +7,7 @@ using Randomness;
 using Nodes;
 using Audio;
 using Localization;
-using Caching;
+using UccuobJueCRamR7FGBS;
 
 namespace BriroVia
 {
@@ -226,7 +226,7 @@ namespace BriroVia
 			}
 			
 			// right edge
-			if (c.Object.Center.X > c.Object.Room.Width())
+			if (c.Object.Center.X > c.Object.Room.GetWidth())
 			{
 				if (ResourceCache.GetInstance().GetTileAt(c.Object.Room, 1, 0) != null)
 				{

@@ -17,89 +17,89 @@ namespace UccuobJueCRamR7FGBS
             List<List<BriroVia.DHObject>> result = new List<List<BriroVia.DHObject>>(5);
 
             List<BriroVia.DHObject> section = new List<BriroVia.DHObject>(5);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(36928)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37708)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37724)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(36928)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37708)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37724)]);
             result.Add(section);
             if (GetFlag(ResourceStrings.DecryptResourceString(5138)))
             {
                 section = new List<BriroVia.DHObject>(5);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37740)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37756)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37772)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37740)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37756)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37772)]);
                 result.Add(section);
             }
 
 
             section = new List<BriroVia.DHObject>(5);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(36944)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37788)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37804)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(36944)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37788)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37804)]);
             result.Add(section);
             if (GetFlag(ResourceStrings.DecryptResourceString(5138)))
             {
                 section = new List<BriroVia.DHObject>(5);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37820)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37836)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37852)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37868)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37820)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37836)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37852)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37868)]);
                 result.Add(section);
             }
 
             if (GetFlag(ResourceStrings.DecryptResourceString(5530)))
             {
                 section = new List<BriroVia.DHObject>(5);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37884)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37900)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37916)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37932)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37884)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37900)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37916)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37932)]);
                 result.Add(section);
             }
 
             section = new List<BriroVia.DHObject>(5);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(36960)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37948)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37962)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37976)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(37990)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(36960)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37948)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37962)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37976)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(37990)]);
             result.Add(section);
             section = new List<BriroVia.DHObject>(5);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(36974)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38004)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38016)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38028)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38040)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(36974)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38004)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38016)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38028)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38040)]);
             result.Add(section);
             if (GetFlag(ResourceStrings.DecryptResourceString(9518)))
             {
                 section = new List<BriroVia.DHObject>(5);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38052)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38072)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38092)]);
-                section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38112)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38052)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38072)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38092)]);
+                section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38112)]);
                 result.Add(section);
             }
 
             section = new List<BriroVia.DHObject>(5);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38132)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38146)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38160)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(36986)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38174)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38188)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38132)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38146)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38160)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(36986)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38174)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38188)]);
             result.Add(section);
             
             section = new List<BriroVia.DHObject>(6);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38202)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38224)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38244)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38266)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38286)]);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38308)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38202)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38224)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38244)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38266)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38286)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38308)]);
             result.Add(section);
 
             section = new List<BriroVia.DHObject>(1);
-            section.Add(this.GetNamedObjects()[ResourceStrings.DecryptResourceString(38328)]);
+            section.Add(GetNamedObjects()[ResourceStrings.DecryptResourceString(38328)]);
             result.Add(section);
             return result;
         }
@@ -216,6 +216,66 @@ namespace UccuobJueCRamR7FGBS
             {
                 gameInfo.configStore.SetObjectForKey(holdObj.Uid, holdObj.PersonType);
             }
+        }
+
+        // Which My BriroVia apps (by the app of their rooms) are installed on this device, and which of them are synced
+        // with this one, that is have its version: characters and objects travel only between those.
+        public static void Refresh()
+        {
+            ResourceCache gameInfo = GameInfo();
+            gameInfo.boolFlags = new Dictionary<string, bool>();
+            gameInfo.extendedFlags = new Dictionary<string, bool>();
+            gameInfo.flagsMismatched = false;
+            Android.Content.PM.PackageManager packageManager = CurrentActivity.PackageManager;
+            string version = packageManager.GetPackageInfo(CurrentActivity.PackageName, 0).VersionName;
+            int[] apps = { 7052, 6412, 5138, 5530 };
+            int[] packages = { 7086, 7156, 7114, 7198 };
+            for (int i = 0; i < apps.Length; i++)
+            {
+                string app = ResourceStrings.DecryptResourceString(apps[i]);
+                Android.Content.PM.PackageInfo packageInfo = null;
+                try
+                {
+                    packageInfo = packageManager.GetPackageInfo(ResourceStrings.DecryptResourceString(packages[i]), 0);
+                }
+                catch (Android.Content.PM.PackageManager.NameNotFoundException)
+                {
+                }
+                gameInfo.boolFlags[app] = packageInfo != null;
+                gameInfo.extendedFlags[app] = packageInfo != null && packageInfo.VersionName.IsEqualToString(version);
+                if (gameInfo.boolFlags[app] && !gameInfo.extendedFlags[app])
+                {
+                    gameInfo.flagsMismatched = true;
+                }
+            }
+        }
+
+        // Whether the app is installed (synced: and synced with this one).
+        public static bool GetFlagValue(string app, bool synced)
+        {
+            ResourceCache gameInfo = GameInfo();
+            if (gameInfo.boolFlags == null)
+            {
+                Refresh();
+            }
+            bool flag;
+            (synced ? gameInfo.extendedFlags : gameInfo.boolFlags).TryGetValue(app, out flag);
+            return flag;
+        }
+
+        public bool GetFlag(string app)
+        {
+            return GetFlagValue(app, true);
+        }
+
+        // False when an installed My BriroVia app has another version: the title screen then shows the update notice.
+        public static bool IsFlagsValid()
+        {
+            if (GameInfo().boolFlags == null)
+            {
+                Refresh();
+            }
+            return !GameInfo().flagsMismatched;
         }
 
         public static String GetDeviceInfo()

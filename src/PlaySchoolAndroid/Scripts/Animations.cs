@@ -1,5 +1,4 @@
 using System;
-using PlaySchoolShared;
 using CocosSharp;
 using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
@@ -91,7 +90,7 @@ namespace BriroVia
                 }
                 tv.Object.TempObject(Localization.ResourceStrings.DecryptResourceString(13132), texture);
             }
-            if(!decoder.ReadPixels(ref pixels))
+            if(!decoder.CopyPixels(ref pixels))
             {
                 Randomness.AppUtilities.InitializeLogging(Localization.ResourceStrings.DecryptResourceString(13142));
                 Tv_init_video(tv);

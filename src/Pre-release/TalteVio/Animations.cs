@@ -4,7 +4,7 @@ using ExtensionMethods;
 using Randomness;
 using Notifications;
 using Localization;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Collections2;
 
 namespace BriroVia

@@ -27,7 +27,7 @@ namespace BriroVia {
 
                     objbody.SetAwake(true);
 
-                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint2 = (Box2D.Dynamics.Joints.b2MouseJoint) sender.Object.TempObject("mouseJoint");
+                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint2 = (Box2D.Dynamics.Joints.b2MouseJoint) sender.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
                     mouseJoint2.SetMaxForce(100f);
                     float startx = newPoint.X / 90;
                     float starty = (sender.RoomView.GetContentRect().Size.Height - newPoint.Y + 40)/90;
@@ -38,7 +38,7 @@ namespace BriroVia {
                     objbody.SetTransform(objbody.Position, 0);
                     break;
                 case(TouchPhase.TouchPhase.TouchMoved):
-                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint = (Box2D.Dynamics.Joints.b2MouseJoint) sender.Object.TempObject("mouseJoint");
+                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint = (Box2D.Dynamics.Joints.b2MouseJoint) sender.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
                     float posx = newPoint.X / 90;
                     float posy = (sender.RoomView.GetContentRect().Size.Height - newPoint.Y + 40)/90;
                     Box2D.Common.b2Vec2 temp = new Box2D.Common.b2Vec2(posx, posy);
@@ -46,7 +46,7 @@ namespace BriroVia {
                     return false;
                 case(TouchPhase.TouchPhase.TouchCancelled):
                 case(TouchPhase.TouchPhase.TouchEnded):
-                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint3 = (Box2D.Dynamics.Joints.b2MouseJoint) sender.Object.TempObject("mouseJoint");
+                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint3 = (Box2D.Dynamics.Joints.b2MouseJoint) sender.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
                     mouseJoint3.SetMaxForce(0f);
                     objbody.SetFixedRotation(false);
                     sender.Object.StopMoving();
@@ -71,7 +71,7 @@ namespace BriroVia {
 
                     body.SetAwake(true);
 
-                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint = (Box2D.Dynamics.Joints.b2MouseJoint)sender.Object.TempObject("mouseJoint");
+                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint = (Box2D.Dynamics.Joints.b2MouseJoint)sender.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
                     mouseJoint.SetMaxForce(300f);
                     float startx = newPoint.X / 90;
                     float starty = (sender.RoomView.GetContentRect().Size.Height - newPoint.Y + 40) / 90;
@@ -82,7 +82,7 @@ namespace BriroVia {
                     body.SetTransform(body.Position, 0);
                     break;
                 case(TouchPhase.TouchPhase.TouchMoved):
-                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint2 = (Box2D.Dynamics.Joints.b2MouseJoint)sender.Object.TempObject("mouseJoint");
+                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint2 = (Box2D.Dynamics.Joints.b2MouseJoint)sender.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
                     float posx = newPoint.X / 90;
                     float posy = (sender.RoomView.GetContentRect().Size.Height - newPoint.Y + 40) / 90;
                     Box2D.Common.b2Vec2 temp = new Box2D.Common.b2Vec2(posx, posy);
@@ -90,7 +90,7 @@ namespace BriroVia {
                     return false;
                 case(TouchPhase.TouchPhase.TouchCancelled):
                 case(TouchPhase.TouchPhase.TouchEnded):
-                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint3 = (Box2D.Dynamics.Joints.b2MouseJoint)sender.Object.TempObject("mouseJoint");
+                    Box2D.Dynamics.Joints.b2MouseJoint mouseJoint3 = (Box2D.Dynamics.Joints.b2MouseJoint)sender.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
                     mouseJoint3.SetMaxForce(0f);
                     body.SetFixedRotation(false);
 

@@ -14,7 +14,7 @@ using BriroVia;
 using Localization;
 using Randomness;
 
-namespace TalteVio
+namespace UccuobJueCRamR7FGBS
 {
     partial class ResourceCache
     {
@@ -24,7 +24,7 @@ namespace TalteVio
 
             ResourceCache mgr = SharedManager();
 
-            if (!mgr.IsDirty() || mgr.assetLoader == null || mgr.assetLoader.Count == 0)
+            if (mgr.isDirty || mgr.assetLoader == null || mgr.assetLoader.Count == 0)
             {
                 AppUtilities.InitializeLogging(ResourceStrings.DecryptResourceString(39034));
                 return false;
@@ -233,6 +233,9 @@ namespace TalteVio
             return new CCSize(w, h);
         }
 
+        // On a tablet a finger covers less of the house, so what is dragged is held less far above it.
+        public static bool IsCompactLayout() => IsTablet();
+
         public static bool IsTablet()
         {
             DisplayMetrics metrics = new DisplayMetrics();
@@ -241,6 +244,27 @@ namespace TalteVio
 
             double screenDiagonalInches = Math.Pow((metrics.WidthPixels / metrics.Xdpi), 2) + Math.Pow((metrics.HeightPixels / metrics.Ydpi), 2);
             return screenDiagonalInches > 36;
+        }
+
+        // When the house behind a provider was last saved, and its version: the two lines of its save marker.
+        public static Tuple<DateTime?, int> ReadVersionInfo(string name)
+        {
+            try
+            {
+                var data = Android.Net.Uri.Parse(ResourceStrings.DecryptResourceString(35894) + name + ResourceStrings.DecryptResourceString(39146));
+
+                using (var sr = new StreamReader(CurrentActivity.ContentResolver.OpenInputStream(data)))
+                {
+                    DateTime time = DateTime.Parse(sr.ReadLine());
+                    int version;
+                    int.TryParse(sr.ReadLine(), out version);
+                    return new Tuple<DateTime?, int>(time, version);
+                }
+            }
+            catch (Exception)
+            {
+                return new Tuple<DateTime?, int>(null, 0);
+            }
         }
 
         public static Tuple<string, int> FindLatestCacheFile(int i = 0)

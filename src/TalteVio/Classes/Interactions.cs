@@ -3,7 +3,7 @@ using ExtensionMethods;
 using System;
 using Nodes;
 using Bags;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Timestamps;
 
 using Randomness;
@@ -18,7 +18,7 @@ namespace BriroVia
 		public static bool Sit_in_ride_test(DHObject person, DHObject surface)
 		{
 			DHObject ride = ResourceCache.GetCachedObject(surface.String("surface_name"));
-			PropertyBag infant = (PropertyBag)ride.ObjectValue("infant");
+			PropertyBag infant = ride.ObjectValue("infant") as PropertyBag;
 
 			return infant == null || infant.ValueForKey(person.PersonType).BoolValue();
 		}
@@ -27,7 +27,7 @@ namespace BriroVia
 		{
 			ObjectView otherObject = person.RoomView.FindViewForObject(ResourceCache.GetCachedObject(surface.Object.String("surface_name")));
 
-			PropertyBag infant = (PropertyBag)otherObject.Object.ObjectValue("infant");
+			PropertyBag infant = otherObject.Object.ObjectValue("infant") as PropertyBag;
 
 			bool preferredRide = true;
 			if(infant != null)

@@ -14,7 +14,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 
-namespace TalteVio.Main
+namespace UccuobJueCRamR7FGBS
 {
     internal partial class ResourceCache
     {
@@ -85,6 +85,28 @@ namespace TalteVio.Main
                 threadStart = (ResourceCache.EntrySelectors.ThreadStartCallback = new ThreadStart(ResourceCache.EntrySelectors.SharedInstance.RunCleanup));
             }
             new Thread(threadStart).Start();
+        }
+
+        // A sibling app asks for the house (the launcher answers it): it is saved as before opening another app.
+        public static void ExtractAssets() => StartWorkerThread();
+
+        // What StartWorkerThread runs before another My BriroVia app is opened: the house and the people bar are
+        // saved, so that the other app finds them.
+        private sealed class EntrySelectors
+        {
+            public static readonly EntrySelectors SharedInstance = new EntrySelectors();
+
+            public static ThreadStart ThreadStartCallback;
+
+            internal void RunCleanup()
+            {
+                if (ResourceCache.CheckWriteAccess())
+                {
+                    ResourceCache.SaveCacheFile();
+                    ResourceCache.SaveCompressedData();
+                    ResourceCache.DeleteTimestampFile();
+                }
+            }
         }
 
         public static void SaveCompressedData()
@@ -276,6 +298,106 @@ namespace TalteVio.Main
                 File.Delete(((Context)ResourceCache.CurrentActivity).FilesDir.AbsolutePath + ResourceStrings.DecryptResourceString(38894));
             }
             ResourceCache.flagSet = false;
+        }
+
+        // In an archived dictionary, the name of the class of the object, room or drawing it holds.
+        private const string ArchivedClassKey = "$class";
+
+        // A value as it is archived: objects, rooms and drawings become their dictionaries, and lists and dictionaries
+        // are copied with their contents archived. No value is null; other values stay as they are.
+        public static ValueFactory Plist(ValueFactory value)
+        {
+            if (value is Items.Bread)
+            {
+                return null;
+            }
+            PropertyBag archived = null;
+            if (value is DHObject)
+            {
+                archived = ((DHObject)value).Plist();
+            }
+            else if (value is Room2)
+            {
+                archived = ((Room2)value).Plist();
+            }
+            else if (value is Models.SketchLayer)
+            {
+                archived = ((Models.SketchLayer)value).Plist();
+            }
+            if (archived != null)
+            {
+                archived = (PropertyBag)Plist(archived);
+                archived[ArchivedClassKey] = ValueFactory.FromString(value.GetType().Name);
+                return archived;
+            }
+            PropertyBag bag = value as PropertyBag;
+            if (bag != null)
+            {
+                PropertyBag copy = new PropertyBag(bag.Count);
+                foreach (string key in bag.Keys)
+                {
+                    copy[key] = Plist(bag[key]);
+                }
+                return copy;
+            }
+            ObjectList list = value as ObjectList;
+            if (list != null)
+            {
+                ObjectList copy = new ObjectList(list.Count);
+                foreach (ValueFactory item in list)
+                {
+                    copy.Add(Plist(item));
+                }
+                return copy;
+            }
+            return value;
+        }
+
+        // An archived value back as the game keeps it (the reverse of Plist).
+        public static ValueFactory ParsePlist(ValueFactory value)
+        {
+            if (value is Items.Bread)
+            {
+                return null;
+            }
+            PropertyBag bag = value as PropertyBag;
+            if (bag != null)
+            {
+                string archivedClass = bag[ArchivedClassKey]?.ToString();
+                if (archivedClass == typeof(DHObject).Name)
+                {
+                    DHObject obj = new DHObject();
+                    obj.InitWithPlist(bag);
+                    return obj;
+                }
+                if (archivedClass == typeof(Room2).Name)
+                {
+                    Room2 room = new Room2();
+                    room.InitWithPlist(bag);
+                    return room;
+                }
+                if (archivedClass == typeof(Models.SketchLayer).Name)
+                {
+                    return new Models.SketchLayer(bag);
+                }
+                PropertyBag copy = new PropertyBag(bag.Count);
+                foreach (string key in bag.Keys)
+                {
+                    copy[key] = ParsePlist(bag[key]);
+                }
+                return copy;
+            }
+            ObjectList list = value as ObjectList;
+            if (list != null)
+            {
+                ObjectList copy = new ObjectList(list.Count);
+                foreach (ValueFactory item in list)
+                {
+                    copy.Add(ParsePlist(item));
+                }
+                return copy;
+            }
+            return value;
         }
 
         private object ConvertKeys(object value)

@@ -7,6 +7,9 @@ using Nodes;
 
 namespace App.DragInteraction {
 	internal partial class GameLayer {
+		/// <summary>A touch on an object moves: the object is dragged.</summary>
+		public void ObjectTouchesMoved(Input3.TouchEvent a) => HandleDrag(a);
+
 		public void HandleDrag(Input3.TouchEvent a) {
 
 			DoorFlagSetter state = new DoorFlagSetter();

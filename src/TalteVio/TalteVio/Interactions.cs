@@ -294,5 +294,62 @@ namespace BriroVia {
             return true;
 
         }
+
+        /// <summary>The full school bag on the person's arm lifts a little, then settles back.</summary>
+        private sealed class LiftAndCenterAction
+        {
+            public ObjectView TargetView;
+
+            internal void RaiseAboveView()
+            {
+                TargetView.ApplyPosition(new CCPoint(TargetView.GetPositionValue().X, TargetView.GetPositionValue().Y - 20f));
+            }
+
+            internal void CenterTargetView()
+            {
+                TargetView.ApplyPosition(TargetView.Object.Center);
+                TargetView.ResetTransform();
+            }
+        }
+
+        /// <summary>The person puts the full school bag down in the room.</summary>
+        private sealed class PickUpAndDropAction
+        {
+            public LiftAndCenterAction LiftAction;
+            public ObjectView DropTarget;
+
+            internal void HandleDrop(bool f)
+            {
+                if (LiftAction.TargetView.RoomView == null)
+                    return;
+                if (DropTarget.RoomView == null)
+                    return;
+                LiftAction.TargetView.SetPendingRemoval(true);
+                LiftAction.TargetView.ApplyPosition(LiftAction.TargetView.RoomView.ConvertPointFromView(LiftAction.TargetView.GetPositionValue(), LiftAction.TargetView.GetSuperview()));
+                DropTarget.Drop(LiftAction.TargetView);
+                Game.RoomLayer.Instance.QueueObject(DropTarget.Object);
+                Game.RoomLayer.Instance.MarkNeedsDisplay();
+                LiftAction.TargetView.Object.PlaceAtMinz(LiftAction.TargetView.GetPositionValue(), DropTarget.Object.Z);
+                Nodes.UiView.Animate(0.1, LiftAction.CenterTargetView);
+                LiftAction.TargetView.RoomView.PlaySound(Localization.ResourceStrings.DecryptResourceString(34548), false);
+            }
+        }
+
+        /// <summary>The person going through the door comes to the front and fades out, then leaves this room.</summary>
+        private sealed class RemoveViewAction
+        {
+            public ObjectView TargetView;
+
+            internal void RaiseToTop()
+            {
+                TargetView.FindSuperview().BringSubviewToFront(TargetView);
+                TargetView.SetOpacityValue(0f);
+            }
+
+            internal void OnRemoved(bool f)
+            {
+                TargetView.RemoveFromSuperview();
+            }
+        }
     }
 }

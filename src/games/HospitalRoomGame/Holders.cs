@@ -559,7 +559,7 @@ bool holding=bandage.ForFetcher;
 if(holding&&bandage.Object.GetHolderOfType(ResourceStrings.DecryptResourceString(10768))!=null) holding=false;
 DHObject holder = bandage.Object.held_by;
 if(bandage.Object.String("ForFetcher").IsEqualToString("BandagePole")){
-	bandage.Object.Center = new CCPoint(CGRect.GetMidX(holder.GetRectFor("BandagePole").ToRect())+3, CGRect.GetMidY(holder.GetRectFor("BandagePole").ToRect())+30);
+	bandage.Object.Center = new CCPoint(CGRect.GetMidX(holder.GetRectFor("BandagePole").GetRect())+3, CGRect.GetMidY(holder.GetRectFor("BandagePole").GetRect())+30);
 	bandage.Object.Position_state = ResourceStrings.DecryptResourceString(33574);
 	bandage.ApplyPosition(bandage.Object.Center);
 	bandage.UpdateImage();

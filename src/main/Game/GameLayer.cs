@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using App.Animation;
 using AnimationOptions;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Collections2;
 using Game;
 using GameItems;
@@ -347,7 +347,7 @@ namespace App.DragInteraction
 							}
 						}
 						
-						UiView.AnimateInternal(0.1, 0, EaseType.EaseOut, c.UpdateObjectPosition, null);
+						UiView.AnimateInternal(0.1, 0, EaseType.EaseOut, new DropContext { Controller = this, Camera = b, View = c, Data = d }.UpdateObjectPosition, null);
 					} else {
 						var cpq = (float)c.Object.NumberValue("animate_multiply");
 				

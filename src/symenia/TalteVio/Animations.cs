@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using Storage;
-using BaseMain;
-using Storage.Objects;
 using CocosControls;
 using CocosSharp;
-using Storage.Global;
 using ExtensionMethods;
 using Nodes;
 using Localization;

@@ -1,7 +1,5 @@
 using System;
-using BindingLibrary.Generated;
 using CocosSharp;
-using BriroVia.Source;
 using System.Linq;
 using App.Animation;
 using Collections2;
@@ -342,6 +340,36 @@ namespace BriroVia
             bowl.Object.StringValue(ResourceStrings.DecryptResourceString(26224), ResourceStrings.DecryptResourceString(26712));
 
             return true;
+        }
+
+        /// <summary>The bottle pouring into a cup: it swings towards the cup, to the right when it is left of the cup, else to the left.</summary>
+        private sealed class PourSession
+        {
+            public ObjectView TargetView;
+            public CCPoint ConvertedPoint;
+
+            internal void SwingLeftRight()
+            {
+                if (ConvertedPoint.X < 0f)
+                {
+                    TargetView.SetRotationValue(90f);
+                }
+                else
+                {
+                    TargetView.SetRotationValue(-90f);
+                }
+            }
+        }
+
+        /// <summary>The bottle, done pouring, stands up again.</summary>
+        private sealed class PourStopSession
+        {
+            public ObjectView TargetView;
+
+            internal void ResetRotation()
+            {
+                TargetView.SetRotationValue(0f);
+            }
         }
     }
 }

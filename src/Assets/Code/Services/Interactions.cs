@@ -1,10 +1,9 @@
 using System;
 using CocosSharp;
-using BriroVia.Objects;
 using Nodes;
 using Randomness;
 using Localization;
-using Caching;
+using UccuobJueCRamR7FGBS;
 
 namespace BriroVia {
 	partial class Interactions {
@@ -94,6 +93,44 @@ namespace BriroVia {
 			xobject.UpdatePosition ();
 			xobject.attachment.SetState (1);
 			return true;
+		}
+
+		/// <summary>The fish food tin tips over the tank; once tipped it keeps pouring.</summary>
+		private sealed class FishfoodPourState {
+			public ObjectView TargetView;
+
+			internal void TiltBack () {
+				TargetView.SetRotationValue (-45f);
+			}
+
+			internal void UpdateFlag (bool f) {
+				TargetView.Object.BoolValue ("repeating", true);
+			}
+		}
+
+		/// <summary>The fish food tin stands up again.</summary>
+		private sealed class ResetRotationAction {
+			public ObjectView TargetView;
+
+			internal void ResetOpacity () {
+				TargetView.SetRotationValue (0f);
+				TargetView.SetOpacityValue (1f);
+			}
+		}
+
+		/// <summary>The new CD goes into the stereo's slot on top; then the stereo plays again.</summary>
+		private sealed class ChangeCdState {
+			public ObjectView TargetView;
+			public ObjectView SourceView;
+
+			internal void PositionTop () {
+				TargetView.ApplyPosition (new CCPoint (SourceView.Object.Width / 2f, 0f));
+			}
+
+			internal void PlayStereo (bool f) {
+				SourceView.Object.BoolValue ("changing", false);
+				Animations.Stereo (SourceView);
+			}
 		}
 	}
 }

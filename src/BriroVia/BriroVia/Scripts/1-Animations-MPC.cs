@@ -228,7 +228,7 @@ namespace BriroVia
 
 				screen.GetSubviewList()[0].AddSubview(front);
 
-				front.attachment.ZOrder(10);
+				front.attachment.SetZOrder(10);
 			}
 		}
 	}

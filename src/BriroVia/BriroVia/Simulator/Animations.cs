@@ -4,7 +4,7 @@ using CocosSharp;
 using System.Timers;
 using App.Animation;
 using Audio;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using ExtensionMethods;
 using Localization;
 using Music;
@@ -33,7 +33,7 @@ namespace BriroVia
                     if (doorLeft == obj.Value(ResourceStrings.DecryptResourceString(11292))
                         || doorLeft == obj.Value(ResourceStrings.DecryptResourceString(11316)))
                     {
-                        AudioPlayer bumpSound = objectView.RoomView.LoadSound(ResourceStrings.DecryptResourceString(16148), false);
+                        AudioPlayer bumpSound = objectView.RoomView.GetOrLoadSound(ResourceStrings.DecryptResourceString(16148), false);
                         bumpSound.Volume = sound1.Volume;
                     }
                 }
@@ -79,7 +79,7 @@ namespace BriroVia
 
             if (collide)
             {
-                objectView.RoomView.LoadSound(ResourceStrings.DecryptResourceString(16148), false);
+                objectView.RoomView.GetOrLoadSound(ResourceStrings.DecryptResourceString(16148), false);
                 if (Math.Abs(obj.Vector_x) < 3f)
                     obj.Vector_x = 0f;
             }

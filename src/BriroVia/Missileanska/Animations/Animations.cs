@@ -1,6 +1,5 @@
 using System;
 using CocosSharp;
-using BriroVia.Missileanska;
 using ExtensionMethods;
 using Audio2;
 using App.Animation;

@@ -156,6 +156,8 @@ namespace BriroVia
 				return held_by != null;
 			} }
 
+		public bool held => Held;
+
 		public void Takeoff(DHObject thing)
 		{
 			var things = thing.values["wearable"] as Dictionaries.PropertyBag;

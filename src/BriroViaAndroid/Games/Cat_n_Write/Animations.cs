@@ -1,5 +1,5 @@
 using CocosSharp;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using ExtensionMethods;
 using Localization;
 using Randomness;

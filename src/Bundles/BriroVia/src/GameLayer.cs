@@ -9,7 +9,7 @@ using Game.Rooms;
 using Input.Touch;
 using Localization;
 using Randomness;
-using Caching;
+using UccuobJueCRamR7FGBS;
 
 namespace App.DragInteraction
 {

@@ -1,6 +1,6 @@
 using Android.Graphics;
 using CameraFrames;
-using Caches;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using Display2;
 using Frames;

@@ -147,6 +147,11 @@ namespace Game.Rooms
 			return number;
 		}
 
+		// the room's z: how far the room sits off its row, and how far its floor is raised
+		public float vKalytYlVK() => GetNumber();
+
+		public float GetTableSurfaceZ() => GetNumber();
+
 		private void SetNumber(int a)
 		{
 			number = a;
@@ -156,6 +161,11 @@ namespace Game.Rooms
 		{
 			return kind;
 		}
+
+		// the room's app (its kind), as the room navigation asks for it
+		public string H7xPAYDMP5() => GetKind();
+
+		public string GetRoomName() => GetKind();
 
 		private void SetKind(string a)
 		{
@@ -177,15 +187,29 @@ namespace Game.Rooms
 			return Title;
 		}
 
+		public string GetName() => GetTitle();
+
 		public float GetWidth()
 		{
 			return Width;
 		}
 
+		public float getWidth() => GetWidth();
+
+		public float ScreenWidth() => GetWidth();
+
+		public float MGWP2kmXrV() => GetWidth();
+
 		public float GetHeight()
 		{
 			return Height;
 		}
+
+		// the lowest depth in the room: its height
+		public float GetHeightOrAnimationHeight() => GetHeight();
+
+		// the room's height, from which the physics world's y-up coordinates are counted
+		public float Infinity() => GetHeight();
 
 		public TimeStamp GetBounds()
 		{
@@ -202,6 +226,10 @@ namespace Game.Rooms
 			return layer;
 		}
 
+		public int U4SPIY1uEF() => GetLayer();
+
+		public int GetRoomKind() => GetLayer();
+
 		private void SetLayer(int a)
 		{
 			layer = a;
@@ -211,6 +239,10 @@ namespace Game.Rooms
 		{
 			return properties;
 		}
+
+		public PropertyBag Properties() => GetProperties();
+
+		public PropertyBag PJylQ7RmB4() => GetProperties();
 
 		private void SetProperties(PropertyBag a)
 		{
@@ -261,6 +293,8 @@ namespace Game.Rooms
 		{
 			return collapsed;
 		}
+
+		public bool GetClosed() => GetCollapsed();
 
 		public void SetCollapsed(bool a)
 		{
@@ -401,7 +435,7 @@ namespace Game.Rooms
 		public ItemPosition ReadItemPosition(string key)
 		{
 			ItemPosition position = default(ItemPosition);
-			PropertyBag entry = (PropertyBag)GetProperties().ObjectForKey(key).DeepCopy();
+			PropertyBag entry = GetProperties().ObjectForKey(key)?.DeepCopy() as PropertyBag;
 			if (entry != null)
 			{
 				position.LightLevel = ExtensionMethods.MyExtensions.IntValue(entry.ObjectForKey(ResourceStrings.DecryptResourceString(5606)));
@@ -444,7 +478,27 @@ namespace Game.Rooms
 			return null;
 		}
 
-		public List<DHObject> FindObjectsNamed(string name)
+		public DHObject FindObject(string name) => FindObjectByName(name);
+
+		public DHObject GetObject(string name) => FindObjectByName(name);
+
+		public DHObject GetFoundObject(string name) => FindObjectByName(name);
+
+		public List<DHObject> GetObjectsOfName(string name) => ObjectsNamed(name);
+
+		public List<DHObject> FindObjects(string name) => ObjectsNamed(name);
+
+		public List<DHObject> GetAllObjectsByName(string name) => ObjectsNamed(name);
+
+		public List<DHObject> GetObjectsNamed(string name) => ObjectsNamed(name);
+
+		public List<DHObject> ObjectsByName(string name) => ObjectsNamed(name);
+
+		public List<DHObject> OfObjectName(string name) => ObjectsNamed(name);
+
+		public List<DHObject> UgmPThSVt5(string name) => ObjectsNamed(name);
+
+		public List<DHObject> ObjectsNamed(string name)
 		{
 			List<DHObject> ret = new List<DHObject>();
 			foreach (DHObject o in Objects)
@@ -459,7 +513,17 @@ namespace Game.Rooms
 			return ret;
 		}
 
-		public List<DHObject> FindObjectsOfType(string name)
+		public List<DHObject> ObjectsOfType(string name) => FindObjectsByType(name);
+
+		public List<DHObject> GetObjectsByType(string name) => FindObjectsByType(name);
+
+		public List<DHObject> ObjectsWithType(string name) => FindObjectsByType(name);
+
+		public List<DHObject> ObjectsWithTag(string name) => FindObjectsByType(name);
+
+		public List<DHObject> Group(string name) => FindObjectsByType(name);
+
+		public List<DHObject> FindObjectsByType(string name)
 		{
 			List<DHObject> ret = new List<DHObject>();
 			foreach (DHObject o in Objects)
@@ -483,6 +547,10 @@ namespace Game.Rooms
 			}
 			return ret;
 		}
+
+		public void MoveObject(DHObject ob, Room2 r) => TransferHeld(ob, r);
+
+		public void MoveObjectTo(DHObject ob, Room2 r) => TransferHeld(ob, r);
 
 		public void TransferHeld (DHObject ob, Room2 r)
 		{
@@ -529,6 +597,10 @@ namespace Game.Rooms
 			}
 		}
 		
+		public void Add(DHObject o) => AddObject(o);
+
+		public void CdvPoFUAH4(DHObject o) => AddObject(o);
+
 		public void AddObject(DHObject o)
 		{
 			if (o == null) return;
@@ -557,6 +629,13 @@ namespace Game.Rooms
 			BasicSurfaces = null;
 		}
 
+		// a door opened or closed, or a surface moved: what is visible and where things land is worked out again
+		public void Refresh() => ResetCaches();
+
+		public void Neighbor() => ResetCaches();
+
+		public void AllObjectsChanged() => ResetCaches();
+
 		public List<DHObject> GetAllObjects()
 		{
 			return AllObjects;
@@ -566,6 +645,8 @@ namespace Game.Rooms
 		{
 			return FindLandingAt(o, from, 0f);
 		}
+
+		public Tuple<CCPoint, DHObject> AttemptMove(DHObject o, CCPoint from, float minY) => FindLandingAt(o, from, minY);
 
 		public Tuple<CCPoint, DHObject> FindLandingAt(DHObject o, CCPoint from, float minY)
 		{
@@ -750,6 +831,15 @@ namespace Game.Rooms
 			return cache;
 		}
 
+		// an object moved: its surface rect is worked out again
+		public void UpdateObject(DHObject o) => UpdateHeldRect(o);
+
+		public void RecalculateSurfaces(DHObject o) => UpdateHeldRect(o);
+
+		public void DropOnRoomboard(DHObject o) => UpdateHeldRect(o);
+
+		public void ObjectMoved(DHObject o) => UpdateHeldRect(o);
+
 		public void UpdateHeldRect(DHObject o)
 		{
 			for (int i = 0; i < (StackSurfaces?.Count ?? 0); i++)
@@ -879,6 +969,11 @@ namespace Game.Rooms
 				o.initHeldObjects();
 			}
 		}
+
+		// the lowest point of the floor: above the people bar when it is shown
+		public float GetDefaultFloorZ() => GetHudOffset();
+
+		public int GetInt() => GetHudOffset();
 
 		public int GetHudOffset()
 		{

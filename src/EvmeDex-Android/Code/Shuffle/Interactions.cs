@@ -260,7 +260,7 @@ namespace BriroVia
 			{
 				return false;
 			}
-			if (!person.Object.Wearing["Front"].BoolValue("stethoscope"))
+			if (!((DHObject)person.Object.Wearing["Front"]).BoolValue("stethoscope"))
 			{
 				return false;
 			}

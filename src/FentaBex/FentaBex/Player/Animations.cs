@@ -13,8 +13,7 @@ using GameObjects;
 using Randomness;
 using SwayingParticles;
 using WindParticles;
-using Playback;
-using Easing;
+using AnimationOptions;
 
 namespace BriroVia {
 	partial class Animations {

@@ -289,5 +289,38 @@ namespace BriroVia
         {
             return Sleep(Object, subject);
         }
+
+        /// <summary>The watering can tips towards the side it pours on; the water comes out at the spout.</summary>
+        private sealed class ParticlePourAction
+        {
+            public ObjectView Target;
+            public ObjectView Cup;
+            public ObjectView Source;
+            public ParticleEmitter Emitter;
+            public CCPoint EmitPoint;
+            public bool Clockwise;
+
+            internal void TiltByDirection()
+            {
+                Target.SetRotationValue(Clockwise ? 45f : -45f);
+            }
+
+            internal void FinishPour(bool f)
+            {
+                Emitter.Start();
+            }
+        }
+
+        /// <summary>The watering can stands up again.</summary>
+        private sealed class ViewRefreshAction
+        {
+            public ObjectView Target;
+
+            internal void RefreshTarget()
+            {
+                Target.SetRotationValue(0f);
+                Target.UpdateImage();
+            }
+        }
     }
 }

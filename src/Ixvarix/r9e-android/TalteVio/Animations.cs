@@ -1,6 +1,6 @@
 using Audio;
 using Audio2;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using Game;
 using Game.Rooms;

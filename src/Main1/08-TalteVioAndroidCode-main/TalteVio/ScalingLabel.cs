@@ -74,6 +74,8 @@ internal class ScalingLabel : UiView
         UpdateLabel();
     }
 
+    public void SetFont(FontSpecs.FontSpec value) => SetData(value);
+
     public CCColor4B TextColor()
     {
         return textColor;
@@ -95,6 +97,8 @@ internal class ScalingLabel : UiView
     {
         textAlignment = value;
     }
+
+    public void SetAlignment(CCTextAlignment value) => SetTextAlignment(value);
 
     public ScalingLabel()
     {

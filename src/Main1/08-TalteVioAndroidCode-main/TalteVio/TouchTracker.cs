@@ -60,6 +60,8 @@ namespace Input.Touch
             state = value;
         }
 
+        public void SetPhase(TouchPhase.TouchPhase value) => SetState(value);
+
         public CCTouch Touch()
         {
             return touch;

@@ -11,6 +11,7 @@ using Nodes;
 using BriroVia;
 using Randomness;
 using TouchInput;
+using Sx5g8ryKRQBOFXbx6FH;
 
 namespace GameScenes
 {

@@ -16,7 +16,7 @@ using Serialization;
 using Randomness;
 using Localization;
 
-namespace TalteVio
+namespace UccuobJueCRamR7FGBS
 {
 
     internal partial class ResourceCache
@@ -54,7 +54,7 @@ namespace TalteVio
                 if (room.Speed > maxId) maxId = room.Speed;
             }
 
-            for (int i = 0; i < maxId; i++)
+            for (int i = 0; i <= maxId; i++)
             {
                 renderNodes.Add(null);
             }
@@ -71,6 +71,63 @@ namespace TalteVio
             isLoaded = true;
         }
 
+        // The house from an archive of it: the next free object id and the rooms, as Room2.Plist writes them.
+        public void InitWithPlist(PropertyBag dict)
+        {
+            SetNamedObjects(new Dictionary<string, DHObject>());
+            renderNodes = new CCRawList<Room2>(false);
+            objectList = new CCRawList<DHObject>(false);
+            activeObjects = new List<DHObject>();
+            pendingObjects = new List<DHObject>();
+            int a = ExtensionMethods.MyExtensions.IntValue(dict[ResourceStrings.DecryptResourceString(36430)]);
+            for (int i = 0; i < a; i++)
+            {
+                objectList.Add(null);
+            }
+            assetLoader = (ObjectList)ParsePlist(dict[ResourceStrings.DecryptResourceString(36448)]);
+            foreach (object item in assetLoader)
+            {
+                Room2 r = (Room2)item;
+                while (renderNodes.Count <= r.Speed)
+                {
+                    renderNodes.Add(null);
+                }
+                renderNodes[r.Speed] = r;
+            }
+            LinkRooms();
+        }
+
+        // Registers every object of the loaded house by its uuid, so that an object can find the one it was held by
+        // at the start (DHObject.Reset).
+        public void LinkRooms()
+        {
+            foreach (object item in assetLoader)
+            {
+                foreach (DHObject o in ((Room2)item).GetAllObjects())
+                {
+                    NoOp(o);
+                    foreach (DHObject m in o.AllHeldObjects())
+                    {
+                        NoOp(m);
+                    }
+                    foreach (DHObject w in o.AllWornObjects())
+                    {
+                        NoOp(w);
+                    }
+                }
+            }
+        }
+
+        // The people bar's own family: for each person type, the first person of that type.
+        public void ResetPlist()
+        {
+            configStore = new PropertyBag();
+            foreach (int type in new int[] { 25140, 25126, 13402, 13392, 16088 })
+            {
+                configStore.SetString(ResourceStrings.DecryptResourceString(type), ResourceStrings.DecryptResourceString(type) + ResourceStrings.DecryptResourceString(11710));
+            }
+        }
+
 
         #endregion
 
@@ -82,6 +139,39 @@ namespace TalteVio
             }
 
 
+        }
+
+        // Listens to the microphone while the room with the microphone is shown (SetLoggingEnabled): the peak of each
+        // tenth of a second goes to rotation and, slowly, to elapsedTime (the room's quiet level), the samples to
+        // vertexData and, while a recording is armed (ResetCache), to floatSequence, counted in frameCount.
+        private void RecordAudio(object state)
+        {
+            SetPriority(44100);
+            SetBufferCount(1);
+            SetSampleRate(GetPriority() / 10);
+            SetFloatSequence(new RingBuffers.RingBuffer<float>((uint)(GetPriority() * GetBufferCount() * 7)));
+            short[] samples = new short[GetSampleRate() * GetBufferCount()];
+            audioRecord.StartRecording();
+            while (isDirty2)
+            {
+                int read = audioRecord.Read(samples, 0, samples.Length);
+                float[] frame = new float[Math.Max(read, 0)];
+                float level = 0f;
+                for (int i = 0; i < frame.Length; i++)
+                {
+                    frame[i] = samples[i] / 32768f;
+                    level = Math.Max(level, Math.Abs(frame[i]));
+                }
+                SetVertexData(frame);
+                SetRotation(level);
+                SetElapsedTime(GetElapsedTime() * 0.9f + level * 0.1f);
+                if (GetIsActive())
+                {
+                    GetFloatSequence().WriteRange(frame);
+                    SetFrameCount(GetFrameCount() + frame.Length);
+                }
+            }
+            audioRecord.Stop();
         }
 
         public static void Noop()

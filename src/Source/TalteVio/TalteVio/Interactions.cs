@@ -126,7 +126,7 @@ namespace BriroVia
                 beep.Object.BoolValue(ResourceStrings.DecryptResourceString(31288), true);
                 beep.Object.ObjectValue(ResourceStrings.DecryptResourceString(31308), beepTime);
             }
-            DHObject bar = Caching.ResourceCache.GetNamedObjects()[ResourceStrings.DecryptResourceString(31328)];
+            DHObject bar = ResourceCache.GetNamedObjects()[ResourceStrings.DecryptResourceString(31328)];
             scan.Target = item.RoomView.ViewForObject(bar);
             scan.Target.StopAllActions();
             scan.Target.SetOpacityValue(1);
@@ -266,6 +266,86 @@ namespace BriroVia
                 return true;
             }
             return false;
+        }
+
+        /// <summary>The full shopping bag on the person's arm lifts a little, then settles back.</summary>
+        private sealed class BagHolder
+        {
+            public ObjectView Bag;
+
+            internal void MoveTargetAboveAnchor()
+            {
+                Bag.ApplyPosition(new CCPoint(Bag.GetPositionValue().X, Bag.GetPositionValue().Y - 20f));
+            }
+
+            internal void CenterTarget()
+            {
+                Bag.ApplyPosition(Bag.Object.Center);
+                Bag.ResetTransform();
+            }
+        }
+
+        /// <summary>The person puts the full bag down in the room.</summary>
+        private sealed class ItemHolder
+        {
+            public BagHolder Helper;
+            public ObjectView Target;
+
+            internal void UpdateTargetDrop(bool f)
+            {
+                if (Helper.Bag.RoomView == null)
+                    return;
+                if (Target.RoomView == null)
+                    return;
+                Helper.Bag.SetPendingRemoval(true);
+                Helper.Bag.ApplyPosition(Helper.Bag.RoomView.ConvertPointFromView(Helper.Bag.GetPositionValue(), Helper.Bag.GetSuperview()));
+                Target.Drop(Helper.Bag);
+                Game.RoomLayer.Instance.QueueObject(Target.Object);
+                Game.RoomLayer.Instance.MarkNeedsDisplay();
+                Helper.Bag.Object.PlaceAtMinz(Helper.Bag.GetPositionValue(), Target.Object.Z);
+                Nodes.UiView.Animate(0.1, Helper.CenterTarget);
+                Helper.Bag.RoomView.PlaySound(ResourceStrings.DecryptResourceString(34548), false);
+            }
+        }
+
+        /// <summary>The fruit goes to the top of the juicer, then floats back up to its place.</summary>
+        private sealed class JuicerState
+        {
+            public ObjectView Fruit;
+            public ObjectView Container;
+            public CCPoint Position;
+
+            internal void MoveToPosition()
+            {
+                Fruit.ApplyPosition(Position);
+            }
+
+            internal void FloatTargetUp(bool f)
+            {
+                Fruit.Animating = false;
+                Fruit.UpdatePosition();
+            }
+        }
+
+        /// <summary>The till screen blinks off and on when an item is scanned.</summary>
+        private sealed class ScanState
+        {
+            public ObjectView Target;
+
+            internal void FadeTargetOut()
+            {
+                Target.SetOpacityValue(0f);
+            }
+
+            internal void StartScanAnimation(bool f)
+            {
+                Nodes.UiView.Animate(0.2, FadeTargetIn);
+            }
+
+            internal void FadeTargetIn()
+            {
+                Target.SetOpacityValue(1f);
+            }
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using App.Animation;
 using Bags;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using Game;
 using Game.Rooms;
@@ -9,19 +9,21 @@ using GameItems;
 using GameObjects;
 using Input.Touch;
 using Input3;
-using Layouts;
 using Localization;
 using Music;
 using Nodes;
 using BriroVia;
 using Randomness;
-using Sequencing;
 using Sprites2;
+using WAEG6ZeT0MPTEfonVPs;
 
 namespace App.DragInteraction
 {
     internal partial class GameLayer
     {
+        /// <summary>A touch on an object ends: where it is dropped.</summary>
+        public void ObjectTouchesEnded(TouchEvent touchEvent) => RaiseSelection(touchEvent);
+
         public void RaiseSelection(TouchEvent touchEvent)
         {
             UpdateFrame(touchEvent);
@@ -58,6 +60,9 @@ namespace App.DragInteraction
                 UpdateFrame(new TouchEvent(new ValueFactory[] { tracker }));
             }
         }
+
+        /// <summary>The house is left for a linked app: stop it as for a new selection.</summary>
+        public void Yg4KKtqMGF() => BeginSelection();
 
         public void BeginSelection()
         {
@@ -167,6 +172,9 @@ namespace App.DragInteraction
 
             helper.Sprite.ApplyPosition(Canvas.ConvertPointFromView(point, Sound));
         }
+
+        /// <summary>A destroyed object's view loses its highlight.</summary>
+        public void ClearDisplayLink(ObjectView objectView) => RemoveFromCache(objectView);
 
         public void RemoveFromCache(ObjectView objectView)
         {

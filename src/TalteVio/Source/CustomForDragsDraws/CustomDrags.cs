@@ -16,7 +16,7 @@ using Models;
 using Randomness;
 using Audio2;
 using Bags;
-using Caching;
+using UccuobJueCRamR7FGBS;
 
 namespace BriroVia
 {
@@ -81,7 +81,7 @@ namespace BriroVia
 			{
 				b2MouseJoint mouseJoint2 = (b2MouseJoint)objectView.Object.TempObject("b2MouseJoint");
 				world.DestroyJoint(mouseJoint2);
-				objectView.Object.ObjectValue("b2MouseJoint", null);
+				objectView.Object.TempObject("b2MouseJoint", null);
 
 				objectView.Object.StopMoving();
 				return true;

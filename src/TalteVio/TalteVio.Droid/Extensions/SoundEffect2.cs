@@ -127,6 +127,10 @@ namespace SoundEffects
 			Play();
 		}
 
+		public bool GetLooped() => IsLooping();
+
+		public void SetLooped(bool value) => SetLooping(value);
+
 
 		public float Duration
 		{
@@ -146,6 +150,10 @@ namespace SoundEffects
 				soundPool.SetRate(streamID, pitch);
 			}
 		}
+
+		public float GetPitch() => GetPlaybackRate();
+
+		public void SetPitch(float value) => SetPlaybackRate(value);
 
 
 
@@ -224,6 +232,8 @@ namespace SoundEffects
 		{
 			return IsPlaying;
 		}
+
+		public bool CheckPlaying() => CheckIsPlaying();
 
 		public bool IsPlaying
 		{

@@ -164,7 +164,7 @@ namespace BriroVia
 			}
 
 			view.Object.NumberValue("oscilloscope_mode", 3.0);
-			Caching.ResourceCache resourceCache = Caching.ResourceCache.GetShared();
+			ResourceCache resourceCache = ResourceCache.GetShared();
 			int step = 1;
 			Models.SketchLayer sketchLayer =
 				(Models.SketchLayer)view.Object.ObjectValue("board");
@@ -223,7 +223,7 @@ namespace BriroVia
 
 		public static void Housemusic(ObjectView v)
 		{
-			DHObject dhobject = Caching.ResourceCache.GetCachedObject("_curfloor");
+			DHObject dhobject = ResourceCache.GetCachedObject("_curfloor");
 			bool flag = !dhobject.BoolValue("switch_music");
 			if (flag)
 			{
@@ -234,7 +234,7 @@ namespace BriroVia
 			else
 			{
 				Ps_stores_background(dhobject.StringValue(Localization.ResourceStrings.DecryptResourceString(14372)),
-					Caching.ResourceCache.GetCachedObject("object"),
+					ResourceCache.GetCachedObject("object"),
 					(Music.ObjectViewLayer)v.RoomView.FindSuperview());
 			}
 		}
@@ -247,7 +247,7 @@ namespace BriroVia
 
 		public static void Roomsound(ObjectView v)
 		{
-			DHObject dhobject = Caching.ResourceCache.GetCachedObject("object");
+			DHObject dhobject = ResourceCache.GetCachedObject("object");
 			bool flag = dhobject != null;
 			if (flag)
 			{
@@ -276,7 +276,7 @@ namespace BriroVia
 			{
 				particleEmitter = new ParticleEmitter(CGRect.Make(26f, 23f, 50f, view.Object.Height));
 				objectView.AddSubview(particleEmitter);
-				bool flag4 = Caching.ResourceCache.GetDefaultCount() != 0;
+				bool flag4 = ResourceCache.GetDefaultCount() != 0;
 				if (flag4)
 				{
 					particleEmitter.StartAtParticle(new CCPoint(10f, 10f),

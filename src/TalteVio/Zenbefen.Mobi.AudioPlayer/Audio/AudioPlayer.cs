@@ -22,6 +22,9 @@ namespace Audio
             }
         }
 
+        public void SetVolume(float value) => Volume = value;
+        public void PlayAtVolume(float value) => Volume = value;
+
         public bool Looping
         {
             get
@@ -33,6 +36,10 @@ namespace Audio
                 sound.SetLooped(value);
             }
         }
+
+        public void SetLooping(bool value) => Looping = value;
+        public void SetFliped(bool value) => Looping = value;
+        public void lthojbeMH5(bool value) => Looping = value;
 
         public float Duration
         {
@@ -53,6 +60,8 @@ namespace Audio
                 sound.SetPitch(value);
             }
         }
+
+        public void SetSpeed(float value) => Position = value;
 
         private static AudioPlayer instance;
 

@@ -140,7 +140,7 @@ namespace BriroVia
 			if (holdee == null || !ExtensionMethods.MyExtensions.IsEqualToString(holdee.Object.Name, "oatMilk"))
 			{
 				lo_seesaw.View.Object.Drop_position_state = "";
-				lo_seesaw.View.Object.ObjectValue("DragJoint", null);
+				lo_seesaw.View.Object.TempObject("DragJoint", null);
 				lo_seesaw.View.Object.StringValue("drag_start", null);
 				return false;
 			}
@@ -182,7 +182,7 @@ namespace BriroVia
 							lo_seesaw.View.attachment.SetZOrder(200000);
 							UiView.Animate(0.3, lo_seesaw.SetPosition);
 							lo_seesaw.View.Object.Drop_position_state = "";
-							lo_seesaw.View.Object.ObjectValue("DragJoint", null);
+							lo_seesaw.View.Object.TempObject("DragJoint", null);
 							lo_seesaw.View.Object.StringValue("drag_start", null);
 						}
 						return true;
@@ -192,7 +192,7 @@ namespace BriroVia
 					{
 						b2MouseJoint draggedJoint = (b2MouseJoint)lo_seesaw.View.Object.TempObject("DragJoint");
 						world.DestroyJoint(draggedJoint);
-						lo_seesaw.View.Object.ObjectValue("DragJoint", null);
+						lo_seesaw.View.Object.TempObject("DragJoint", null);
 						lo_seesaw.View.Object.StopMoving();
 						return true;
 					}

@@ -7,6 +7,7 @@ using Game.Rooms;
 using GameObjects;
 using GameScreens;
 using Input.Touch;
+using Input3;
 using Localization;
 using Music;
 using N0L2ngytema2ODqLiKc;
@@ -18,7 +19,6 @@ using System;
 using System.Threading;
 using TouchInput;
 using UccuobJueCRamR7FGBS;
-using vVrM9iShj40qOiMfjT;
 using WAEG6ZeT0MPTEfonVPs;
 
 namespace App.DragInteraction
@@ -138,6 +138,9 @@ namespace App.DragInteraction
       AppUtilities.SetIntSetting(ResourceStrings.DecryptResourceString(6664), this.PlayerData.GetIndex());
       AppUtilities.SetIntSetting(ResourceStrings.DecryptResourceString(6680), this.Backdrop2.CurrentIndex());
     }
+
+    /// <summary>A touch on an object begins.</summary>
+    public void ObjectTouchesBegan(TouchEvent touchEvent) => this.OnViewEvent(touchEvent);
 
     public void OnViewEvent(TouchEvent touchEvent)
     {

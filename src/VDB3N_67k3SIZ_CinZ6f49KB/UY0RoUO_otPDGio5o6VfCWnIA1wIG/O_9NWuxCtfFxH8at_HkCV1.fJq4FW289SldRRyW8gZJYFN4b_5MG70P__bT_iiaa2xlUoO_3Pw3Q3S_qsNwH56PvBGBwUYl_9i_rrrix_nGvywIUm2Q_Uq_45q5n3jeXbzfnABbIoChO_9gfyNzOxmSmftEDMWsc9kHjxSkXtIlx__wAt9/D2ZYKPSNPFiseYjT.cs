@@ -1,8 +1,7 @@
 using System;
 using System.Text;
 using ExtensionMethods;
-using Jxcc9mvjvfXb9BFCDM;
-using n605WRyrd8oMQvQhdqh;
+using Movement;
 using UccuobJueCRamR7FGBS;
 using GameItems;
 

@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using CocosSharp;
-using BriroVia.Main;
-using BriroVia.Objects.Prefabs;
 using App.Animation;
 using App.Drops;
 using App.Shrink;

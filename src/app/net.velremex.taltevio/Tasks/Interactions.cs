@@ -241,5 +241,44 @@ namespace BriroVia
             dock.PlaySound();
             return true;
         }
+
+        /// <summary>The shaker jolts by the way it was last shaken.</summary>
+        private sealed class SaltState
+        {
+            public ObjectView Target;
+
+            internal void ShiftTargetByOffset()
+            {
+                Target.ApplyPosition(new CCPoint(Target.GetPositionValue().X, Target.GetPositionValue().Y + Target.Object.Value("salt")));
+            }
+        }
+
+        /// <summary>The shaker, put away, forgets how it was shaken.</summary>
+        private sealed class SaltStopState
+        {
+            public ObjectView Target;
+
+            internal void ZeroTargetValue()
+            {
+                Target.Object.ValueValue("salt", 0d);
+            }
+        }
+
+        /// <summary>What is put in the pot sinks to its place there, smaller.</summary>
+        private sealed class PotState
+        {
+            public ObjectView Target;
+
+            internal void CenterAndScaleTarget()
+            {
+                Target.ApplyPosition(Target.Object.Center);
+                Target.SetScaleXValue(0.5f);
+            }
+
+            internal void HandleAnimationFinished(bool f)
+            {
+                Target.UpdateImage();
+            }
+        }
     }
 }

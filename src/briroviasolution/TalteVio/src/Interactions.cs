@@ -316,6 +316,17 @@ namespace BriroVia
             return egg.Object.Moving;
         }
 
+        /// <summary>The new egg in the pan fades in.</summary>
+        private sealed class ScaleToOneAction
+        {
+            public ObjectView TargetView;
+
+            internal void SetScaleOne()
+            {
+                TargetView.SetScaleXValue(1f);
+                TargetView.SetOpacityValue(1f);
+            }
+        }
     }
 
 }

@@ -1,6 +1,6 @@
 using System;
 using Android.OS;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using CocosSharp;
 using Collections2;
 using Dictionaries;
@@ -188,6 +188,8 @@ namespace Models
 			Canvas.DrawSegment(new CCPoint(x1 * 2f, y1 * 2f), new CCPoint(x2 * 2f, y2 * 2f), 9f, new CCColor4F(0f, 0f, 0f, 0.6f), CCLineCap.Round);
 			SetNeedsRedraw(true);
 		}
+
+		public void ClearRect(int x, int y, int width, int height) => DrawBlackRect(x, y, width, height);
 
 		public void DrawBlackRect(int x, int y, int width, int height)
 		{

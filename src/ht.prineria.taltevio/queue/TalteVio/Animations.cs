@@ -83,7 +83,7 @@ namespace BriroVia
 				view.Object.ValueValue(ResourceStrings.DecryptResourceString(25088), (double)level);
 				view.Object.ValueValue(ResourceStrings.DecryptResourceString(13034), (double)(tick + 1));
 
-				if (Caching.ResourceCache.GetDefaultCount() == 0)
+				if (ResourceCache.GetDefaultCount() == 0)
 				{
 					sketch.PrepareRenderTexture();
 				}

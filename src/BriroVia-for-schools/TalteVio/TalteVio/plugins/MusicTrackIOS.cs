@@ -25,6 +25,8 @@ namespace Audio2
 
 		public void SetVolume(float value) { musicPlayer.Volume = value; }
 
+		public float Volume { get => GetVolume(); set => SetVolume(value); }
+
 		public float GetPlaybackRate() => loopCount;
 
 		public void SetPlaybackRate(float value) { loopCount = value; }
@@ -35,6 +37,8 @@ namespace Audio2
 
 		public bool GetIsPlaying() => musicPlayer.IsPlaying;
 
+		public bool IsPlaying() => GetIsPlaying();
+
 		public void Load(string path)
 		{
 			path = System.IO.Path.GetFileNameWithoutExtension(path) + ResourceStrings.DecryptResourceString(32678);
@@ -44,7 +48,7 @@ namespace Audio2
 				if((int) Android.OS.Build.VERSION.SdkInt <= 26)
 					lameCache[path] = false;
 				else
-					lameCache[path] = AppUtilities.GetFileSize (ResourceStrings.DecryptResourceString(32690) + path) < 100000;
+					lameCache[path] = AppUtilities.GetAssetLength (ResourceStrings.DecryptResourceString(32690) + path) < 100000;
 			}
 			if (lameCache[path])
 				musicPlayer = new AudioPlayer (this);

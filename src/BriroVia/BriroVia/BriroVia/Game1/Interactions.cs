@@ -300,5 +300,69 @@ namespace BriroVia
             }
             return true;
         }
+
+        /// <summary>The money goes to the cash drawer; the till rings it up and the money fades away there.</summary>
+        private sealed class PayClosure
+        {
+            public ObjectView Target;
+            public ObjectView Subject;
+            public ObjectView Source;
+
+            internal void MoveTargetToSource()
+            {
+                Target.ApplyPosition(Target.GetSuperview().ConvertPointFromView(Source.GetPositionValue(), Source.GetSuperview()));
+            }
+
+            internal void PlayAnimationAndTween(bool f)
+            {
+                Animations.Ps_till(Subject);
+                UiView.AnimateInternal(1.0, 0.3, AnimationOptions.EaseType.A00000002, FadeTargetToSource, DestroyTargetOnFade);
+            }
+
+            internal void FadeTargetToSource()
+            {
+                Target.ApplyPosition(Target.GetSuperview().ConvertPointFromView(Source.GetPositionValue(), Source.GetSuperview()));
+                Target.SetOpacityValue(0f);
+            }
+
+            internal void DestroyTargetOnFade(bool f)
+            {
+                Target.Destroy();
+            }
+        }
+
+        /// <summary>The scoop turns upside down to drop its ice cream on the cone, then turns back.</summary>
+        private sealed class FillConeClosure
+        {
+            public ObjectView Target;
+
+            internal void FlipTargetVertically()
+            {
+                Target.ScaleY = -1f;
+            }
+
+            internal void FlipTargetAfterTween(bool f)
+            {
+                Target.ScaleY = 1f;
+            }
+        }
+
+        /// <summary>The straw bag goes back into the dispenser, fading as it goes, and is removed.</summary>
+        private sealed class PutBackClosure
+        {
+            public ObjectView Target;
+            public ObjectView Anchor;
+
+            internal void FadeTargetInAndFollowAnchor()
+            {
+                Target.ApplyPosition(Target.GetSuperview().ConvertPointFromView(Anchor.GetPositionValue(), Anchor.GetSuperview()));
+                Target.SetOpacityValue(0f);
+            }
+
+            internal void DestroyTargetAfterTween(bool f)
+            {
+                Target.Destroy();
+            }
+        }
     }
 }

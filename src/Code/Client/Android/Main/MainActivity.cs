@@ -115,7 +115,7 @@ namespace App.Main
 
         private void OnGameBackRequested()
         {
-            MainScreen screen = ((AppDelegate)application.ApplicationDelegate).NYehND9FdN.VDrKm3U7bx();
+            MainScreen screen = ((AppDelegate)application.ApplicationDelegate).NYehND9FdN.GetLayout();
 
             if (!screen.GetIsInteractive())
             {

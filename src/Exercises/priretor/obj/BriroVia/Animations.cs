@@ -1,5 +1,4 @@
 using CocosSharp;
-using Controls;
 using Localization;
 using Nodes;
 using PolygonDrawing;

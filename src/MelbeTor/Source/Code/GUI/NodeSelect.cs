@@ -48,11 +48,19 @@ namespace Music
     [SpecialName]
     public int CurrentIndex() => this.currentIndex;
 
+    public int GetCurrentIndex() => this.CurrentIndex();
+
+    public int GetCurrentPage() => this.CurrentIndex();
+
     [SpecialName]
     private void SetCurrentIndex(int value) => this.currentIndex = value;
 
     [SpecialName]
     public int MaxIndex() => this.maxIndex;
+
+    public int GetCount() => this.MaxIndex();
+
+    public int GetPageCount() => this.MaxIndex();
 
     [SpecialName]
     private void SetMaxIndex(int value) => this.maxIndex = value;
@@ -161,7 +169,7 @@ namespace Music
       if (ExtensionMethods.MyExtensions.IsEqualToString(room.H7xPAYDMP5(), ResourceStrings.DecryptResourceString(5530)))
         filename = ResourceStrings.DecryptResourceString(7198);
       filename = filename ?? "";
-      string str = ResourceStrings.DecryptResourceString(9346) + position.KQcPkcGijv.ToString() + ResourceStrings.DecryptResourceString(4786) + position.TCUPpKZgAL.ToString() + ResourceStrings.DecryptResourceString(4786) + flags.ToString();
+      string str = ResourceStrings.DecryptResourceString(9346) + position.LightLevel.ToString() + ResourceStrings.DecryptResourceString(4786) + position.Index.ToString() + ResourceStrings.DecryptResourceString(4786) + flags.ToString();
       AppUtilities.InitializeLogging(ResourceStrings.DecryptResourceString(9360) + filename + ResourceStrings.DecryptResourceString(7524) + str);
       this.ClearViews();
       this.ResetActive();
@@ -384,6 +392,8 @@ namespace Music
       }
       return (PlayfieldLayer) null;
     }
+
+    public PlayfieldLayer GetLayerForRoom(Room2 room) => this.FindViewFor(room);
 
     public void AddViewFor(Room2 room)
     {

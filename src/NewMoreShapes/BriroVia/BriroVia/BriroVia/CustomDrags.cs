@@ -1,6 +1,5 @@
 using System;
 using CocosSharp;
-using DHToolkit;
 using Box2D.Collision.Shapes;
 using System.Timers;
 using Serilog;
@@ -11,6 +10,8 @@ namespace BriroVia
 {
 	partial class CustomDrags
 	{
+		private static CustomDrags instance = new CustomDrags();
+
 		internal static CustomDrags GetInstance()
 		{
 			return instance;

@@ -12,7 +12,6 @@ using ExtensionMethods;
 using Localization;
 using Nodes;
 using Randomness;
-using SC;
 using UccuobJueCRamR7FGBS;
 
 namespace BriroVia
@@ -120,13 +119,13 @@ namespace BriroVia
 			ObjectView flame = bunsen.RoomView.FindObjectView(ResourceStrings.DecryptResourceString(12178));
 			if (flame.Object.BoolValue(ResourceStrings.DecryptResourceString(12152)))
 			{
-				flame.Object.BoolValue(ResourceStrings.DecryptResourceString(12152), b: false);
+				flame.Object.BoolValue(ResourceStrings.DecryptResourceString(12152), false);
 				player.SetLooping(false);
 				player.Volume = 0f;
 			}
 			else
 			{
-				flame.Object.BoolValue(ResourceStrings.DecryptResourceString(12152), b: true);
+				flame.Object.BoolValue(ResourceStrings.DecryptResourceString(12152), true);
 				player.SetLooping(true);
 				player.Volume = 1f;
 				bunsen.RoomView.SetFlag(ResourceStrings.DecryptResourceString(12192), false);

@@ -8,7 +8,6 @@ using Randomness;
 using Scheduling;
 using UccuobJueCRamR7FGBS;
 using WAEG6ZeT0MPTEfonVPs;
-using lmZBkAxZ9Up7CwwKhK;
 
 namespace App.DragInteraction
 {
@@ -68,7 +67,7 @@ namespace App.DragInteraction
 
 			internal void ClearBusy(bool f)
 			{
-				Owner.IsBusy = false;
+				Owner.IsTransitioning = false;
 			}
 		}
 

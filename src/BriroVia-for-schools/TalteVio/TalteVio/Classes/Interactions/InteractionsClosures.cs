@@ -11,6 +11,13 @@ namespace BriroVia
     {
         private sealed partial class BagHolder2
         {
+            public ObjectView Target;
+
+            internal void NudgeTargetAboveAnchor()
+            {
+                Target.ApplyPosition(new CCPoint(Target.GetPositionValue().X, Target.GetPositionValue().Y - 20f));
+            }
+
             internal void CenterTarget()
             {
                 Target.ApplyPosition(Target.Object.Center);

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 using CocosSharp;
-using Caching;
+using UccuobJueCRamR7FGBS;
 using Dictionaries;
 using Frames;
 using GameItems;
@@ -97,14 +97,14 @@ namespace BriroVia
 			var y = (int)model.Center.Y;
 			var angle = model.Value(ResourceStrings.DecryptResourceString(21702));
 
-			while (x < view.Object.Room.Width() - 150)
+			while (x < view.Object.Room.GetWidth() - 150)
 			{
 				x += model.Width * 1.2f;
 				var img = model.Copy();
 				view.Object.Room.Add(img);
 				y += AppUtilities.NextRandomNumber() % 20 - 10;
 				img.Center = new CCPoint(x, y);
-				if (x > view.Object.Room.Width() / 2)
+				if (x > view.Object.Room.GetWidth() / 2)
 				{
 					angle -= 0.08f;
 				}

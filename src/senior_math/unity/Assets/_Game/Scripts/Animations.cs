@@ -68,11 +68,11 @@ namespace BriroVia
 			while (list.Count > 5)
 			{
 				DHObject dhobject2 = list[0];
-				Animations.BasketState bs = new Animations.BasketState();
+				Animations.ClearViewEffect bs = new Animations.ClearViewEffect();
 				bs.view = item.RoomView.ViewForObject(dhobject2);
 				if (bs.view != null)
 				{
-					UiView.AnimateWithCompletion(0.5, new Action(bs.Run), new Action<bool>(bs.Finish));
+					UiView.AnimateWithCompletion(0.5, new Action(bs.Run), new Action<bool>(bs.OnComplete));
 				}
 				else
 				{

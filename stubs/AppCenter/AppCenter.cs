@@ -1,0 +1,116 @@
+// Stand-in for Microsoft.AppCenter (+ .Analytics, + .Crashes): there is no service to send to, so events and errors
+// are written to standard error, one line each (`appcenter: event ...`, `appcenter: error ...`).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Microsoft.AppCenter
+{
+    public static class AppCenter
+    {
+        private static readonly List<Type> started = new List<Type>();
+
+        // Records the services started; the secret names the app at a service this stand-in has not.
+        public static void Start(string appSecret, params Type[] services)
+        {
+            lock (started)
+            {
+                started.AddRange(services.Where(s => !started.Contains(s)));
+            }
+        }
+
+        internal static void Write(string line)
+        {
+            Console.Error.WriteLine("appcenter: " + line.Replace('\r', ' ').Replace('\n', ' '));
+        }
+
+        internal static string Properties(IDictionary<string, string> properties)
+        {
+            if (properties == null || properties.Count == 0)
+            {
+                return "";
+            }
+            return " {" + string.Join(", ", properties.Select(p => p.Key + "=" + p.Value)) + "}";
+        }
+    }
+}
+
+namespace Microsoft.AppCenter.Analytics
+{
+    public static class Analytics
+    {
+        public static void TrackEvent(string name, IDictionary<string, string> properties = null)
+        {
+            AppCenter.Write("event " + name + AppCenter.Properties(properties));
+        }
+    }
+}
+
+namespace Microsoft.AppCenter.Crashes
+{
+    public delegate IEnumerable<ErrorAttachmentLog> GetErrorAttachmentsCallback(ErrorReport report);
+
+    public delegate void SentErrorReportEventHandler(object sender, SentErrorReportEventArgs e);
+
+    public delegate void FailedToSendErrorReportEventHandler(object sender, FailedToSendErrorReportEventArgs e);
+
+    // Crash reports are sent on the start after a crash; this stand-in keeps no crash from run to run, so no
+    // report is ever pending: the callback and the events are kept and never called.
+    public static class Crashes
+    {
+        public static GetErrorAttachmentsCallback GetErrorAttachments { get; set; }
+
+        public static event SentErrorReportEventHandler SentErrorReport;
+
+        public static event FailedToSendErrorReportEventHandler FailedToSendErrorReport;
+
+        public static void TrackError(Exception exception, IDictionary<string, string> properties = null, params ErrorAttachmentLog[] attachments)
+        {
+            string line = "error " + exception.GetType().FullName + ": " + exception.Message + AppCenter.Properties(properties);
+            if (attachments != null && attachments.Length > 0)
+            {
+                line += " attachments=" + string.Join(",", attachments.Select(a => a.FileName));
+            }
+            AppCenter.Write(line);
+        }
+    }
+
+    public class ErrorAttachmentLog
+    {
+        private ErrorAttachmentLog(string text, string fileName)
+        {
+            Text = text;
+            FileName = fileName;
+        }
+
+        internal string Text { get; }
+
+        internal string FileName { get; }
+
+        public static ErrorAttachmentLog AttachmentWithText(string text, string fileName)
+        {
+            return new ErrorAttachmentLog(text, fileName);
+        }
+    }
+
+    public class ErrorReport
+    {
+        internal ErrorReport()
+        {
+        }
+    }
+
+    public class SentErrorReportEventArgs : EventArgs
+    {
+        internal SentErrorReportEventArgs()
+        {
+        }
+    }
+
+    public class FailedToSendErrorReportEventArgs : EventArgs
+    {
+        internal FailedToSendErrorReportEventArgs()
+        {
+        }
+    }
+}
