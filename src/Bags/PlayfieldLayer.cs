@@ -167,6 +167,14 @@ namespace Bags
 		public ObjectView FindObject(string name) => GetViewByName(name);
 		public ObjectView FindView(string name) => GetViewByName(name);
 		public ObjectView Find_View(string name) => GetViewByName(name);
+		/// <summary>The view of that name, shown at once when asked to.</summary>
+		public ObjectView Find_View(string name, bool show)
+		{
+			ObjectView view = GetViewByName(name);
+			if (show)
+				view.SetOpacityValue(1f);
+			return view;
+		}
 		public ObjectView FindViewByName(string name) => GetViewByName(name);
 		public ObjectView FindObjectViewByTag(string name) => GetViewByName(name);
 		public ObjectView NodeByName(string name) => GetViewByName(name);
@@ -387,7 +395,9 @@ namespace Bags
 		public void StopSound(string name) => PauseSound(name);
 		public void ClearFlag(string name) => PauseSound(name);
 		public void RemoveEntry(string name) => PauseSound(name);
-		public void PlayEffect(string name) => PauseSound(name);
+		public void PlayEffect(string name) => GetOrLoadSound(name, false);
+
+		public AudioPlayer PlayEffect(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
 		public void Trigger(string name) => PauseSound(name);
 
 		public void FadeVolume(double level)

@@ -235,6 +235,14 @@ namespace BriroVia
 			UiView.AnimateInternal(1, 0, AnimationOptions.EaseType.CurveEaseInOut, full_scale.ApplyFullScale, null);
 		}
 
+		/// <summary>The view of an object that rolls out into the next room fades out, and then leaves this room.</summary>
+		public void ObjectVisible() => SetOpacityValue(0f);
+
+		public void TransitioningStopped() => RemoveFromSuperview();
+
+		/// <summary>Fades the view in over the given time.</summary>
+		public void FadeIn(float duration) => UiView.Animate(duration, () => SetOpacityValue(1f));
+
 		public void DestroyObjectView() => Destroy();
 
 		/// <summary>Stops the animations queued for this view every frame.</summary>

@@ -100,6 +100,12 @@ internal class ScalingLabel : UiView
 
     public void SetAlignment(CCTextAlignment value) => SetTextAlignment(value);
 
+    /// <summary>Whether the text wraps inside the label's frame (else it stays on one line).</summary>
+    public void SetWordWrap(bool value)
+    {
+        boxed = value;
+    }
+
     public ScalingLabel()
     {
         fontSize = 16f;
