@@ -87,8 +87,14 @@ namespace Host
                     Engine.TouchBegan(1, x1, y1);
                     Frames(2);
                     const int steps = 20;
+                    // one step a frame, and as long for real: the app measures a drag's speed with the clock
+                    DateTime began = DateTime.UtcNow;
                     for (int i = 1; i <= steps; i++)
                     {
+                        while (DateTime.UtcNow < began.AddSeconds(i * Engine.FrameTime))
+                        {
+                            System.Threading.Thread.Sleep(1);
+                        }
                         Engine.TouchMoved(1, x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps);
                         Frames(1);
                     }
@@ -96,8 +102,14 @@ namespace Host
                     Frames(2);
                     break;
                 case "hold":
+                    // the app times a press with the clock (DateTime.Now): the finger stays down that long for real
+                    DateTime released = DateTime.UtcNow.AddSeconds(Number(w[3]));
                     Engine.TouchBegan(1, Number(w[1]), Number(w[2]));
                     Wait(Number(w[3]));
+                    while (DateTime.UtcNow < released)
+                    {
+                        System.Threading.Thread.Sleep(10);
+                    }
                     Engine.TouchEnded(1, Number(w[1]), Number(w[2]));
                     Frames(2);
                     break;
@@ -120,6 +132,10 @@ namespace Host
                     foreach (string dialog in Device.Dialogs)
                     {
                         Console.WriteLine("dialog: " + dialog);
+                    }
+                    foreach (string sound in Speaker.Sounds)
+                    {
+                        Console.WriteLine("sound: " + sound);
                     }
                     Console.WriteLine("--- end");
                     break;

@@ -22,6 +22,10 @@ using Math = System.Math;
 using Android.Text;
 using System.Globalization;
 using Object = Java.Lang.Object;
+using Utils = Randomness.AppUtilities;
+using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
+using StartViewController = GameScreens.MainScreen;
+using Animator = App.Animation.AnimationQueue;
 
 namespace BriroVia
 {

@@ -1,7 +1,8 @@
 using CocosSharp;
+using Utils = Randomness.AppUtilities;
 namespace BriroVia
 {
-	public class BBQ : ParticleView
+	internal class BBQ : ParticleView
 	{
 		public BBQ (CCPoint point, ParticleEmitter parent) : base(point, parent)
 		{

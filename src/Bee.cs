@@ -1,8 +1,9 @@
 using CocosSharp;
+using Utils = Randomness.AppUtilities;
 
 namespace BriroVia
 {
-	public class Bee : ParticleView
+	internal class Bee : ParticleView
 	{
 		public Bee (CCPoint point, ParticleEmitter parent) : base(point, parent)
 		{

@@ -1,10 +1,11 @@
 using System;
 using Android.Content;
 using CocosSharp;
+using Utils = Randomness.AppUtilities;
 
 namespace BriroVia
 {
-	public class Fish : ParticleView
+	internal class Fish : ParticleView
 	{
         protected int max_food;
         protected int food;

@@ -1012,6 +1012,17 @@ namespace Nodes
 		public static void Schedule(double duration, double delay, AnimationOptions.EaseType options, Action animation, Action<bool> completion) => AnimateInternal(duration, delay, options, animation, completion);
 		public static void ScheduleOnce(double delay, Action action) => new Scheduling.DelayedInvoker<UiView>(action, (float)delay);
 
+		// The older version's names for the same members (its DHView), which its classes call.
+		public static void Animate(double duration, double delay, AnimationOptions.EaseType options, Action animation, Action<bool> completion) => AnimateInternal(duration, delay, options, animation, completion);
+		public static Input.Touch.TouchTracker GetFakeTouch(CCTouch touch, TouchPhase.TouchPhase phase) => FindTouchTracker(touch, phase);
+		public static bool RegisterTouchView(CCTouch touch, UiView view) => RegisterTouch(touch, view);
+		public static void TouchEnded(CCTouch touch) => RemoveTouchesForTouch(touch);
+		public CCPoint Center { get => GetPositionValue(); set => ApplyPosition(value); }
+		public BriroVia.CGRect Bounds { get => GetContentRect(); set => SetContentRect(value); }
+		public float Alpha { get => GetOpacityValue(); set => SetOpacityValue(value); }
+		public bool UserInteractionEnabled { get => GetPendingRemoval(); set => SetPendingRemoval(value); }
+		public CCRawList<UiView> Subviews => GetSubviewList();
+
 		/// <summary>
 		/// Animation
 		/// </summary>

@@ -39,6 +39,9 @@ internal class RoomLayer : UiView
 
 	public static RoomLayer Instance;
 
+	/// <summary>The older version's name (FetcherView.SharedFetcherView).</summary>
+	public static RoomLayer SharedFetcherView => Instance;
+
 	public RoomLayer(BriroVia.CGRect frame) : base(frame)
 	{
 		ResourceCache labels = ResourceCache.GetShared();

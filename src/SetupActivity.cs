@@ -6,6 +6,8 @@ using Android.Graphics;
 using Android.OS;
 using Android.Util;
 using Microsoft.AppCenter.Analytics;
+using Utils = Randomness.AppUtilities;
+using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
 
 namespace BriroVia
 {

@@ -1,8 +1,9 @@
 using CocosSharp;
+using Utils = Randomness.AppUtilities;
 
 namespace BriroVia
 {
-	public class Stove : ParticleView
+	internal class Stove : ParticleView
 	{
 		public Stove (CCPoint point, ParticleEmitter parent) : base(point, parent)
 		{

@@ -1,5 +1,6 @@
 using System;
 using CocosSharp;
+using FetcherView = Game.RoomLayer;
 
 namespace BriroVia
 {

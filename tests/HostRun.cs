@@ -13,6 +13,8 @@ namespace BriroVia.Tests
         public string Log { get; private set; }
         public int ExitCode { get; private set; }
         public string DataDir { get; }
+        /// <summary>The folder of the host program and the app's assets it runs with (the build output by default).</summary>
+        public string HostDir { get; set; } = AppContext.BaseDirectory;
 
         public HostRun(string dataDir = null)
         {
@@ -22,7 +24,7 @@ namespace BriroVia.Tests
         /// <summary>Starts the app (a launcher activity, or the default one) and runs the script lines.</summary>
         public HostRun Run(string script, params string[] args)
         {
-            string host = Path.Combine(AppContext.BaseDirectory, "Host.dll");
+            string host = Path.Combine(HostDir, "Host.dll");
             var info = new ProcessStartInfo("dotnet")
             {
                 RedirectStandardInput = true,

@@ -3,9 +3,9 @@ using BriroVia;
 namespace Notifications
 {
 	/// <summary>
-	/// Relays changes of the house to the other devices of a shared (multiplayer) session, as MPCHandler did in
-	/// the older version. The Android version has no such session: nothing is relayed, and this device never
-	/// plays the part of a session's client.
+	/// Relays changes of the house to the other devices of a shared (multiplayer) session: the newer names for the
+	/// older version's handler, MPCHandler, which does the relaying. The Android version has no such session:
+	/// nothing is relayed, and this device never plays the part of a session's client.
 	/// </summary>
 	internal class EventRelay
 	{
@@ -19,29 +19,33 @@ namespace Notifications
 		/// <summary>Whether a session is connected.</summary>
 		public bool IsActive
 		{
-			get { return false; }
+			get { return MPCHandler.Singleton().Connected; }
 		}
 
 		/// <summary>Whether this device follows another's house (then it leaves setting up objects to that one).</summary>
 		public bool CanHandle()
 		{
-			return false;
+			return MPCHandler.Singleton().IsRoomClient;
 		}
 
 		public static void NotifyObjectAdded(DHObject obj)
 		{
+			MPCHandler.ObjectAdded(obj);
 		}
 
 		public static void NotifyObjectRemoved(DHObject obj)
 		{
+			MPCHandler.ObjectDeleted(obj);
 		}
 
 		public static void NotifyEventStarted(ObjectView view)
 		{
+			MPCHandler.ViewChanged(view);
 		}
 
 		public static void NotifyViewChanged(ObjectView view)
 		{
+			MPCHandler.ViewChanged(view);
 		}
 
 		public static void NotifyMessage(string message)

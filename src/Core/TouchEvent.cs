@@ -12,7 +12,7 @@ namespace Input3
 		{
 		}
 
-		public TouchEvent(ValueFactory[] values)
+		public TouchEvent(params ValueFactory[] values)
 		{
 			foreach (ValueFactory value in values)
 			{

@@ -1,8 +1,13 @@
 using Claunia.PropertyList;
 using System;
+using DHView = Nodes.UiView;
+using DHRoom = Game.Rooms.Room2;
+using DHBlackboard = Models.SketchLayer;
+using FakeTouch = Input.Touch.TouchTracker;
+using UIViewAnimationOption = AnimationOptions.EaseType;
 
 namespace BriroVia;
-public class MPCHandler
+internal class MPCHandler
 {
     private static MPCHandler singleton = new();
 

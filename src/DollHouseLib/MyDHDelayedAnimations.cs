@@ -1,5 +1,7 @@
 using System;
 using CocosSharp;
+using DHView = Nodes.UiView;
+using UIViewAnimationOption = AnimationOptions.EaseType;
 
 namespace BriroVia
 {

@@ -1,6 +1,8 @@
 using System;
 using Xamarin.Essentials;
 using CocosSharp;
+using Utils = Randomness.AppUtilities;
+using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
 
 namespace BriroVia
 {

@@ -5,10 +5,17 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xamarin.Essentials;
+using Utils = Randomness.AppUtilities;
+using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
+using DHView = Nodes.UiView;
+using DHButton = TouchInput.TouchSprite;
+using FakeTouch = Input.Touch.TouchTracker;
+using UITouchPhase = TouchPhase.TouchPhase;
+using NSSet = Input3.TouchEvent;
 
 namespace BriroVia
 {
-    public class StageLayer : CCLayer
+    internal class StageLayer : CCLayer
     {
         public DHView View { get; private set; }
 

@@ -153,6 +153,35 @@ namespace GameScreens
         /// <summary>The view of the house, which takes touches while the game is played.</summary>
         public UiView GetView() => GetMenuView();
 
+        // The older version's names for the title screen (its StartViewController), which its classes call.
+        /// <summary>Whether the title screen is built, so that the first frame may be drawn.</summary>
+        public static bool ReadyToStart { get; private set; }
+
+        /// <summary>Whether the title screen is up (the game behind it is paused).</summary>
+        public bool Paused => GetIsInteractive();
+
+        public GameLayer Dhcontroller { get => GetPanel(); set => SetPanel(value); }
+
+        public UiView View => GetSceneLayer();
+
+        public UiView Appview => GetMenuView();
+
+        public void ViewDidLoad()
+        {
+            BuildMainUi();
+            ReadyToStart = true;
+        }
+
+        public void DoAnimations() => ClearSubviews();
+
+        public void PauseImmediately() => ShowWaiting();
+
+        public void Loading() => ShowSpinner();
+
+        public void DoneLoading() => HideMenu();
+
+        public void Dispose() => GetSceneLayer().Dispose();
+
         public void ShowSpinner()
         {
             parentButton.SetHidden(true);

@@ -157,11 +157,14 @@ namespace App.DragInteraction
 			return Director;
 		}
 
-		/// <summary>The view that holds the game: the director, inside the title screen's house view.</summary>
+		/// <summary>
+		/// The view that holds the game: the director, inside the title screen's house view (the older start,
+		/// BriroViaAppDelegate, builds the game before its title screen and puts the view there itself).
+		/// </summary>
 		public UiView GetRootView()
 		{
 			UiView root = GetDirector();
-			if (root.FindSuperview() == null)
+			if (root.FindSuperview() == null && Animator != null)
 				Animator.GetMenuView().AddSubview(root);
 			return root;
 		}

@@ -17,6 +17,13 @@ namespace CameraFrames
             NativeCamera.NativeMethods.InitializeFrameBuffer(this.handle.Handle, 0U);
         }
 
+        public NativeCamera.NativeMethods.DecodeStatus Decode(byte[] data, int offset, int length, out int consumed)
+        {
+            return NativeCamera.NativeMethods.Decode(this.handle.Handle, data, offset, length, out consumed);
+        }
+
+        public NativeCamera.NativeMethods.DecodeStatus DecodeFrame(byte[] data, int offset, int length, out int consumed) => Decode(data, offset, length, out consumed);
+
         public byte[] ReadFrameBytes()
         {
             uint num;

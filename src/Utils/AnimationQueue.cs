@@ -27,6 +27,9 @@ namespace App.Animation
             return instance;
         }
 
+        /// <summary>The older version's name (Animator.SharedAnimator).</summary>
+        public static AnimationQueue SharedAnimator => GetInstance();
+
         public DateTime GetLastUpdate()
         {
             return lastUpdate;

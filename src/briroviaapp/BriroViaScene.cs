@@ -17,10 +17,16 @@ using Android.Content.PM;
 using Microsoft.AppCenter;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using Utils = Randomness.AppUtilities;
+using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
+using DHView = Nodes.UiView;
+using DollHouseViewController = App.DragInteraction.GameLayer;
+using StartViewController = GameScreens.MainScreen;
+using Animator = App.Animation.AnimationQueue;
 
 namespace BriroVia
 {
-    public class BriroViaAppDelegate : CCApplicationDelegate
+    internal class BriroViaAppDelegate : CCApplicationDelegate
     {
         private static bool ProviderLock;
         List<string> appstried = new List<string>();
@@ -86,7 +92,7 @@ namespace BriroVia
             sv.Appview.Alpha = 0.0f;
             sv.Appview.UserInteractionEnabled = false;
 
-            sv.View.Center = new CCPoint(mainView.Bounds.size.Width / mainView.Scale / 2f, -mainView.Bounds.size.Height / mainView.Scale / 2f);
+            sv.View.Center = new CCPoint(mainView.Bounds.size.Width / mainView.Scale / 2f, mainView.Bounds.size.Height / mainView.Scale / 2f);
 
             Utils.SetBoolPref("show_update_warning", true);
             Utils.SetBoolPref("show_notices", true);

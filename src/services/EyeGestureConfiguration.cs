@@ -19,7 +19,32 @@ namespace UccuobJueCRamR7FGBS {
     using AudioRecord = Android.Media.AudioRecord;
 
 	internal partial class ResourceCache {
-public void HandleAudioRecord(AudioRecord record) {}
+// The capture: the peak of each read goes to rotation and, slowly, to elapsedTime (the room's quiet level), the
+// samples to vertexData and, while a recording is armed (ResetCache), to floatSequence, counted in frameCount.
+public void HandleAudioRecord(AudioRecord record) {
+if (record . State != Android.Media.State.Initialized) {
+return ;
+}
+Int16[] samples = new Int16[GetSampleRate() * GetBufferCount()];
+record . StartRecording();
+while (isDirty2) {
+Int32 read = record . Read(samples,0,samples . Length);
+Single[] frame = new Single[Math . Max(read,0)];
+Single level = 0F;
+for (Int32 i = 0; i < frame . Length; i ++) {
+frame[i] = samples[i] / 32768F;
+level = Math . Max(level,Math . Abs(frame[i]));
+}
+SetVertexData(frame);
+SetRotation(level);
+SetElapsedTime(GetElapsedTime() * 0.9F + level * 0.1F);
+if (GetIsActive()) {
+GetFloatSequence() . WriteRange(frame);
+SetFrameCount(GetFrameCount() + frame . Length);
+}
+}
+record . Stop();
+}
 
 private ObjectList assetLoader;
 
@@ -451,7 +476,7 @@ public static Boolean GetIsInitialized() {
 return isInitialized;
 }
 
-public Boolean IsInitialized() => GetIsInitialized();
+public Boolean IsInitialized() => GetIsLoaded();
 
 private static void SetIsInitialized(Boolean value) {
 isInitialized = value;

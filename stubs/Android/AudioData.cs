@@ -50,6 +50,8 @@ namespace Android.Media
             {
                 return -1;
             }
+            // As a WAV extractor does: frames of channels x sample size, at the sample rate (the header's byte rate
+            // only where those are missing).
             int byteRate = 0;
             int pos = 12;
             while (pos + 8 <= d.Length)
@@ -59,6 +61,10 @@ namespace Android.Media
                 if (id == "fmt " && pos + 20 <= d.Length)
                 {
                     byteRate = BitConverter.ToInt32(d, pos + 16);
+                    if (pos + 24 <= d.Length && BitConverter.ToInt16(d, pos + 10) > 0 && BitConverter.ToInt16(d, pos + 22) > 0)
+                    {
+                        byteRate = BitConverter.ToInt32(d, pos + 12) * BitConverter.ToInt16(d, pos + 10) * ((BitConverter.ToInt16(d, pos + 22) + 7) / 8);
+                    }
                 }
                 else if (id == "data")
                 {

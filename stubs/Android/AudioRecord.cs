@@ -1,7 +1,7 @@
 // Stand-in for Mono.Android: Android.Media.AudioRecord (the microphone). It "hears" the 16-bit PCM WAV file the host
-// names in Device.MicrophoneWav, else silence; Read blocks until that much audio would have been captured.
+// names in Device.MicrophoneWav, else silence; Read blocks until that much audio would have been captured, by
+// the game clock (Stubs.Hosting.GameClock), so a recording lasts as many frames as the audio it holds.
 using System;
-using System.Threading;
 using Stubs.Hosting;
 
 namespace Android.Media
@@ -42,7 +42,7 @@ namespace Android.Media
         private int sourceRate;
         private int sourceChannels;
         private long framesDelivered;
-        private DateTime startedAt;
+        private TimeSpan startedAt;
 
         public AudioRecord(AudioSource audioSource, int sampleRateInHz, ChannelIn channelConfig, Encoding audioFormat, int bufferSizeInBytes)
         {
@@ -76,7 +76,7 @@ namespace Android.Media
             }
             LoadSource();
             framesDelivered = 0;
-            startedAt = DateTime.UtcNow;
+            startedAt = GameClock.Elapsed;
             RecordingState = RecordState.Recording;
         }
 
@@ -143,12 +143,7 @@ namespace Android.Media
 
         private void WaitFor(int frames)
         {
-            double due = (framesDelivered + frames) * 1000.0 / sampleRate;
-            double waited = (DateTime.UtcNow - startedAt).TotalMilliseconds;
-            if (due > waited)
-            {
-                Thread.Sleep((int)Math.Ceiling(due - waited));
-            }
+            GameClock.WaitUntil(startedAt + TimeSpan.FromTicks((framesDelivered + frames) * TimeSpan.TicksPerSecond / sampleRate));
         }
 
         private void LoadSource()

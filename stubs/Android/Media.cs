@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android: Android.Media (MediaPlayer, SoundPool, AudioAttributes and their enums). No sound is
-// made: the players keep the state the app reads, and time passes by the wall clock as it would on a device.
+// made: the players keep the state the app reads, and time passes by the game clock (Stubs.Hosting.GameClock).
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -59,7 +59,7 @@ namespace Android.Media
     }
 
     // Android's MediaPlayer state machine (idle, initialized, prepared, started, paused, completed, end). The
-    // duration comes from the data source's headers; a started player advances with the wall clock and, unless
+    // duration comes from the data source's headers; a started player advances with the game clock and, unless
     // looping, completes at its end: it starts the next player set with SetNextMediaPlayer and calls the
     // completion listener, on the main-thread queue as Android does on the app's looper.
     public class MediaPlayer : Java.Lang.Object
@@ -86,11 +86,13 @@ namespace Android.Media
         private float rightVolume = 1f;
         private IOnCompletionListener completionListener;
         private MediaPlayer nextPlayer;
-        private Timer completionTimer;
+        private GameClock.Alarm completionTimer;
         private int generation;
+        private string source;
 
         public MediaPlayer()
         {
+            Speaker.Add(this, p => p.Describe());
         }
 
         public interface IOnCompletionListener
@@ -169,6 +171,7 @@ namespace Android.Media
                 throw new Java.IO.IOException("setDataSourceFD failed.: status=0x80000000");
             }
             SetData(AudioData.Read(fd.FilePath, offset, length));
+            source = fd.FilePath;
         }
 
         public void SetDataSource(string path)
@@ -178,6 +181,7 @@ namespace Android.Media
                 throw new Java.IO.IOException("setDataSource failed.: status=0x80000000");
             }
             SetData(AudioData.Read(path, 0, -1));
+            source = path;
         }
 
         // Unknown or damaged data fails here, as a decoder would.
@@ -291,6 +295,19 @@ namespace Android.Media
             }
         }
 
+        // For the host's `show`: a started or paused player.
+        private string Describe()
+        {
+            lock (gate)
+            {
+                if (state != State.Started && state != State.Paused)
+                {
+                    return null;
+                }
+                return Speaker.Line("MediaPlayer", Speaker.Source(source), state == State.Started, Position() / 1000.0, duration / 1000.0, leftVolume, looping);
+            }
+        }
+
         private void SetData(byte[] bytes)
         {
             lock (gate)
@@ -327,7 +344,7 @@ namespace Android.Media
             }
             int expected = generation;
             double remaining = Math.Max(0, duration - Position());
-            completionTimer = new Timer(_ => Device.Post(() => Complete(expected)), null, (long)Math.Ceiling(remaining), Timeout.Infinite);
+            completionTimer = GameClock.After(remaining, () => Device.Post(() => Complete(expected)));
         }
 
         private void Complete(int expected)
@@ -374,6 +391,7 @@ namespace Android.Media
         private readonly object gate = new object();
         private readonly int maxStreams;
         private readonly Dictionary<int, int> loadedDurations = new Dictionary<int, int>();
+        private readonly Dictionary<int, string> sources = new Dictionary<int, string>();
         private readonly List<PoolStream> streams = new List<PoolStream>();
         private IOnLoadCompleteListener loadListener;
         private int lastSampleId;
@@ -383,6 +401,7 @@ namespace Android.Media
         public SoundPool(int maxStreams, Stream streamType, int srcQuality)
         {
             this.maxStreams = maxStreams;
+            Speaker.Add(this, p => p.Describe());
         }
 
         public interface IOnLoadCompleteListener
@@ -402,6 +421,7 @@ namespace Android.Media
             lock (gate)
             {
                 sampleId = ++lastSampleId;
+                sources[sampleId] = afd.FileDescriptor.FilePath;
             }
             if (!afd.FileDescriptor.Closed)
             {
@@ -459,6 +479,7 @@ namespace Android.Media
                     streams.Remove(lowest);
                 }
                 var stream = new PoolStream(++lastStreamId, duration, priority, loop, rate, now);
+                stream.Source = sources[soundID];
                 stream.LeftVolume = leftVolume;
                 stream.RightVolume = rightVolume;
                 streams.Add(stream);
@@ -514,6 +535,24 @@ namespace Android.Media
             }
         }
 
+        // For the host's `show`: the streams that play.
+        private string Describe()
+        {
+            lock (gate)
+            {
+                DateTime now = Stubs.Hosting.GameClock.UtcNow;
+                var lines = new List<string>();
+                foreach (PoolStream s in streams)
+                {
+                    if (!s.Ended(now))
+                    {
+                        lines.Add(Speaker.Line("SoundPool", Speaker.Source(s.Source), true, s.Played(now) / 1000.0, s.Duration / 1000.0, s.LeftVolume, s.Looping));
+                    }
+                }
+                return lines.Count > 0 ? string.Join("\n", lines) : null;
+            }
+        }
+
         private PoolStream Find(int streamID)
         {
             lock (gate)
@@ -565,6 +604,25 @@ namespace Android.Media
             internal int Id { get; }
 
             internal int Priority { get; }
+
+            internal string Source { get; set; }
+
+            internal int Duration
+            {
+                get { return duration; }
+            }
+
+            internal bool Looping
+            {
+                get { return loop < 0; }
+            }
+
+            // Where in its sample the stream is (milliseconds).
+            internal double Played(DateTime now)
+            {
+                double played = playedMs + (now - since).TotalMilliseconds * rate;
+                return duration > 0 ? played % duration : 0;
+            }
 
             internal float LeftVolume { get; set; }
 

@@ -330,8 +330,10 @@ namespace CocosSharp
             }
         }
 
+        // Read back as ScaleX (the scale is meant to be uniform when read this way).
         public virtual float Scale
         {
+            get { return ScaleX; }
             set
             {
                 ScaleX = value;

@@ -173,6 +173,22 @@ namespace CocosSharp
             texQuadDirty = false;
         }
 
+        // The box of the quad as drawn (its corners' x and y; the depth is left out), in node space.
+        internal CCRect DrawnBounds
+        {
+            get
+            {
+                if (texQuadDirty)
+                {
+                    UpdateSpriteTextureQuads();
+                }
+                CCV3F_C4B_T2F_Quad q = quads[0];
+                float[] xs = { q.BottomLeft.Vertices.X, q.BottomRight.Vertices.X, q.TopLeft.Vertices.X, q.TopRight.Vertices.X };
+                float[] ys = { q.BottomLeft.Vertices.Y, q.BottomRight.Vertices.Y, q.TopLeft.Vertices.Y, q.TopRight.Vertices.Y };
+                return new CCRect(xs.Min(), ys.Min(), xs.Max() - xs.Min(), ys.Max() - ys.Min());
+            }
+        }
+
         // Subclasses may bend the freshly built quad (vertex positions in content space).
         protected virtual void UpdateSpriteTextureQuadsCallback(ref CCV3F_C4B_T2F_Quad[] quads)
         {

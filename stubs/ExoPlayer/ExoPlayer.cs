@@ -45,7 +45,7 @@ namespace Com.Google.Android.Exoplayer2
 
     // Player states: 1 idle, 2 buffering, 3 ready, 4 ended. Repeat modes: 0 off, 1 one, 2 all. Preparing reads
     // the media on the main-thread queue (ExoPlayer loads in the background and reports on the app's looper).
-    // Playing (ready and PlayWhenReady) advances the position by the wall clock.
+    // Playing (ready and PlayWhenReady) advances the position by the game clock.
     public class SimpleExoPlayer : Java.Lang.Object
     {
         private const long TimeUnset = long.MinValue + 1;

@@ -58,6 +58,7 @@ namespace Stubs.Hosting
                 frames++;
                 app = application;
             }
+            GameClock.Tick();
             if (app == null || app.Paused)
             {
                 return;
@@ -162,8 +163,8 @@ namespace Stubs.Hosting
         // each node followed by its children in draw order (z, then arrival).
         //   <2 spaces per depth><Type>[ "<image or text>"] at (<cx>,<cy>) size <w>x<h>[ z=<z>][ rot=<r>]
         //   [ scale=<sx>[,<sy>]][ opacity=<o>]
-        // cx,cy: centre of the node's world box (its content rect, or for a draw node what it drew) in window
-        // pixels, origin top left; w,h: that box's size.
+        // cx,cy: centre of the node's world box (its content rect, or for a draw node or a sprite what it drew) in
+        // window pixels, origin top left; w,h: that box's size.
         public static string Screen()
         {
             var text = new StringBuilder();
@@ -183,7 +184,8 @@ namespace Stubs.Hosting
             }
             CCAffineTransform world = Concat(node.ComputeLocalTransform(), parentWorld);
             var drawNode = node as CCDrawNode;
-            CCRect box = drawNode != null ? drawNode.DrawnBounds : new CCRect(0, 0, node.contentSize.Width, node.contentSize.Height);
+            var sprite = node as CCSprite;
+            CCRect box = drawNode != null ? drawNode.DrawnBounds : sprite != null ? sprite.DrawnBounds : new CCRect(0, 0, node.contentSize.Width, node.contentSize.Height);
             float minX = float.MaxValue, minY = float.MaxValue, maxX = float.MinValue, maxY = float.MinValue;
             foreach (CCPoint corner in new[] { new CCPoint(box.MinX, box.MinY), new CCPoint(box.MaxX, box.MinY), new CCPoint(box.MinX, box.MaxY), new CCPoint(box.MaxX, box.MaxY) })
             {

@@ -1,7 +1,7 @@
 // Stand-in for MonoGame's Android build: Microsoft.Xna.Framework.Audio: SoundEffect, SoundEffectInstance,
 // SoundState, AudioChannels. There is no sound device. A sound effect is made from 16-bit PCM bytes and knows its
-// duration from their length; an instance keeps its state, volume, pitch and looping, and plays on the wall clock
-// (as a device plays in real time, whatever the game's frame rate): a playing instance that does not loop turns
+// duration from their length; an instance keeps its state, volume, pitch and looping, and plays on the game clock
+// (Stubs.Hosting.GameClock: a sound lasts as many frames as its duration): a playing instance that does not loop turns
 // Stopped once its duration has passed, at the rate its pitch gives (2^pitch, pitch in octaves).
 using System;
 using System.Diagnostics;
@@ -99,6 +99,23 @@ namespace Microsoft.Xna.Framework.Audio
         internal SoundEffectInstance(TimeSpan duration)
         {
             this.duration = duration;
+            Stubs.Hosting.Speaker.Add(this, i => i.Describe());
+        }
+
+        // For the host's `show`: a playing instance.
+        private string Describe()
+        {
+            if (isDisposed || State != SoundState.Playing)
+            {
+                return null;
+            }
+            double played;
+            lock (gate)
+            {
+                played = Played().TotalSeconds;
+            }
+            double length = duration.TotalSeconds;
+            return Stubs.Hosting.Speaker.Line("SoundEffectInstance", null, true, length > 0 ? played % length : 0, length, volume, isLooped);
         }
 
         public SoundState State

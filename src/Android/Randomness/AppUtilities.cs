@@ -211,6 +211,14 @@ namespace Randomness
 		}
 
 		public static int NextValue() => NextRandomNumber();
+
+		// The older version's names for the same helpers (its Utils), which its classes call.
+		public static void Log(string message) => InitializeLogging(message);
+		public static void SetBoolPref(string key, bool value) => SetBoolSetting(key, value);
+		public static void SetIntPref(string key, int value) => SetIntSetting(key, value);
+		public static string GetSavePath() => GetFilesDirectory();
+		public static void CancelDialog() => DismissProgressDialog();
+		public static int arc4random() => NextRandomNumber();
 			
 		public static int GetStringHash(string text)
 		{ 

@@ -200,6 +200,7 @@ internal partial class ResourceCache
         roomRefCache = new Dictionary<string, WeakReference>();
         objectRefCache = new Dictionary<string, WeakReference>();
         stateRefCache = new Dictionary<string, WeakReference>();
+        audioRecord = new Android.Media.AudioRecord(Android.Media.AudioSource.Mic, 44100, Android.Media.ChannelIn.Mono, Android.Media.Encoding.Pcm16bit, Android.Media.AudioRecord.GetMinBufferSize(44100, Android.Media.ChannelIn.Mono, Android.Media.Encoding.Pcm16bit) * 4);
     }
 
     static ResourceCache()

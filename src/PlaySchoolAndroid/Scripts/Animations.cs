@@ -23,11 +23,11 @@ namespace BriroVia
 
         public static void Tv_android(ObjectView tv)
 		{
-            Nodes.UiView view = tv.Object.TempObject("tvImageView") as Nodes.UiView;
+            Nodes.UiView view = tv.Object.TempObject("imageView") as Nodes.UiView;
 			if(view == null)
 			{
                 Tv_init(tv);
-                view = tv.Object.TempObject("tvImageView") as Nodes.UiView;
+                view = tv.Object.TempObject("imageView") as Nodes.UiView;
 			}
             if(!tv.Object.BoolValue("poweredOn"))
             {
@@ -36,9 +36,9 @@ namespace BriroVia
             }
 
             int frameIndex = (int)tv.Object.NumberValue("channel");
-			CameraFrames.NativeFrameBuffer decoder = tv.Object.TempObject("decoder") as CameraFrames.NativeFrameBuffer;
-            byte[] fileData = tv.Object.TempObject("fileData") as byte[];
-            uint offset = (uint)tv.Object.NumberValue("offset");
+			CameraFrames.NativeFrameBuffer decoder = tv.Object.TempObject("tv.video") as CameraFrames.NativeFrameBuffer;
+            byte[] fileData = tv.Object.TempObject("tv.video.file_data") as byte[];
+            uint offset = (uint)tv.Object.NumberValue("tv.video.file_position");
             Timestamps.TimeStamp start = tv.Object.ObjectValue("offTime") as Timestamps.TimeStamp;
             DateTime startTime = start.ToDateTime();
             TimeSpan time = startTime.Subtract(DateTime.UtcNow);
@@ -67,7 +67,7 @@ namespace BriroVia
                 while(frameType != NativeCamera.NativeMethods.DecodeStatus.First);
                 frameIndex++;
             }
-            tv.Object.NumberValue("offset", offset);
+            tv.Object.NumberValue("tv.video.file_position", offset);
             tv.Object.NumberValue("channel", frameIndex);
 
             int[] pixels = (int[])tv.Object.TempObject(Localization.ResourceStrings.DecryptResourceString(13090));

@@ -98,9 +98,11 @@ namespace UccuobJueCRamR7FGBS
 
             public static ThreadStart ThreadStartCallback;
 
+            // A process that has not loaded the house (one started only to answer a sibling's setup request) has
+            // nothing to save: the last save stays for the other app.
             internal void RunCleanup()
             {
-                if (ResourceCache.CheckWriteAccess())
+                if (ResourceCache.GetShared().IsLoaded() && ResourceCache.CheckWriteAccess())
                 {
                     ResourceCache.SaveCacheFile();
                     ResourceCache.SaveCompressedData();

@@ -10,6 +10,9 @@ namespace Input.Touch
 
         public UiView TargetNode;
 
+        /// <summary>The older version's name (FakeTouch.View).</summary>
+        public UiView View => TargetNode;
+
         private CCPoint originPoint;
 
         private CCPoint lastPoint;

@@ -141,37 +141,15 @@ namespace UccuobJueCRamR7FGBS
 
         }
 
-        // Listens to the microphone while the room with the microphone is shown (SetLoggingEnabled): the peak of each
-        // tenth of a second goes to rotation and, slowly, to elapsedTime (the room's quiet level), the samples to
-        // vertexData and, while a recording is armed (ResetCache), to floatSequence, counted in frameCount.
+        // Listens to the microphone while the room with the microphone is shown (SetLoggingEnabled): 44.1 kHz mono,
+        // a tenth of a second a read, up to seven seconds kept (HandleAudioRecord).
         private void RecordAudio(object state)
         {
             SetPriority(44100);
             SetBufferCount(1);
             SetSampleRate(GetPriority() / 10);
             SetFloatSequence(new RingBuffers.RingBuffer<float>((uint)(GetPriority() * GetBufferCount() * 7)));
-            short[] samples = new short[GetSampleRate() * GetBufferCount()];
-            audioRecord.StartRecording();
-            while (isDirty2)
-            {
-                int read = audioRecord.Read(samples, 0, samples.Length);
-                float[] frame = new float[Math.Max(read, 0)];
-                float level = 0f;
-                for (int i = 0; i < frame.Length; i++)
-                {
-                    frame[i] = samples[i] / 32768f;
-                    level = Math.Max(level, Math.Abs(frame[i]));
-                }
-                SetVertexData(frame);
-                SetRotation(level);
-                SetElapsedTime(GetElapsedTime() * 0.9f + level * 0.1f);
-                if (GetIsActive())
-                {
-                    GetFloatSequence().WriteRange(frame);
-                    SetFrameCount(GetFrameCount() + frame.Length);
-                }
-            }
-            audioRecord.Stop();
+            HandleAudioRecord(audioRecord);
         }
 
         public static void Noop()

@@ -27,7 +27,7 @@ namespace BriroVia
 			Func<TouchTracker, bool> func;
 
 			if (DelegateCache.TryGetValue(action, out func))
-				return func(touch);
+				return func != null && func(touch);
 
 			MethodInfo methodInfo = typeof(CustomDrags).GetMethod(action.Substring(0, 1).ToUpper() + action.Substring(1), new Type[] { typeof(TouchTracker) });
 
