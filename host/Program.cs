@@ -11,19 +11,26 @@ namespace Host
     public static class Program
     {
         const string Usage =
-            "usage: Host [--activity NAME|ACTION] [--data DIR] [--mic FILE.wav] [--sdk N] [--wifi] [SCRIPT|-]\n" +
-            "script lines: tap X Y | drag X1 Y1 X2 Y2 | hold X Y SECONDS | wait SECONDS | back | show\n" +
+            "usage: Host [--activity NAME|ACTION] [--extra KEY=VALUE]... [--data DIR] [--mic FILE.wav] [--sdk N] [--wifi] [SCRIPT|-]\n" +
+            "script lines: tap X Y | drag X1 Y1 X2 Y2 | hold X Y SECONDS | wait SECONDS | sleep SECONDS | back | show\n" +
             "(X Y are pixels of the 1024x768 window, origin top left)";
 
         public static int Main(string[] args)
         {
             string activity = "TalteVio.MainActivity";
             string script = "-";
+            Android.Content.Intent intent = null;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
                 {
                     case "--activity": activity = args[++i]; break;
+                    case "--extra":
+                        // a string extra of the started activity's intent, as another app or `am start --es` gives it
+                        string[] extra = args[++i].Split('=', 2);
+                        intent = intent ?? new Android.Content.Intent();
+                        intent.PutExtra(extra[0], extra.Length > 1 ? extra[1] : "");
+                        break;
                     case "--data": Paths.DataDir = Path.GetFullPath(args[++i]); break;
                     case "--mic": Device.MicrophoneWav = Path.GetFullPath(args[++i]); break;
                     case "--sdk": Device.SdkInt = int.Parse(args[++i], CultureInfo.InvariantCulture); break;
@@ -36,7 +43,7 @@ namespace Host
 
             TextReader input = script == "-" ? Console.In : new StreamReader(script);
             Device.App = Assembly.Load("BriroVia");
-            Device.Launch(activity);
+            Device.Launch(activity, intent);
             Frames(1);
             Settle();
 
@@ -116,6 +123,21 @@ namespace Host
                 case "wait":
                     Wait(Number(w[1]));
                     break;
+                case "sleep":
+                    // as wait, but the frames keep pace with the clock: the app times some things with DateTime.Now
+                    // (the 15 s between two saves of the house), and that much real time passes
+                    DateTime slept = DateTime.UtcNow;
+                    int sleepFrames = (int)Math.Round(Number(w[1]) * 60f);
+                    for (int i = 1; i <= sleepFrames; i++)
+                    {
+                        while (DateTime.UtcNow < slept.AddSeconds(i * Engine.FrameTime))
+                        {
+                            System.Threading.Thread.Sleep(1);
+                        }
+                        Frames(1);
+                    }
+                    Settle();
+                    break;
                 case "back":
                     if (!Device.DismissDialog())
                     {
@@ -137,6 +159,11 @@ namespace Host
                     {
                         Console.WriteLine("sound: " + sound);
                     }
+                    if (Device.LastResult != Android.App.Result.Canceled || Device.LastResultData != null)
+                    {
+                        // what the last finished activity answered its caller (the host, for the activity it started)
+                        Console.WriteLine("result: " + Device.LastResult + (Device.LastResultData != null ? " " + Device.LastResultData.DataString : ""));
+                    }
                     Console.WriteLine("--- end");
                     break;
                 default:
@@ -156,7 +183,9 @@ namespace Host
 
         // The game's frames run as fast as the machine allows, but the app's own worker threads (the house loader,
         // the microphone, downloads) run in real time: before going on, let them finish what they are doing, that
-        // is wait until the process uses (almost) no processor time while the frames stand still.
+        // is wait until the process uses (almost) no processor time while the frames stand still, and (where the
+        // system tells) none of its other threads is waiting for a processor: on a busy machine a starved thread
+        // uses no time either.
         static void Settle()
         {
             var process = System.Diagnostics.Process.GetCurrentProcess();
@@ -168,8 +197,35 @@ namespace Host
                 TimeSpan before = process.TotalProcessorTime;
                 System.Threading.Thread.Sleep(10);
                 process.Refresh();
-                quiet = process.TotalProcessorTime - before < TimeSpan.FromMilliseconds(2) ? quiet + 1 : 0;
+                quiet = process.TotalProcessorTime - before < TimeSpan.FromMilliseconds(2) && !OthersRunnable(process.Id) ? quiet + 1 : 0;
             }
+        }
+
+        // Linux: whether a thread of the process other than this (main) one is running or ready to run.
+        static bool OthersRunnable(int pid)
+        {
+            try
+            {
+                foreach (string task in Directory.GetDirectories("/proc/self/task"))
+                {
+                    if (Path.GetFileName(task) == pid.ToString(CultureInfo.InvariantCulture))
+                    {
+                        continue;
+                    }
+                    string stat = File.ReadAllText(Path.Combine(task, "stat"));
+                    if (stat.Substring(stat.LastIndexOf(')') + 2, 1) == "R")
+                    {
+                        return true;
+                    }
+                }
+            }
+            catch (IOException)
+            {
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+            return false;
         }
 
         static void Frames(int count)

@@ -85,7 +85,7 @@ namespace BriroVia
                 image.StopSequence();
             }
 
-            Stereo_playmusic(objectView.Object, (ObjectViewLayer)ResourceCache.GetCurrentHandler().GetRootView().FindSuperview());
+            Stereo_playmusic(objectView.Object, (ObjectViewLayer)ResourceCache.GetCurrentHandler().GetRoomView().FindSuperview());
         }
 
         public static void Snowball(ObjectView objectView)

@@ -15,10 +15,28 @@ namespace BriroVia.Tests
         public string DataDir { get; }
         /// <summary>The folder of the host program and the app's assets it runs with (the build output by default).</summary>
         public string HostDir { get; set; } = AppContext.BaseDirectory;
+        /// <summary>Environment variables of the host process (e.g. http_proxy, for the app's network calls).</summary>
+        public Dictionary<string, string> Environment { get; } = new Dictionary<string, string>();
 
         public HostRun(string dataDir = null)
         {
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "briroVia-test-" + Guid.NewGuid().ToString("N"));
+        }
+
+        /// <summary>
+        /// Makes the next start open the room at that column and row of the house, as the app does with the room it
+        /// remembers in its preferences from the last run.
+        /// </summary>
+        public HostRun StartIn(int column, int row)
+        {
+            string prefs = Path.Combine(DataDir, "shared_prefs");
+            Directory.CreateDirectory(prefs);
+            File.WriteAllText(Path.Combine(prefs, "settings.xml"),
+                "<?xml version=\"1.0\" encoding=\"utf-8\" standalone=\"yes\"?>\n<map>\n" +
+                "  <int name=\"roomleft\" value=\"" + column + "\" />\n" +
+                "  <int name=\"roomup\" value=\"" + row + "\" />\n" +
+                "  <int name=\"roomoffset\" value=\"0\" />\n</map>\n");
+            return this;
         }
 
         /// <summary>Starts the app (a launcher activity, or the default one) and runs the script lines.</summary>
@@ -33,6 +51,10 @@ namespace BriroVia.Tests
                 UseShellExecute = false,
             };
             info.ArgumentList.Add(host);
+            foreach (KeyValuePair<string, string> variable in Environment)
+            {
+                info.Environment[variable.Key] = variable.Value;
+            }
             info.ArgumentList.Add("--data");
             info.ArgumentList.Add(DataDir);
             foreach (string arg in args)

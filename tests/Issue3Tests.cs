@@ -59,10 +59,11 @@ namespace BriroVia.Tests
             byte[] asset = File.ReadAllBytes(HouseFile);
             string dump = ((PropertyBag)Serializer.Deserialize(new MemoryStream(asset))).DbgDump();
             byte[] saved = Encoding.ASCII.GetBytes(dump);
-            // (plist-cil reads a whole number written as a real, <*R1024>, as an integer: that is all that changes)
+            // (plist-cil reads a whole number written as a real in the GNUstep text form, <*R1024>, as an integer: that
+            // is all that may change)
             Func<string, string> wholeRealsAsIntegers = text => Regex.Replace(Regex.Replace(text,
                 @"<\*R(-?\d+)>", "<*I$1>"), @"<real>(-?\d+)</real>", "<integer>$1</integer>");
-            Assert.Equal(wholeRealsAsIntegers(dump), ((PropertyBag)Serializer.ReadFromBytes(saved)).DbgDump());
+            Assert.Equal(wholeRealsAsIntegers(dump), wholeRealsAsIntegers(((PropertyBag)Serializer.ReadFromBytes(saved)).DbgDump()));
             Assert.Equal(wholeRealsAsIntegers(PropertyListParser.Parse(asset).ToXmlPropertyList()),
                 wholeRealsAsIntegers(PropertyListParser.Parse(saved).ToXmlPropertyList()));
         }

@@ -214,7 +214,7 @@ namespace BriroVia
 					continue;
 				}
 				var ghost = new ObjectView (original.Object, false, GetNameSuffix ());
-				ghost.ApplyPosition (RoomView.ConvertPointFromView (original.GetPositionValue (), this));
+				ghost.ApplyPosition (original.Object.GetCenterInRoom ());
 				RoomView.AddChildView (ghost);
 				ghost.attachment.SetLayer (attachment.GetLayer () + offset);
 				ghost.GhostOf = original;

@@ -118,10 +118,10 @@ namespace ExtensionMethods
 			SetObjectForKey(bag, value, key);
 		}
 
-		// Adding the entries of no dictionary adds nothing, as in the iOS code.
+		// Adding the entries of no dictionary, or to no dictionary, does nothing, as in the iOS code.
 		public static void AddEntriesFromDictionary(this PropertyBag bag, PropertyBag other)
 		{
-			if (other == null)
+			if (bag == null || other == null)
 			{
 				return;
 			}

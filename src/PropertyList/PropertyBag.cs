@@ -160,14 +160,12 @@ namespace Dictionaries
 			return (PropertyBag)DeepCopy();
 		}
 
-		// The dictionary as a text plist (GNUstep form, which keeps numbers, booleans and dates typed),
-		// read back by Serializer.Deserialize.
+		// The dictionary as a text plist (XML, which keeps numbers, booleans, dates and data typed), read back
+		// by Serializer.Deserialize. Not the GNUstep text form: the plist-cil reader takes time that grows
+		// with the square of a string's or a data's length there, and a drawing's pixels would take hours.
 		public string DbgDump()
 		{
-			StringBuilder ascii = new StringBuilder();
-			ToASCIIGnuStep(ascii, 0);
-			ascii.Append(NEWLINE);
-			return ascii.ToString();
+			return Serialization.Serializer.WriteXml(this);
 		}
 
 		public string Serialize()

@@ -1,6 +1,7 @@
 using Dictionaries;
 using ExtensionMethods;
 using GameItems;
+using Localization;
 
 namespace Interactive
 {
@@ -33,14 +34,14 @@ namespace Interactive
 
 		public ProfileRecord(PropertyBag dict)
 		{
-			identifier = dict.ObjectForKey("action").ToString();
+			identifier = dict.ObjectForKey(ResourceStrings.DecryptResourceString(5908)).ToString();
 			isEnabled = dict.ObjectForKey("subject").BoolValue();
-			isLocked = dict.ObjectForKey("moving").BoolValue();
+			isLocked = dict.ObjectForKey(ResourceStrings.DecryptResourceString(5942)).BoolValue();
 			isLoaded = dict.ObjectForKey("collision").BoolValue();
 			isFavorite = dict.ObjectForKey("continuous").BoolValue();
 			isSelected = dict.ObjectForKey("place").BoolValue();
 			isHidden = dict.ObjectForKey("always").BoolValue();
-			filePath = dict.ObjectForKey("for_type")?.ToString();
+			filePath = dict.ObjectForKey(ResourceStrings.DecryptResourceString(6018))?.ToString();
 			description = dict.ObjectForKey("for_object")?.ToString();
 			category = dict.ObjectForKey("check_state")?.ToString();
 			positionState = dict.ObjectForKey("check_position_state")?.ToString();
@@ -50,7 +51,7 @@ namespace Interactive
 		public static ProfileRecord ParseProfile(string action)
 		{
 			PropertyBag dict = new PropertyBag();
-			dict["action"] = ValueFactory.FromString(action);
+			dict[ResourceStrings.DecryptResourceString(5908)] = ValueFactory.FromString(action);
 			return new ProfileRecord(dict);
 		}
 

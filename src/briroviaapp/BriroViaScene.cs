@@ -257,7 +257,7 @@ namespace BriroVia
                 Utils.Log("Trying to call setup provider for " + processor + " with " + intenttext);
                 string intentaction = processor + ".SETUP_PROVIDER_ACTIVITY";
                 Intent intent = new Intent(intentaction);
-                intent.PutExtra("launchData", intenttext);
+                intent.PutExtra("targetApp", intenttext);
                 if (intent.ResolveActivity(DHHouse.Activity.PackageManager) != null) // Check we've got the real DH otherwise we'll crash
                 {
                     Utils.Log("Launching " + processor);

@@ -136,7 +136,7 @@ namespace BriroVia
 														if (a.InteractingWith != score)
 															score.TryOn(a);
 
-														a.InteractingWithInteraction(score, ProfileRecord.ParseProfile("wear"));
+														a.InteractingWithInteraction(score, ProfileRecord.ParseProfile("tryOn"));
 														return true; // Handled, done with interaction
 													}
 												}
@@ -192,8 +192,8 @@ namespace BriroVia
 																		return true;
 																	}
 																}
-																else if (otherObject.GetRectFor("hat")!=null
-																	&& CGRect.IntersectsRect(otherObject.GetRectFor("hat").GetRect(), inView)
+																else if (otherObject.GetRectFor(Localization.ResourceStrings.DecryptResourceString(13804))!=null
+																	&& CGRect.IntersectsRect(otherObject.GetRectFor(Localization.ResourceStrings.DecryptResourceString(13804)).GetRect(), inView)
 																	&& inDic["hat"] is Bread)
 																{
 																	a2.Object.Position_state = "SittingForward";
@@ -226,7 +226,7 @@ namespace BriroVia
 										if (!moving)
 											if (a.Object.Hat || a.Object.IsType("sittingRotated"))
 											{
-												var rect = otherObject.GetRectFor("hat")?.GetRect();
+												var rect = otherObject.GetRectFor(Localization.ResourceStrings.DecryptResourceString(13804))?.GetRect();
 
 												if (rect != null)
 												{
@@ -235,9 +235,9 @@ namespace BriroVia
 													if (CGRect.IntersectsRect(rect, iDistance))
 														if (score.RoomView.IsFrontmostAmong(score, score.ConvertRectBetweenViews(rect, score.RoomView), a))
 														{
-															if (otherObject.HasPart("hat") && a.Object.Hat)
+															if (otherObject.HasPart(Localization.ResourceStrings.DecryptResourceString(13804)) && a.Object.Hat)
 															{
-																score.Hold(a, "hat");
+																score.Hold(a, Localization.ResourceStrings.DecryptResourceString(13804));
 																InteractingWith = null;
 																return true;
 															}
@@ -347,7 +347,7 @@ namespace BriroVia
 												else
 													a.attachment.SetLayer(400000);
 
-												a.InteractingWithInteraction(score, ProfileRecord.ParseProfile("tray"));
+												a.InteractingWithInteraction(score, ProfileRecord.ParseProfile("sitting"));
 
 												if (!a.Object.Position_state.IsEqualToString(myPosition))
 													a.UpdateImage();

@@ -248,10 +248,16 @@ namespace Android.Content
         {
         }
 
-        // file: URIs open the file. content: URIs need the provider of their authority; the app declares none and
-        // no other app is installed, so Android fails with FileNotFoundException("No content provider: ...").
+        // file: URIs open the file. content: URIs go to the provider of their authority, which opens the file it
+        // serves for the URI; only the app's own providers exist (no other app is installed), for any other
+        // authority Android fails with FileNotFoundException("No content provider: ...").
         public Stream OpenInputStream(Android.Net.Uri uri)
         {
+            ContentProvider provider = uri.Scheme == "content" ? ContentProvider.ForAuthority(uri.Host) : null;
+            if (provider != null)
+            {
+                return File.OpenRead(provider.OpenFile(uri, "r").FilePath);
+            }
             if (uri.Scheme == "file")
             {
                 string path = uri.Path;

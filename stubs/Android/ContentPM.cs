@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android: Android.Content.PM (PackageManager that knows only this app, read from its manifest;
 // PackageInfo; the activity attribute enums; Permission).
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
@@ -136,6 +137,14 @@ namespace Android.Content.PM
                 .Select(a => (string)a.Attribute(android + "name"))
                 .Select(n => n != null && n.StartsWith(".") ? Package + n : n)
                 .ToArray();
+            Providers = new Dictionary<string, string>();
+            foreach (XElement provider in root.Descendants("provider"))
+            {
+                foreach (string authority in ((string)provider.Attribute(android + "authorities") ?? "").Split(';'))
+                {
+                    Providers[authority] = (string)provider.Attribute(android + "name");
+                }
+            }
         }
 
         internal string File { get; }
@@ -147,6 +156,9 @@ namespace Android.Content.PM
         internal string VersionName { get; }
 
         internal string[] Launchers { get; }
+
+        // The app's content providers: authority -> class name.
+        internal Dictionary<string, string> Providers { get; }
 
         internal static AppManifest Current
         {

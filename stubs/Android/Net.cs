@@ -38,7 +38,12 @@ namespace Android.Net
 
         internal string Host { get; }
 
-        internal string Path { get; }
+        public string Authority
+        {
+            get { return Host; }
+        }
+
+        public string Path { get; }
 
         public static Uri Parse(string uriString)
         {

@@ -1,7 +1,9 @@
-// Stand-in for Microsoft.AppCenter (+ .Analytics, + .Crashes): there is no service to send to, so events and errors
-// are written to standard error, one line each (`appcenter: event ...`, `appcenter: error ...`).
+// Stand-in for Microsoft.AppCenter (+ .Analytics, + .Crashes): there is no service to send to, so events, errors and
+// crash reports are written to standard error, one line each (`appcenter: event ...`, `appcenter: error ...`,
+// `appcenter: crash ...`).
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 
 namespace Microsoft.AppCenter
@@ -16,6 +18,10 @@ namespace Microsoft.AppCenter
             lock (started)
             {
                 started.AddRange(services.Where(s => !started.Contains(s)));
+            }
+            if (services.Contains(typeof(Crashes.Crashes)))
+            {
+                Crashes.Crashes.Started();
             }
         }
 
@@ -54,10 +60,13 @@ namespace Microsoft.AppCenter.Crashes
 
     public delegate void FailedToSendErrorReportEventHandler(object sender, FailedToSendErrorReportEventArgs e);
 
-    // Crash reports are sent on the start after a crash; this stand-in keeps no crash from run to run, so no
-    // report is ever pending: the callback and the events are kept and never called.
+    // Once started, a crash (an exception nothing caught) is kept in the app's files, as AppCenter keeps it on the
+    // device, and its report is sent on the next start, soon after Start: the app's GetErrorAttachments gives the
+    // attachments, the report is written as a line and SentErrorReport is raised.
     public static class Crashes
     {
+        private static bool watching;
+
         public static GetErrorAttachmentsCallback GetErrorAttachments { get; set; }
 
         public static event SentErrorReportEventHandler SentErrorReport;
@@ -72,6 +81,43 @@ namespace Microsoft.AppCenter.Crashes
                 line += " attachments=" + string.Join(",", attachments.Select(a => a.FileName));
             }
             AppCenter.Write(line);
+        }
+
+        private static string PendingCrash
+        {
+            get { return Path.Combine(Stubs.Hosting.Paths.DataDir, "files", ".appcenter", "crash.txt"); }
+        }
+
+        internal static void Started()
+        {
+            if (!watching)
+            {
+                watching = true;
+                AppDomain.CurrentDomain.UnhandledException += (sender, e) =>
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(PendingCrash));
+                    var exception = (Exception)e.ExceptionObject;
+                    File.WriteAllText(PendingCrash, exception.GetType().FullName + ": " + exception.Message);
+                };
+            }
+            if (File.Exists(PendingCrash))
+            {
+                string crash = File.ReadAllText(PendingCrash);
+                File.Delete(PendingCrash);
+                Stubs.Hosting.Device.Post(() => SendReport(crash));
+            }
+        }
+
+        private static void SendReport(string crash)
+        {
+            string line = "crash " + crash;
+            IEnumerable<ErrorAttachmentLog> attachments = GetErrorAttachments?.Invoke(new ErrorReport());
+            if (attachments != null)
+            {
+                line += " attachments=" + string.Join(",", attachments.Select(a => a.FileName + " (" + a.Text.Length + " chars)"));
+            }
+            AppCenter.Write(line);
+            SentErrorReport?.Invoke(null, new SentErrorReportEventArgs());
         }
     }
 

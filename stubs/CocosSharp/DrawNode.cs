@@ -1,4 +1,5 @@
-// Stand-in for CocosSharp 1.6: CCDrawNode (keeps the primitives drawn into it: how many, and their bounds).
+// Stand-in for CocosSharp 1.6: CCDrawNode (keeps the primitives drawn into it: how many, and their bounds; when
+// visited inside a render texture it draws them into its pixels, see Raster.cs).
 using System;
 using System.Collections.Generic;
 
@@ -7,6 +8,8 @@ namespace CocosSharp
     public class CCDrawNode : CCNode
     {
         readonly List<CCRect> primitives = new List<CCRect>();
+        // what draws each primitive into a render texture: (world transform, blend)
+        readonly List<Action<CCAffineTransform, CCBlendFunc>> painters = new List<Action<CCAffineTransform, CCBlendFunc>>();
 
         public CCDrawNode()
         {
@@ -44,21 +47,28 @@ namespace CocosSharp
         public void Clear()
         {
             primitives.Clear();
+            painters.Clear();
         }
 
         public void DrawRect(CCRect rect, CCColor4B fillColor)
         {
             primitives.Add(rect);
+            CCPoint[] corners = { new CCPoint(rect.MinX, rect.MinY), new CCPoint(rect.MaxX, rect.MinY), new CCPoint(rect.MaxX, rect.MaxY), new CCPoint(rect.MinX, rect.MaxY) };
+            CCColor4F color = new CCColor4F(fillColor.R / 255f, fillColor.G / 255f, fillColor.B / 255f, fillColor.A / 255f);
+            painters.Add((world, blend) => Raster.Polygon(world, corners, 4, color, blend));
         }
 
         public void DrawLine(CCPoint from, CCPoint to, float lineWidth, CCColor4B color, CCLineCap lineCap)
         {
             AddSegment(from, to, lineWidth / 2);
+            CCColor4F color4F = new CCColor4F(color.R / 255f, color.G / 255f, color.B / 255f, color.A / 255f);
+            painters.Add((world, blend) => Raster.Segment(world, from, to, lineWidth / 2, color4F, blend));
         }
 
         public void DrawSegment(CCPoint from, CCPoint to, float radius, CCColor4F color, CCLineCap lineCap)
         {
             AddSegment(from, to, radius);
+            painters.Add((world, blend) => Raster.Segment(world, from, to, radius, color, blend));
         }
 
         public void DrawPolygon(CCPoint[] verts, int count, CCColor4F fillColor, float borderWidth, CCColor4F borderColor, bool closePolygon)
@@ -77,6 +87,31 @@ namespace CocosSharp
             }
             float border = borderWidth / 2;
             primitives.Add(new CCRect(minX - border, minY - border, maxX - minX + 2 * border, maxY - minY + 2 * border));
+            CCPoint[] points = (CCPoint[])verts.Clone();
+            painters.Add((world, blend) =>
+            {
+                Raster.Polygon(world, points, count, fillColor, blend);
+                for (int i = 0; border > 0 && i < count && i < points.Length; i++)
+                {
+                    if (i + 1 < count || closePolygon)
+                    {
+                        Raster.Segment(world, points[i], points[(i + 1) % count], border, borderColor, blend);
+                    }
+                }
+            });
+        }
+
+        // Draw time: inside a render texture, the primitives are drawn into it.
+        protected override void VisitRenderer(ref CCAffineTransform worldTransform)
+        {
+            if (Raster.Target == null)
+            {
+                return;
+            }
+            foreach (Action<CCAffineTransform, CCBlendFunc> paint in painters.ToArray())
+            {
+                paint(worldTransform, BlendFunc);
+            }
         }
 
         void AddSegment(CCPoint from, CCPoint to, float halfWidth)

@@ -152,12 +152,17 @@ namespace CocosSharp
             }
         }
 
-        // Draw time: rebuild the quad if something changed it.
+        // Draw time: rebuild the quad if something changed it; inside a render texture, a texture that carries
+        // pixels is drawn into it.
         protected override void VisitRenderer(ref CCAffineTransform worldTransform)
         {
             if (texQuadDirty)
             {
                 UpdateSpriteTextureQuads();
+            }
+            if (Raster.Target != null)
+            {
+                Raster.Sprite(worldTransform, contentSize, textureRectInPixels, texture, flipY, DisplayedOpacity, BlendFunc);
             }
         }
 

@@ -49,6 +49,12 @@ namespace CocosSharp
             }
         }
 
+        // The texture's pixels if it has been given or drawn any (null for a file image or an untouched target).
+        internal Texture2D PixelsIfAny
+        {
+            get { return xnaTexture; }
+        }
+
         CCTexture2D(string name, int width, int height, bool hasPixels)
         {
             Name = name;

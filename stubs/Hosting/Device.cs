@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
@@ -28,7 +29,8 @@ namespace Stubs.Hosting
         // A 16-bit PCM WAV file that the microphone (AudioRecord) hears; none means silence.
         public static string MicrophoneWav { get; set; }
 
-        public static bool WifiEnabled { get; set; } = true;
+        // Off unless the host turns it on (--wifi).
+        public static bool WifiEnabled { get; set; }
 
         // The Android API level the app sees in Build.VERSION.SdkInt: 29 (Android 10), the app's targetSdkVersion,
         // unless a test picks another.
@@ -74,19 +76,18 @@ namespace Stubs.Hosting
             if (mainThread == null)
             {
                 mainThread = Thread.CurrentThread;
+                // the app's process starts with the device's locale as its UI culture
+                CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = new CultureInfo(Locale);
             }
             string name = classNameOrIntentAction;
             Type type = name == null ? null : FindActivity(name, false);
             if (type != null)
             {
-                if (intent == null)
+                intent = intent ?? new Intent();
+                if (type == MainLauncher() && intent.Action == null)
                 {
-                    intent = new Intent();
-                    if (type == MainLauncher())
-                    {
-                        intent.Action = Intent.ActionMain;
-                        intent.AddCategory(Intent.CategoryLauncher);
-                    }
+                    intent.Action = Intent.ActionMain;
+                    intent.AddCategory(Intent.CategoryLauncher);
                 }
                 intent.Component = new ComponentName(AppManifest.Current.Package, ActivityName(type));
             }

@@ -162,9 +162,10 @@ namespace Stubs.Hosting
         // The screen as text: one line per shown node (it and its ancestors Visible), the running scene first,
         // each node followed by its children in draw order (z, then arrival).
         //   <2 spaces per depth><Type>[ "<image or text>"] at (<cx>,<cy>) size <w>x<h>[ z=<z>][ rot=<r>]
-        //   [ scale=<sx>[,<sy>]][ opacity=<o>]
+        //   [ scale=<sx>[,<sy>]][ opacity=<o>][ lit=<n>]
         // cx,cy: centre of the node's world box (its content rect, or for a draw node or a sprite what it drew) in
-        // window pixels, origin top left; w,h: that box's size.
+        // window pixels, origin top left; w,h: that box's size; n: for a sprite whose texture holds pixels in memory (a
+        // render texture, or one made from pixel data; not an image file), how many of its pixels are not black.
         public static string Screen()
         {
             var text = new StringBuilder();
@@ -224,6 +225,10 @@ namespace Stubs.Hosting
             {
                 text.Append(" opacity=").Append(node.DisplayedOpacity.ToString(CultureInfo.InvariantCulture));
             }
+            if (sprite != null && sprite.Texture != null && sprite.Texture.PixelsIfAny != null)
+            {
+                text.Append(" lit=").Append(Lit(sprite.Texture.PixelsIfAny).ToString(CultureInfo.InvariantCulture));
+            }
             text.Append('\n');
 
             node.SortAllChildren();
@@ -234,6 +239,30 @@ namespace Stubs.Hosting
                     WriteNode(text, child, world, depth + 1);
                 }
             }
+        }
+
+        // Pixels whose colour is not black: RGBA (the colour is the first three bytes) or 16-bit colour (both bytes).
+        static int Lit(Microsoft.Xna.Framework.Graphics.Texture2D texture)
+        {
+            byte[] pixels = texture.Pixels;
+            int size = pixels.Length / Math.Max(1, texture.Width * texture.Height);
+            int colour = size == 4 ? 3 : size;
+            int lit = 0;
+            lock (pixels)
+            {
+                for (int i = 0; i + size <= pixels.Length; i += size)
+                {
+                    for (int c = 0; c < colour; c++)
+                    {
+                        if (pixels[i + c] != 0)
+                        {
+                            lit++;
+                            break;
+                        }
+                    }
+                }
+            }
+            return lit;
         }
 
         // Screen arithmetic where 0 x anything is 0, so an empty node with an infinite scale (a size divided by

@@ -39,6 +39,12 @@ namespace Microsoft.Xna.Framework.Graphics
 
         public int Width { get; }
 
+        // The pixel bytes themselves (the renderer stand-in draws into them; lock them while using them).
+        internal byte[] Pixels
+        {
+            get { return pixels; }
+        }
+
         public int Height { get; }
 
         public void SetData<T>(T[] data) where T : struct

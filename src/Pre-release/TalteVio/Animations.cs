@@ -63,7 +63,7 @@ namespace BriroVia
                 jointDef.frequencyHz = 60;
 
                 var joint = (Box2D.Dynamics.Joints.b2MouseJoint)world.CreateJoint(jointDef);
-                balloon.Object.TempObject("balloon_mj", joint);
+                balloon.Object.TempObject(ResourceStrings.DecryptResourceString(15312), joint);
 
                 var destFixture = destView.B2Body.FixtureList;
                 while (destFixture != null)
@@ -92,7 +92,7 @@ namespace BriroVia
                 return;
             }
 
-            var mouseJoint = (Box2D.Dynamics.Joints.b2MouseJoint)destView.Object.TempObject("balloon_mj");
+            var mouseJoint = (Box2D.Dynamics.Joints.b2MouseJoint)destView.Object.TempObject(ResourceStrings.DecryptResourceString(15312));
             if (destView.Object.Held && !balloon.Object.Moving)
             {
                 mouseJoint.SetMaxForce(3000.0f);

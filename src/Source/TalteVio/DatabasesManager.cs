@@ -286,6 +286,14 @@ namespace UccuobJueCRamR7FGBS
                 }
             }
 
+            // This app's own save is behind its own provider, the one its setup activity names to the other apps.
+            string own = Android.Net.Uri.Parse(ResourceStrings.DecryptResourceString(35348)).Authority;
+            var mine = ReadVersionInfo(own);
+            if (mine.Item1 != null)
+            {
+                table.Add(new Tuple<string, DateTime, int>(own, mine.Item1.Value, mine.Item2));
+            }
+
             if (table.Count == 0)
             {
                 return new Tuple<string, int>(null, 0);

@@ -43,8 +43,8 @@ p.UpdateImage();
 }
 public static void Coneholder (ObjectView coneholder){
 var o=coneholder.Object;
-var ar=o.GetObjectsOn("Cone").Copy();
-foreach(DHObject p in o.GetObjectsOn("Cone")) if(p.Moving) ar.Remove(p);
+var ar=o.GetObjectsOn(ResourceStrings.DecryptResourceString(19260)).Copy();
+foreach(DHObject p in o.GetObjectsOn(ResourceStrings.DecryptResourceString(19260))) if(p.Moving) ar.Remove(p);
 if(ar.Count==0)return;
 ObjectView nv=null;
 var a=!o.Bool("Vend");
@@ -91,8 +91,8 @@ nv.SetPendingRemoval(true);
 }
 public static void Platestack (ObjectView trayholder){
 var o=trayholder.Object;
-var ar=o.GetObjectsOn("onTable").Copy();
-foreach(DHObject p in o.GetObjectsOn("onTable")) if(p.Moving) ar.Remove(p);
+var ar=o.GetObjectsOn(ResourceStrings.DecryptResourceString(20022)).Copy();
+foreach(DHObject p in o.GetObjectsOn(ResourceStrings.DecryptResourceString(20022))) if(p.Moving) ar.Remove(p);
 if(ar.Count==0)return;
 ObjectView nv=null;
 for (int i=0;i<ar.Count;i++) {
@@ -112,8 +112,8 @@ nv.SetPendingRemoval(true);
 }
 public static void Cupstack (ObjectView cupholder){
 var o=cupholder.Object;
-var ar=o.GetObjectsOn ("InUse").Copy();
-foreach (DHObject p in o.GetObjectsOn("InUse")) if(p.Moving) ar.Remove(p);
+var ar=o.GetObjectsOn (ResourceStrings.DecryptResourceString(20046)).Copy();
+foreach (DHObject p in o.GetObjectsOn(ResourceStrings.DecryptResourceString(20046))) if(p.Moving) ar.Remove(p);
 if(ar.Count==0)return;
 ObjectView nv=null;
 for (int i=0;i<ar.Count;i++) {
@@ -130,8 +130,8 @@ nv.SetPendingRemoval(true);
 }
 public static void Forkstack (ObjectView cupholder){
 var o=cupholder.Object;
-var ar=o.GetObjectsOn("inUse").Copy();
-foreach (DHObject p in o.GetObjectsOn("inUse"))
+var ar=o.GetObjectsOn(ResourceStrings.DecryptResourceString(20084)).Copy();
+foreach (DHObject p in o.GetObjectsOn(ResourceStrings.DecryptResourceString(20084)))
 {
 if(p.Moving){ar.Remove(p);}
 }

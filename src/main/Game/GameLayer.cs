@@ -208,8 +208,8 @@ namespace App.DragInteraction
 				Sound.MarkLayoutDirty();
 			}
 			
-			if(!m && c.Object.StringValue("value") != null && !c.Object.StringValue("value").Equals("")) {
-				var cox = c.Object.StringValue("value");
+			if(!m && c.Object.StringValue(Localization.ResourceStrings.DecryptResourceString(10756)) != null && !c.Object.StringValue(Localization.ResourceStrings.DecryptResourceString(10756)).Equals("")) {
+				var cox = c.Object.StringValue(Localization.ResourceStrings.DecryptResourceString(10756));
 				var coy = BriroVia.CustomDrags.DoDrag(cox, b);
 				
 				if(coy) {

@@ -115,7 +115,7 @@ namespace BriroVia
 			{
 				point = touch.GetLocalTouchPoint(objectView);
 				CCPoint point1 = touch.GetPreviousLocalPoint(objectView);
-				SketchLayer lineWeight = objectView.Object.ObjectValue("LineWeight") as SketchLayer;
+				SketchLayer lineWeight = objectView.Object.ObjectValue("board") as SketchLayer;
 				lineWeight.DrawSoftSegment(point1.X, point1.Y, point.X, point.Y);
 				objectView.GetSubviewList()[0].attachment.SetTexture(lineWeight.GetTexture());
 				return true;
@@ -125,7 +125,7 @@ namespace BriroVia
 			{
 				point = touch.GetLocalTouchPoint(objectView);
 				CCPoint point1 = touch.GetPreviousLocalPoint(objectView);
-				SketchLayer lineWeight = (SketchLayer)objectView.Object.ObjectValue("LineWeight");
+				SketchLayer lineWeight = (SketchLayer)objectView.Object.ObjectValue("board");
 				lineWeight.DrawSoftSegment(point1.X, point1.Y, point.X, point.Y);
 				objectView.GetSubviewList()[0].attachment.SetTexture(lineWeight.GetTexture());
 				return true;

@@ -13,9 +13,9 @@ namespace BriroVia
 			if (flag)
 			{
 				Dictionaries.PropertyBag myDictionary = new Dictionaries.PropertyBag();
-				myDictionary.SetObjectForKey(Localization.ResourceStrings.DecryptResourceString(14218), "x");
-				myDictionary.SetObjectForKey(Localization.ResourceStrings.DecryptResourceString(14244), "scale");
-				myDictionary.SetObjectForKey(Localization.ResourceStrings.DecryptResourceString(14218), "y");
+				myDictionary.SetObjectForKey(Localization.ResourceStrings.DecryptResourceString(14218), Localization.ResourceStrings.DecryptResourceString(14232));
+				myDictionary.SetObjectForKey(Localization.ResourceStrings.DecryptResourceString(14244), Localization.ResourceStrings.DecryptResourceString(5206));
+				myDictionary.SetObjectForKey(Localization.ResourceStrings.DecryptResourceString(14218), "animator_method");
 				myDictionary.SetValueForKey(GameItems.ValueFactory.FromNumber(subject.RoomView.ConvertPointFromView(subject.GetPositionValue(),
 							                       subject.FindSuperview()).X - 50f),
 					Localization.ResourceStrings.DecryptResourceString(5290));

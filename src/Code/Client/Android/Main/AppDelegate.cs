@@ -4,7 +4,9 @@ namespace Sx5g8ryKRQBOFXbx6FH
     using App.DragInteraction;
     using CocosSharp;
     using GameScreens;
+    using Localization;
     using Nodes;
+    using Randomness;
 
     /// <summary>
     /// The game's start: builds the scene with its touch layer, the title screen and the game controller, and
@@ -56,11 +58,45 @@ namespace Sx5g8ryKRQBOFXbx6FH
 
             screen.BuildMainUi();
             NYehND9FdN.BuildScene();
+            OpenLinkedRoom();
             NYehND9FdN.BeginLoad(false);
+            // Once per install, the app tells the server it is installed (the older delegate's RegisterAppWithServer).
+            ResourceCache.RunSyncAsync();
+        }
+
+        // Another My BriroVia app opened this one in one of its rooms (its LaunchLinkedApp: the extra 6704 holds
+        // "room/<column>/<row>/<offset>"): the house opens in that room without the title screen, as the older
+        // delegate's StartApp did. A start from the recent apps repeats no link.
+        private void OpenLinkedRoom()
+        {
+            Android.Content.Intent intent = ResourceCache.CurrentActivity.Intent;
+            if ((intent.Flags & Android.Content.ActivityFlags.LaunchedFromHistory) == Android.Content.ActivityFlags.LaunchedFromHistory)
+            {
+                return;
+            }
+            string data = intent.GetStringExtra(ResourceStrings.DecryptResourceString(6704));
+            if (data == null)
+            {
+                return;
+            }
+            string[] bits = data.Split('/');
+            if (bits.Length > 2 && data.StartsWith(ResourceStrings.DecryptResourceString(9346)))
+            {
+                AppUtilities.SetIntSetting(ResourceStrings.DecryptResourceString(6644), Convert.ToInt32(bits[1]));
+                AppUtilities.SetIntSetting(ResourceStrings.DecryptResourceString(6664), Convert.ToInt32(bits[2]));
+                if (bits.Length > 3)
+                {
+                    AppUtilities.SetIntSetting(ResourceStrings.DecryptResourceString(6680), Convert.ToInt32(bits[3]));
+                }
+                NYehND9FdN.IsEditable = true;
+            }
+            intent.RemoveExtra(ResourceStrings.DecryptResourceString(6704));
         }
 
         public override void ApplicationDidEnterBackground(CCApplication application)
         {
+            // The app leaves: the house is saved, as before another app is opened (the older delegate saved here).
+            ResourceCache.StartWorkerThread();
             application.Paused = true;
         }
 

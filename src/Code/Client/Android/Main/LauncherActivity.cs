@@ -87,6 +87,8 @@ namespace App.Launcher
                 intent.PutExtra("targetApp", extraThatWasClicked);
 
                 AppUtilities.InitializeLogging("******* Step 2 ******* " + urlData[1]);
+
+                StartActivity(intent);
             }
             else
             {
@@ -95,6 +97,9 @@ namespace App.Launcher
                 AppUtilities.InitializeLogging("****---Step 2---****: " + urlData[urlData.Length - 1]);
 
                 var launchIntent = PackageManager.GetLaunchIntentForPackage(urlData[urlData.Length - 1]);
+
+                if (launchIntent != null)
+                    StartActivity(launchIntent);
             }
 
             Finish();
