@@ -95,16 +95,7 @@ namespace Host
                     Frames(2);
                     const int steps = 20;
                     // one step a frame, and as long for real: the app measures a drag's speed with the clock
-                    DateTime began = DateTime.UtcNow;
-                    for (int i = 1; i <= steps; i++)
-                    {
-                        while (DateTime.UtcNow < began.AddSeconds(i * Engine.FrameTime))
-                        {
-                            System.Threading.Thread.Sleep(1);
-                        }
-                        Engine.TouchMoved(1, x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps);
-                        Frames(1);
-                    }
+                    PacedFrames(steps, i => Engine.TouchMoved(1, x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps));
                     Engine.TouchEnded(1, x2, y2);
                     Frames(2);
                     break;
@@ -126,16 +117,7 @@ namespace Host
                 case "sleep":
                     // as wait, but the frames keep pace with the clock: the app times some things with DateTime.Now
                     // (the 15 s between two saves of the house), and that much real time passes
-                    DateTime slept = DateTime.UtcNow;
-                    int sleepFrames = (int)Math.Round(Number(w[1]) * 60f);
-                    for (int i = 1; i <= sleepFrames; i++)
-                    {
-                        while (DateTime.UtcNow < slept.AddSeconds(i * Engine.FrameTime))
-                        {
-                            System.Threading.Thread.Sleep(1);
-                        }
-                        Frames(1);
-                    }
+                    PacedFrames((int)Math.Round(Number(w[1]) * 60f), null);
                     Settle();
                     break;
                 case "back":
@@ -226,6 +208,21 @@ namespace Host
             {
             }
             return false;
+        }
+
+        // Frames at the pace of the clock, one each frame time of real time; step(i) comes before the i-th frame.
+        static void PacedFrames(int count, Action<int> step)
+        {
+            DateTime start = DateTime.UtcNow;
+            for (int i = 1; i <= count; i++)
+            {
+                while (DateTime.UtcNow < start.AddSeconds(i * Engine.FrameTime))
+                {
+                    System.Threading.Thread.Sleep(1);
+                }
+                step?.Invoke(i);
+                Frames(1);
+            }
         }
 
         static void Frames(int count)

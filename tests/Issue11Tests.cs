@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static BriroVia.Tests.ScreenText;
 
 namespace BriroVia.Tests
 {
@@ -44,7 +45,6 @@ namespace BriroVia.Tests
             return sounds;
         }
 
-        static string AppLog(HostRun run) => File.ReadAllText(Path.Combine(run.DataDir, "cache", "log.txt"));
 
         [Fact]
         public void TheBellSoundsTheRoomMusicFadesOutOnLeavingAndResumesWhereItWas()

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using Xunit;
+using static BriroVia.Tests.ScreenText;
 
 namespace BriroVia.Tests
 {
@@ -25,7 +26,6 @@ namespace BriroVia.Tests
         const string Quit = "back\nwait 1\nback\nwait 1\n";
         const string Provider = "content://com.brirovia.school.provider";
 
-        static string AppLog(HostRun run, string name = "log.txt") => File.ReadAllText(Path.Combine(run.DataDir, "cache", name));
 
         static bool BlockAt(HostRun run, int x) => run.LastScreen.Any(l => l.Contains("\"i12_block.png\" at (" + x + ",720)"));
 

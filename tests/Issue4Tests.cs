@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static BriroVia.Tests.ScreenText;
 
 namespace BriroVia.Tests
 {
@@ -18,30 +19,9 @@ namespace BriroVia.Tests
         const string Left = "tap 30 300\nwait 2\n";
         const string Right = "tap 994 300\nwait 2\n";
 
-        // The centre and size of a screen line ("... at (x,y) size wxh ...").
-        static (int X, int Y, int W, int H) Box(string line)
-        {
-            Match m = Regex.Match(line, @"at \((-?\d+),(-?\d+)\) size (\d+)x(\d+)");
-            Assert.True(m.Success, line);
-            int[] n = Enumerable.Range(1, 4).Select(i => int.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray();
-            return (n[0], n[1], n[2], n[3]);
-        }
-
-        static (int X, int Y, int W, int H) Image(List<string> screen, string image)
-        {
-            return Box(screen.Single(l => l.Contains("\"" + image + "\"")));
-        }
-
-        // The lines of the room shown (the PlayfieldLayer and what it holds, up to the people bar).
-        static List<string> Room(List<string> screen)
-        {
-            return screen.SkipWhile(l => !l.Contains("PlayfieldLayer")).TakeWhile(l => !l.Contains("RoomLayer")).ToList();
-        }
-
         // The room's background: its first image.
         static string Background(List<string> screen) => Room(screen).First(l => l.Contains("RotatedSprite \""));
 
-        static string AppLog(HostRun run) => File.ReadAllText(Path.Combine(run.DataDir, "cache", "log.txt"));
 
         [Fact]
         public void TapOpensAndClosesDoorsRunsTheActionAndPlaysTheSoundAndAPullSwingsTheLamp()

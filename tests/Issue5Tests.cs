@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static BriroVia.Tests.ScreenText;
 
 namespace BriroVia.Tests
 {
@@ -14,26 +15,6 @@ namespace BriroVia.Tests
     public class Issue5Tests
     {
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
-
-        // The centre and size of a screen line ("... at (x,y) size wxh ...").
-        static (int X, int Y, int W, int H) Box(string line)
-        {
-            Match m = Regex.Match(line, @"at \((-?\d+),(-?\d+)\) size (\d+)x(\d+)");
-            Assert.True(m.Success, line);
-            int[] n = Enumerable.Range(1, 4).Select(i => int.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture)).ToArray();
-            return (n[0], n[1], n[2], n[3]);
-        }
-
-        static (int X, int Y, int W, int H) Image(List<string> screen, string image)
-        {
-            return Box(screen.Single(l => l.Contains("\"" + image + "\"")));
-        }
-
-        // The line of the view that holds an image (the line before the image's).
-        static string ViewOf(List<string> screen, string image)
-        {
-            return screen[screen.FindIndex(l => l.Contains("\"" + image + "\"")) - 1];
-        }
 
         // The pictures an object showed on several screens (its images have that prefix).
         static HashSet<string> Pictures(HostRun run, string prefix)

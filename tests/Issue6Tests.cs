@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
+using static BriroVia.Tests.ScreenText;
 
 namespace BriroVia.Tests
 {
@@ -14,12 +15,6 @@ namespace BriroVia.Tests
     /// </summary>
     public class Issue6Tests
     {
-        // The line of the view that holds an image (the line before the image's).
-        static string ViewOf(List<string> screen, string image)
-        {
-            return screen[screen.FindIndex(l => l.Contains("\"" + image + "\"")) - 1];
-        }
-
         static int Number(string line, string pattern)
         {
             Match m = Regex.Match(line, pattern);

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
+using static BriroVia.Tests.ScreenText;
 
 namespace BriroVia.Tests
 {
@@ -12,12 +13,6 @@ namespace BriroVia.Tests
     public class Issue7Tests
     {
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
-
-        // The lines of the room shown (the PlayfieldLayer and what it holds, up to the people bar).
-        static List<string> Room(List<string> screen)
-        {
-            return screen.SkipWhile(l => !l.Contains("PlayfieldLayer")).TakeWhile(l => !l.Contains("RoomLayer")).ToList();
-        }
 
         static bool Shows(List<string> screen, string image) => Room(screen).Any(l => l.Contains("\"" + image + "\""));
 

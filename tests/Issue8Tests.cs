@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Xunit;
+using static BriroVia.Tests.ScreenText;
 
 namespace BriroVia.Tests
 {
@@ -13,10 +14,6 @@ namespace BriroVia.Tests
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
 
         static int Indent(string line) => line.Length - line.TrimStart().Length;
-
-        // The lines of the room shown (the PlayfieldLayer and what it holds, up to the people bar).
-        static List<string> Room(List<string> screen) =>
-            screen.SkipWhile(l => !l.Contains("PlayfieldLayer")).TakeWhile(l => !l.Contains("RoomLayer")).ToList();
 
         // The drawn line (sprite) of the object that holds the object drawn by the line containing `what`: the
         // sprite of the view two levels up, or the room's background when the object stands in the room.
