@@ -12,7 +12,7 @@ namespace Host
     {
         const string Usage =
             "usage: Host [--activity NAME|ACTION] [--extra KEY=VALUE]... [--data DIR] [--mic FILE.wav] [--sdk N] [--wifi] [SCRIPT|-]\n" +
-            "script lines: tap X Y | drag X1 Y1 X2 Y2 | hold X Y SECONDS | wait SECONDS | sleep SECONDS | back | show\n" +
+            "script lines: tap X Y | drag X1 Y1 X2 Y2 [SECONDS] | hold X Y SECONDS | wait SECONDS | sleep SECONDS | back | launch | show\n" +
             "(X Y are pixels of the 1024x768 window, origin top left)";
 
         public static int Main(string[] args)
@@ -93,7 +93,7 @@ namespace Host
                     float x1 = Number(w[1]), y1 = Number(w[2]), x2 = Number(w[3]), y2 = Number(w[4]);
                     Engine.TouchBegan(1, x1, y1);
                     Frames(2);
-                    const int steps = 20;
+                    int steps = w.Length > 5 ? Math.Max(1, (int)Math.Round(Number(w[5]) * 60f)) : 20;
                     // one step a frame, and as long for real: the app measures a drag's speed with the clock
                     PacedFrames(steps, i => Engine.TouchMoved(1, x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps));
                     Engine.TouchEnded(1, x2, y2);
@@ -127,6 +127,11 @@ namespace Host
                         Frames(2);
                         GamePadInput.Back = false;
                     }
+                    Frames(2);
+                    break;
+                case "launch":
+                    // the app's icon in the launcher: the running app comes to the front as it was, or starts anew
+                    Device.Launch(Android.Content.Intent.ActionMain);
                     Frames(2);
                     break;
                 case "show":

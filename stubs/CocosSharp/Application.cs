@@ -10,6 +10,7 @@ namespace CocosSharp
     {
         static GraphicsDeviceManager deviceManager;
         Android.Views.View contentView;
+        bool active = true;
 
         public CCApplication(bool enableMultiSampling = false)
         {
@@ -55,10 +56,30 @@ namespace CocosSharp
         public void StartGame()
         {
             MainWindow = new CCWindow(this);
+            Microsoft.Xna.Framework.Game.ActiveChanged += GameActiveChanged;
             Stubs.Hosting.Engine.Started(this);
             if (ApplicationDelegate != null)
             {
                 ApplicationDelegate.ApplicationDidFinishLaunching(this, MainWindow);
+            }
+        }
+
+        // The game is deactivated and activated again (its activity pauses and resumes): the delegate hears that the
+        // app enters the background and comes back to the foreground.
+        void GameActiveChanged(bool active)
+        {
+            if (active == this.active || ApplicationDelegate == null)
+            {
+                return;
+            }
+            this.active = active;
+            if (active)
+            {
+                ApplicationDelegate.ApplicationWillEnterForeground(this);
+            }
+            else
+            {
+                ApplicationDelegate.ApplicationDidEnterBackground(this);
             }
         }
 

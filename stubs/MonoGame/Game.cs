@@ -6,6 +6,14 @@ namespace Microsoft.Xna.Framework
     {
         // The game's activity (Android only): the AndroidGameActivity that was created last.
         public static AndroidGameActivity Activity { get; internal set; }
+
+        // The game is deactivated (false) and activated again (true) with its activity's pause and resume.
+        internal static event System.Action<bool> ActiveChanged;
+
+        internal static void SetActive(bool active)
+        {
+            ActiveChanged?.Invoke(active);
+        }
     }
 
     // The base of a MonoGame app's activity on Android. Creating it makes it Game.Activity.
@@ -15,6 +23,18 @@ namespace Microsoft.Xna.Framework
         {
             Game.Activity = this;
             base.OnCreate(savedInstanceState);
+        }
+
+        protected override void OnPause()
+        {
+            base.OnPause();
+            Game.SetActive(false);
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            Game.SetActive(true);
         }
     }
 

@@ -102,7 +102,19 @@ namespace Sx5g8ryKRQBOFXbx6FH
 
         public override void ApplicationWillEnterForeground(CCApplication application)
         {
+            AppUtilities.InitializeLogging("ApplicationWillEnterForeground");
             application.Paused = false;
+            // Back from another app (the older delegate's ApplicationDidBecomeActive): the sibling apps are asked
+            // again; the house is loaded again if another app saved it last, else the interruption ends.
+            ResourceCache.Refresh();
+            string last = ResourceCache.FindLatestCacheFile(0).Item1;
+            if (last != null && last != Android.Net.Uri.Parse(ResourceStrings.DecryptResourceString(35348)).Authority)
+            {
+                NYehND9FdN.GetLayout().ShowWaiting();
+                NYehND9FdN.BeginLoad(false);
+                return;
+            }
+            NYehND9FdN.EndSelection();
         }
     }
 }
