@@ -29,10 +29,13 @@ namespace BriroVia.Tests
             return At(screen.Single(l => l.Contains("\"" + image + "\"")));
         }
 
-        // How many pixels of the board's drawing are not black (the sprite that shows its render texture).
+        // How many pixels of the board's drawing are not black (the sprite that shows its render texture; the people's
+        // pictures are render textures too).
+        const string Board = "size 400x300 lit=";
+
         static int Lit(List<string> screen)
         {
-            return int.Parse(Regex.Match(screen.Single(l => l.Contains(" lit=")), @" lit=(\d+)").Groups[1].Value, CultureInfo.InvariantCulture);
+            return int.Parse(Regex.Match(screen.Single(l => l.Contains(Board)), @" lit=(\d+)").Groups[1].Value, CultureInfo.InvariantCulture);
         }
 
         // ObjectView.Hold -> Holders.<part>: the cup stack's landing rule (Return_cup) holds a dropped cup on the part
@@ -104,7 +107,7 @@ namespace BriroVia.Tests
             string rub = string.Concat(Enumerable.Repeat("drag 550 385 200 385\nwait 0.5\ndrag 200 385 550 385\nwait 0.5\n", 4));
             var run = new HostRun().StartIn(92, 0).Run(Play + "show\ndrag 250 325 500 325\nwait 1\nshow\n" + rub + "show\n");
             Assert.Equal(0, run.ExitCode);
-            Assert.DoesNotContain(run.Screens[0], l => l.Contains(" lit="));
+            Assert.DoesNotContain(run.Screens[0], l => l.Contains(Board));
             Assert.True(Lit(run.Screens[1]) > 2000);
             Assert.Equal(0, Lit(run.Screens[2]));
         }

@@ -544,9 +544,11 @@ namespace CocosSharp
 
         // ---- Drawing ----
 
+        // A visit started at a node (the scene, or a node drawn into a render texture, whose own projection covers
+        // the texture) has the identity as its parent transform.
         public void Visit()
         {
-            CCAffineTransform parentWorld = parent != null ? parent.AffineWorldTransform : CCAffineTransform.Identity;
+            CCAffineTransform parentWorld = CCAffineTransform.Identity;
             Visit(ref parentWorld);
         }
 

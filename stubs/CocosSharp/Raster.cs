@@ -1,7 +1,7 @@
 // Stand-in for CocosSharp 1.6's renderer, as far as code reads pixels back: what is visited between a
 // CCRenderTexture's Begin and End is drawn into the render texture's pixels (draw-node primitives and sprites whose
-// textures carry pixels), with the node's world transform and the blend function, as GL would. Nothing else is
-// drawn: the screen itself stays text.
+// textures carry pixels or are image files), with the node's world transform and the blend function, as GL would.
+// Nothing else is drawn: the screen itself stays text.
 using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Graphics;
@@ -144,7 +144,7 @@ namespace CocosSharp
             byte[] pixels;
             int width, height;
             float sx, sy;
-            Texture2D source = texture != null ? texture.PixelsIfAny : null;
+            Texture2D source = texture != null ? texture.DrawnPixels : null;
             if (source == null || contentSize.Width <= 0 || contentSize.Height <= 0 || !Surface(out pixels, out width, out height, out sx, out sy))
             {
                 return;

@@ -153,7 +153,7 @@ namespace CocosSharp
         }
 
         // Draw time: rebuild the quad if something changed it; inside a render texture, a texture that carries
-        // pixels is drawn into it.
+        // pixels, or an image file's, is drawn into it.
         protected override void VisitRenderer(ref CCAffineTransform worldTransform)
         {
             if (texQuadDirty)

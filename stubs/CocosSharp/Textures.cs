@@ -1,5 +1,6 @@
 // Stand-in for CocosSharp 1.6: CCTexture2D (a texture's size and settings; pixels only where code reads or
-// writes them), CCGraphicsResource and CCContentManager (where content files are found).
+// writes them, or, for an image file, where it is drawn into a render texture), CCGraphicsResource and
+// CCContentManager (where content files are found).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +26,8 @@ namespace CocosSharp
 
         Texture2D xnaTexture;
         readonly bool hasPixels;
+        string path;
+        Texture2D decoded;
 
         // The file name the code loaded the texture from, as it passed it (null for made textures).
         internal string Name { get; private set; }
@@ -53,6 +56,19 @@ namespace CocosSharp
         internal Texture2D PixelsIfAny
         {
             get { return xnaTexture; }
+        }
+
+        // What a render texture draws of it: its pixels, or those of the image file it was loaded from, decoded then.
+        internal Texture2D DrawnPixels
+        {
+            get
+            {
+                if (xnaTexture == null && decoded == null && path != null)
+                {
+                    decoded = ImageHeader.Decode(path);
+                }
+                return xnaTexture ?? decoded;
+            }
         }
 
         CCTexture2D(string name, int width, int height, bool hasPixels)
@@ -114,15 +130,67 @@ namespace CocosSharp
                     CCLog.Log("CCTexture2D: not a PNG image: " + fileName);
                 }
                 texture = new CCTexture2D(fileName, width, height, false);
+                texture.path = width > 0 ? path : null;
                 cache.Add(fileName, texture);
                 return texture;
             }
         }
     }
 
-    // The size of a PNG from its IHDR chunk (also after an Apple CgBI chunk).
+    // The size of a PNG from its IHDR chunk (also after an Apple CgBI chunk), and the pixels of one.
     internal static class ImageHeader
     {
+        // The pixels (RGBA, the first row at the top) of an 8-bit RGBA PNG that is not interlaced, the kind the app's
+        // images are, premultiplied by alpha if CCTexture2D.OptimizeForPremultipliedAlpha; null for another kind.
+        internal static Texture2D Decode(string path)
+        {
+            byte[] data = File.ReadAllBytes(path);
+            int width, height;
+            if (!TryReadSize(data, out width, out height) || System.Text.Encoding.ASCII.GetString(data, 12, 4) != "IHDR"
+                || data[24] != 8 || data[25] != 6 || data[28] != 0)
+            {
+                return null;
+            }
+            var compressed = new MemoryStream();
+            for (int offset = 8; offset + 12 <= data.Length; offset += ReadBigEndian(data, offset) + 12)
+            {
+                if (System.Text.Encoding.ASCII.GetString(data, offset + 4, 4) == "IDAT")
+                {
+                    compressed.Write(data, offset + 8, ReadBigEndian(data, offset));
+                }
+            }
+            compressed.Position = 0;
+            int stride = width * 4;
+            var rows = new byte[(stride + 1) * height];
+            using (var inflater = new System.IO.Compression.ZLibStream(compressed, System.IO.Compression.CompressionMode.Decompress))
+            {
+                inflater.ReadExactly(rows);
+            }
+            // each row: its filter type, then the bytes less the filter's prediction from the left, upper and upper-left
+            var pixels = new byte[stride * height];
+            for (int y = 0, i = 0; y < height; y++)
+            {
+                int filter = rows[y * (stride + 1)];
+                for (int x = 0; x < stride; x++, i++)
+                {
+                    int a = x >= 4 ? pixels[i - 4] : 0, b = y > 0 ? pixels[i - stride] : 0, c = x >= 4 && y > 0 ? pixels[i - stride - 4] : 0;
+                    int pa = Math.Abs(b - c), pb = Math.Abs(a - c), pc = Math.Abs(a + b - 2 * c);
+                    int predicted = filter == 1 ? a : filter == 2 ? b : filter == 3 ? (a + b) / 2 : filter == 4 ? (pa <= pb && pa <= pc ? a : pb <= pc ? b : c) : 0;
+                    pixels[i] = (byte)(rows[y * (stride + 1) + 1 + x] + predicted);
+                }
+            }
+            for (int i = 0; i < pixels.Length && CCTexture2D.OptimizeForPremultipliedAlpha; i += 4)
+            {
+                for (int c = 0; c < 3; c++)
+                {
+                    pixels[i + c] = (byte)(pixels[i + c] * pixels[i + 3] / 255);
+                }
+            }
+            var texture = new Texture2D(CCApplication.XnaDeviceManager.GraphicsDevice, width, height, false, SurfaceFormat.Color);
+            texture.SetData(pixels);
+            return texture;
+        }
+
         internal static bool TryReadSize(byte[] data, out int width, out int height)
         {
             width = height = 0;

@@ -1,9 +1,9 @@
 // Stand-in for the app's native WebM decoder (NativeCamera.NativeMethods, the P/Invoke declarations of a native
 // library shipped with the app; no package serves it). It reads the WebM (Matroska) container for real: the
 // headers up to the video track's size, then one frame per SimpleBlock or BlockGroup. It does not decode VP8: a
-// frame's pixels are a picture made from the block's bytes (a colour from its payload and a band that moves with
-// the frame count), so each frame differs and the TV shows them; each frame is logged, as the library logs to the
-// device log. Buffers are native memory, as the library's are.
+// frame's pixels are a picture made from the block's bytes (a colour from its payload, black over as many top rows
+// as the frame count, modulo the height), so each frame differs and the TV shows them; each frame is logged, as the
+// library logs to the device log. Buffers are native memory, as the library's are.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
@@ -249,8 +249,8 @@ namespace NativeCamera
                 Marshal.Copy(black, 0, Planes, w * h * 3 / 2);
             }
 
-            // The block's payload (after its track number, timecode and flags) gives the frame's colour; a band a
-            // sixth of the height high moves down one row each frame.
+            // The block's payload (after its track number, timecode and flags) gives the frame's colour; black covers
+            // one top row more each frame, over the height.
             private void DrawFrame(byte[] data, int body, int end)
             {
                 frames++;
@@ -262,13 +262,12 @@ namespace NativeCamera
                     hash = (hash ^ data[i]) * 16777619;
                 }
                 byte r = (byte)hash, g = (byte)(hash >> 8), b = (byte)(hash >> 16);
-                int band = frames % Math.Max(Height, 1);
+                int dark = frames % Math.Max(Height, 1);
                 var pixels = new int[w * h];
                 var planes = new byte[w * h * 3 / 2];
                 for (int y = 0; y < h; y++)
                 {
-                    bool inBand = y >= band && y < band + Math.Max(Height / 6, 1);
-                    byte pr = inBand ? (byte)(255 - r) : r, pg = inBand ? (byte)(255 - g) : g, pb = inBand ? (byte)(255 - b) : b;
+                    byte pr = y < dark ? (byte)0 : r, pg = y < dark ? (byte)0 : g, pb = y < dark ? (byte)0 : b;
                     int pixel = unchecked((int)(0xFF000000u | ((uint)pb << 16) | ((uint)pg << 8) | pr));
                     byte luma = (byte)((pr * 77 + pg * 150 + pb * 29) >> 8);
                     for (int x = 0; x < w; x++)

@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+using static BriroVia.Tests.ScreenText;
+
+namespace BriroVia.Tests
+{
+    /// <summary>
+    /// Issue 16: what is drawn into a render texture shows on the screen (the TV's video in its cascaded view, the
+    /// clothes in a person's picture).
+    /// </summary>
+    public class Issue16Tests
+    {
+        // How many pixels are not black in the picture of the screen line that has this text.
+        static int Lit(List<string> screen, string line)
+        {
+            return int.Parse(Regex.Match(screen.Single(l => l.Contains(line)), @" lit=(\d+)").Groups[1].Value, CultureInfo.InvariantCulture);
+        }
+
+        // The hall's TV (a cascaded view of 160x120) on, three looks at it while it plays, then off: its video frames
+        // (NativeCamera stand-in: black over one more top row each frame) show, then nothing.
+        [Fact]
+        public void TheTvShowsItsVideoWhileOnAndNothingWhenOff()
+        {
+            var run = new HostRun().Run("sleep 2\ntap 330 210\nsleep 1\nshow\nsleep 0.3\nshow\nsleep 0.3\nshow\ntap 330 210\nsleep 1\nshow\n",
+                "--extra", "launchData=room/1/0/0");
+            Assert.Equal(0, run.ExitCode);
+            int[] playing = run.Screens.Take(3).Select(s => Lit(s, "size 160x120")).ToArray();
+            Assert.All(playing, lit => Assert.True(lit > 0));
+            Assert.True(playing.Distinct().Count() > 1, string.Join(" ", playing));
+            Assert.Equal(0, Lit(run.LastScreen, "size 160x120"));
+        }
+
+        // The T-shirt dropped on the girl of room 80 is worn: her picture takes tshirt_girl.png, whose rows 50-109
+        // are painted (80 x 60 pixels).
+        [Fact]
+        public void ATShirtWornShowsInThePersonsPicture()
+        {
+            var run = new HostRun().Run("sleep 2\nshow\ndrag 530 725 240 710\nwait 1\nshow\n", "--extra", "launchData=room/80/0/0");
+            Assert.Equal(0, run.ExitCode);
+            Assert.Equal(0, Lit(run.Screens[0], "(240,650) size 80x200"));
+            Assert.Equal(4800, Lit(run.LastScreen, "(240,650) size 80x200"));
+        }
+    }
+}
