@@ -9,7 +9,7 @@ namespace BriroVia.Tests
 {
     /// <summary>
     /// Issue 16: what is drawn into a render texture shows on the screen (the TV's video in its cascaded view, the
-    /// clothes in a person's picture).
+    /// clothes in a person's picture), and an open dialog takes the touches.
     /// </summary>
     public class Issue16Tests
     {
@@ -42,6 +42,18 @@ namespace BriroVia.Tests
             Assert.Equal(0, run.ExitCode);
             Assert.Equal(0, Lit(run.Screens[0], "(240,650) size 80x200"));
             Assert.Equal(4800, Lit(run.LastScreen, "(240,650) size 80x200"));
+        }
+
+        // The corridor's shop entrance opens the update dialog; a tap on the arrow to the next room closes it and
+        // leaves the room as it was.
+        [Fact]
+        public void ATapOutsideAnOpenDialogClosesItAndGoesNoFurther()
+        {
+            var run = new HostRun().Run("sleep 2\nshow\ntap 120 520\nwait 1\nshow\ntap 994 300\nwait 2\nshow\n", "--extra", "launchData=room/-1/0/0");
+            Assert.Equal(0, run.ExitCode);
+            Assert.Contains(run.Screens[1], l => l.StartsWith("dialog: Update your BriroVia apps"));
+            Assert.DoesNotContain(run.LastScreen, l => l.StartsWith("dialog:"));
+            Assert.Equal(Room(run.Screens[0]), Room(run.LastScreen));
         }
     }
 }

@@ -275,8 +275,8 @@ namespace Android.App
         public int Which { get; }
     }
 
-    // A dialog over the activity. Shown dialogs are listed by Device.Dialogs until cancelled (Back, Cancel) or
-    // until one of their buttons is pressed.
+    // A dialog over the activity. Shown dialogs are listed by Device.Dialogs until cancelled (Back, a touch outside
+    // it, Cancel) or until one of their buttons is pressed; while one is shown, touches go to it, not to the game.
     public class Dialog : Java.Lang.Object
     {
         private readonly Window window = new Window();

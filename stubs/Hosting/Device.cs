@@ -148,7 +148,9 @@ namespace Stubs.Hosting
             return ran;
         }
 
-        // Back on a dialog: cancels the top one. Answers false if no dialog is shown.
+        // Back, or a touch, while a dialog is shown: cancels the top one. The screen shows a dialog as a line, with no
+        // box on the window, so any touch is outside it; the app's dialogs keep Android's defaults (cancelable, and
+        // cancelled by a touch outside). Answers false if no dialog is shown.
         public static bool DismissDialog()
         {
             Dialog top;

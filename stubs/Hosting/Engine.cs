@@ -72,9 +72,15 @@ namespace Stubs.Hosting
             }
         }
 
-        // Touches in window pixels, origin top left. Each becomes the world point (sx, -sy).
+        // Touches in window pixels, origin top left. Each becomes the world point (sx, -sy). A touch that begins while
+        // a dialog is shown goes to the dialog's window, not to the game: it cancels the dialog (Device.DismissDialog)
+        // and the game sees none of it.
         public static void TouchBegan(int id, float sx, float sy)
         {
+            if (Device.DismissDialog())
+            {
+                return;
+            }
             CCTouch touch = new CCTouch(id, new CCPoint(sx, -sy));
             lock (sync)
             {
