@@ -140,45 +140,12 @@ namespace CocosSharp
     // The size of a PNG from its IHDR chunk (also after an Apple CgBI chunk), and the pixels of one.
     internal static class ImageHeader
     {
-        // The pixels (RGBA, the first row at the top) of an 8-bit RGBA PNG that is not interlaced, the kind the app's
-        // images are, premultiplied by alpha if CCTexture2D.OptimizeForPremultipliedAlpha; null for another kind.
+        // The pixels (RGBA, the first row at the top) of an image file, decoded by StbImageSharp, premultiplied by
+        // alpha if CCTexture2D.OptimizeForPremultipliedAlpha.
         internal static Texture2D Decode(string path)
         {
-            byte[] data = File.ReadAllBytes(path);
-            int width, height;
-            if (!TryReadSize(data, out width, out height) || System.Text.Encoding.ASCII.GetString(data, 12, 4) != "IHDR"
-                || data[24] != 8 || data[25] != 6 || data[28] != 0)
-            {
-                return null;
-            }
-            var compressed = new MemoryStream();
-            for (int offset = 8; offset + 12 <= data.Length; offset += ReadBigEndian(data, offset) + 12)
-            {
-                if (System.Text.Encoding.ASCII.GetString(data, offset + 4, 4) == "IDAT")
-                {
-                    compressed.Write(data, offset + 8, ReadBigEndian(data, offset));
-                }
-            }
-            compressed.Position = 0;
-            int stride = width * 4;
-            var rows = new byte[(stride + 1) * height];
-            using (var inflater = new System.IO.Compression.ZLibStream(compressed, System.IO.Compression.CompressionMode.Decompress))
-            {
-                inflater.ReadExactly(rows);
-            }
-            // each row: its filter type, then the bytes less the filter's prediction from the left, upper and upper-left
-            var pixels = new byte[stride * height];
-            for (int y = 0, i = 0; y < height; y++)
-            {
-                int filter = rows[y * (stride + 1)];
-                for (int x = 0; x < stride; x++, i++)
-                {
-                    int a = x >= 4 ? pixels[i - 4] : 0, b = y > 0 ? pixels[i - stride] : 0, c = x >= 4 && y > 0 ? pixels[i - stride - 4] : 0;
-                    int pa = Math.Abs(b - c), pb = Math.Abs(a - c), pc = Math.Abs(a + b - 2 * c);
-                    int predicted = filter == 1 ? a : filter == 2 ? b : filter == 3 ? (a + b) / 2 : filter == 4 ? (pa <= pb && pa <= pc ? a : pb <= pc ? b : c) : 0;
-                    pixels[i] = (byte)(rows[y * (stride + 1) + 1 + x] + predicted);
-                }
-            }
+            StbImageSharp.ImageResult image = StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(path), StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+            byte[] pixels = image.Data;
             for (int i = 0; i < pixels.Length && CCTexture2D.OptimizeForPremultipliedAlpha; i += 4)
             {
                 for (int c = 0; c < 3; c++)
@@ -186,7 +153,7 @@ namespace CocosSharp
                     pixels[i + c] = (byte)(pixels[i + c] * pixels[i + 3] / 255);
                 }
             }
-            var texture = new Texture2D(CCApplication.XnaDeviceManager.GraphicsDevice, width, height, false, SurfaceFormat.Color);
+            var texture = new Texture2D(CCApplication.XnaDeviceManager.GraphicsDevice, image.Width, image.Height, false, SurfaceFormat.Color);
             texture.SetData(pixels);
             return texture;
         }
