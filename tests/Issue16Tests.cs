@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Xunit;
 using static BriroVia.Tests.ScreenText;
 
@@ -13,12 +11,6 @@ namespace BriroVia.Tests
     /// </summary>
     public class Issue16Tests
     {
-        // How many pixels are not black in the picture of the screen line that has this text.
-        static int Lit(List<string> screen, string line)
-        {
-            return int.Parse(Regex.Match(screen.Single(l => l.Contains(line)), @" lit=(\d+)").Groups[1].Value, CultureInfo.InvariantCulture);
-        }
-
         // The hall's TV (a cascaded view of 160x120) on, three looks at it while it plays, then off: its video frames
         // (NativeCamera stand-in: black over one more top row each frame) show, then nothing.
         [Fact]

@@ -33,10 +33,7 @@ namespace BriroVia.Tests
         // pictures are render textures too).
         const string Board = "size 400x300 lit=";
 
-        static int Lit(List<string> screen)
-        {
-            return int.Parse(Regex.Match(screen.Single(l => l.Contains(Board)), @" lit=(\d+)").Groups[1].Value, CultureInfo.InvariantCulture);
-        }
+        static int Lit(List<string> screen) => ScreenText.Lit(screen, Board);
 
         // ObjectView.Hold -> Holders.<part>: the cup stack's landing rule (Return_cup) holds a dropped cup on the part
         // "cupstack", and Holders.Cupstack lines the cups up, upside down, 4 px above each other; a bag hung on the

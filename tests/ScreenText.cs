@@ -24,6 +24,12 @@ namespace BriroVia.Tests
             return Box(screen.Single(l => l.Contains("\"" + image + "\"")));
         }
 
+        // How many pixels are not black in the picture (a render texture) of the screen line that has this text.
+        public static int Lit(List<string> screen, string line)
+        {
+            return int.Parse(Regex.Match(screen.Single(l => l.Contains(line)), @" lit=(\d+)").Groups[1].Value, CultureInfo.InvariantCulture);
+        }
+
         // The lines of the room shown (the PlayfieldLayer and what it holds, up to the people bar).
         public static List<string> Room(List<string> screen)
         {
