@@ -262,7 +262,7 @@ namespace BriroVia
             while (stack != null && stack.Count > 0)
             {
                 top = stack[0] as DHObject;
-                stack = top.Holding.GetValue(ResourceStrings.DecryptResourceString(27472)) as ObjectList;
+                stack = (top.Holding == null) ? null : top.Holding.GetValue(ResourceStrings.DecryptResourceString(27472)) as ObjectList;
             }
 
             if (top != trayView.Object)
@@ -397,7 +397,7 @@ namespace BriroVia
 
 			fork.Hold (food, ResourceStrings.DecryptResourceString (28432));
 
-			return false;
+			return true;
 		}
 
 		public static bool Canteen_place_in_basket_test (DHObject fruit, DHObject basket)
