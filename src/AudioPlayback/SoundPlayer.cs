@@ -81,13 +81,11 @@ namespace AudioPlayback
         {
             fileName = Path.GetFileNameWithoutExtension(fileName) + ".bin";
 
-            while (loadingFiles.ContainsKey(fileName))
+            while (!loadingFiles.TryAdd(fileName, true))
             {
                 Randomness.AppUtilities.InitializeLogging(fileName + " was blocking thread");
                 Thread.Sleep(10);
             }
-
-            loadingFiles.TryAdd(fileName, true);
 
             var cacheDir = new Android.Content.ContextWrapper(ResourceCache.CurrentActivity).CacheDir.AbsolutePath;
             var cachePath = Path.Combine(cacheDir, fileName);
@@ -143,6 +141,8 @@ namespace AudioPlayback
 
             int channels, sampleRate;
             byte[] data;
+            try
+            {
             using (var vorbis = new NVorbis.VorbisReader(stream, true))
             {
                 channels = vorbis.Channels;
@@ -172,16 +172,29 @@ namespace AudioPlayback
                     data[i * 2] = bytes[0];
                 }
             }
+            }
+            catch
+            {
+                stream.Dispose();
+                loadingFiles.TryRemove(fileName, out _);
+                return null;
+            }
 
             var effect = new SoundEffect(data, sampleRate, channels == 1 ? AudioChannels.Mono : AudioChannels.Stereo);
             stream.Dispose();
 
+            try
+            {
             using (var writer = new BinaryWriter(new GZipStream(File.Open(cachePath + ".tmp", FileMode.Create), CompressionMode.Compress)))
             {
                 writer.Write((uint)sampleRate);
                 writer.Write((uint)data.Length);
                 writer.Write((byte)channels);
                 writer.Write(data);
+            }
+            }
+            catch
+            {
             }
 
             loadingFiles.TryRemove(fileName, out _);
