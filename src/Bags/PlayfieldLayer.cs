@@ -171,7 +171,7 @@ namespace Bags
 		public ObjectView Find_View(string name, bool show)
 		{
 			ObjectView view = GetViewByName(name);
-			if (show)
+			if (show && view != null)
 				view.SetOpacityValue(1f);
 			return view;
 		}
