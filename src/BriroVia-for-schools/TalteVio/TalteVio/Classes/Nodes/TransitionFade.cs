@@ -44,7 +44,7 @@ namespace PolygonDrawing
             if (points == null)
                 return;
             var color = fillColor;
-            color.A *= _nodeOpacity * DisplayedOpacity / 255.0f;
+            color.A = _nodeOpacity * DisplayedOpacity / 255.0f;
             if (_nodeToRender == null)
             {
                 _nodeToRender = new CCDrawNode();
