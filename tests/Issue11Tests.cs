@@ -134,6 +134,8 @@ namespace BriroVia.Tests
 
                 byte[] file = File.ReadAllBytes(Path.Combine(run.DataDir, "cache", "temp.wav"));
                 Assert.Equal(44100, BitConverter.ToInt32(file, 24));
+                // byte rate and block alignment of 16-bit mono
+                Assert.Equal((88200, 2), (BitConverter.ToInt32(file, 28), BitConverter.ToInt16(file, 32)));
                 short[] mix = new short[(file.Length - 44) / 2];
                 Buffer.BlockCopy(file, 44, mix, 0, mix.Length * 2);
                 // the runs of equal samples: the recording with both echoes, then the first echo with the second,

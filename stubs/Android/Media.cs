@@ -256,6 +256,8 @@ namespace Android.Media
             }
         }
 
+        public event EventHandler Completion;
+
         public void SetOnCompletionListener(IOnCompletionListener listener)
         {
             completionListener = listener;
@@ -372,6 +374,7 @@ namespace Android.Media
             {
                 listener.OnCompletion(this);
             }
+            Completion?.Invoke(this, EventArgs.Empty);
         }
 
         private static void Check(bool valid, string call)

@@ -89,7 +89,7 @@ namespace BriroVia
             using (var writer = new WaveFileWriter(fs, WaveFormat.CreateCustomFormat(
                     WaveFormatEncoding.Pcm,
                     data.GetPriority(), data.GetBufferCount(),
-                    8192, 0,
+                    data.GetPriority() * data.GetBufferCount() * 2, data.GetBufferCount() * 2,
                     16)))
             {
                 writer.Write(output, 0, output.Length);
@@ -97,6 +97,7 @@ namespace BriroVia
             fs.Close();
 
             MediaPlayer player = new MediaPlayer();
+            player.Completion += (sender, e) => player.Release();
             player.SetDataSource(cacheDir.AbsolutePath + @"/temp.wav");
             player.Prepare();
             player.Start();
