@@ -96,7 +96,7 @@ namespace BriroVia
 			if (!person.Object.Bool("Zoomed"))
 				return false;
 			var innerObjects = (ObjectList)bed.Object.GetObjectsOn("dest");
-			var mattress = innerObjects[0] as DHObject;
+			var mattress = innerObjects.Count > 0 ? innerObjects[0] as DHObject : null;
 			if (mattress != null)
 			{
 				var subView = bed.FindObjectView(mattress);
@@ -113,7 +113,7 @@ namespace BriroVia
 			if (person.Object.Bool("Zoomed"))
 			{
 				var innerObjects = (ObjectList)bed.Object.GetObjectsOn("dest");
-				var mattress = innerObjects[0] as DHObject;
+				var mattress = innerObjects.Count > 0 ? innerObjects[0] as DHObject : null;
 				if (mattress != null)
 				{
 					var subView = bed.FindObjectView(mattress);
