@@ -574,7 +574,7 @@ namespace BriroVia
                         alien2.Drop(alien12);
                     }
                     var objectView2 = sound_girl1 ?? sound_boy1;
-                    object_move1_directionLeft_row4 = queue.FindObjectView(objectView2.Object);
+                    object_move1_directionLeft_row4 = objectView2 == null ? null : queue.FindObjectView(objectView2.Object);
                     alien2.Drop(alien12);
                     if (object_move1_directionLeft_row4 == null)
                     {
@@ -645,7 +645,7 @@ namespace BriroVia
                         alien2.Drop(alien12);
                     }
                     var objectView2 = sound_girl1 ?? sound_boy1;
-                    object_move1_directionLeft_row4 = queue.FindObjectView(objectView2.Object);
+                    object_move1_directionLeft_row4 = objectView2 == null ? null : queue.FindObjectView(objectView2.Object);
                     alien2.Drop(alien12);
                     if (object_move1_directionLeft_row4 == null)
                     {
