@@ -145,6 +145,11 @@ namespace BriroVia
         {
             if (disposed) return;
 
+            if (!disposing)
+            {
+                disposed = true;
+                return;
+            }
             base.Dispose(disposing);
             UnscheduleAll();
 
