@@ -132,6 +132,7 @@ namespace BriroVia
 				"raw-pizza-1"
 			});
 			bool flag = false;
+			DHObject source = null;
 			foreach (string name in list)
 			{
 				DHObject dhobject = v.Object.Room.GetObject(name);
@@ -139,6 +140,7 @@ namespace BriroVia
 				if (dhobject2 != null && dhobject2.Value("bite") == 0f)
 				{
 					flag = true;
+					source = dhobject2;
 				}
 			}
 			if (flag)
@@ -156,7 +158,7 @@ namespace BriroVia
 				return;
 			}
 			NudgeMover mover = new NudgeMover();
-			DHObject value = v.Object.GetObjectOn("@").Copy();
+			DHObject value = source.Copy();
 			value.BoolValue(ResourceStrings.DecryptResourceString(27416), false);
 			mover.View = new ObjectView(value);
 			v.RoomView.AddView(mover.View);
