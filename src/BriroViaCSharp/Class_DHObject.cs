@@ -54,7 +54,7 @@ namespace BriroVia
 			}
 			if (obDict[ResourceStrings.DecryptResourceString(40782)] != null)
 			{
-				Vector_x = ExtensionMethods.MyExtensions.FloatValue(obDict[ResourceStrings.DecryptResourceString(40782)]);
+				Vector_y = ExtensionMethods.MyExtensions.FloatValue(obDict[ResourceStrings.DecryptResourceString(40782)]);
 			}
 			if (obDict[ResourceStrings.DecryptResourceString(40790)] != null)
 			{
@@ -89,7 +89,7 @@ namespace BriroVia
 					}
 				}
 			}
-			if (ExtensionMethods.MyExtensions.BoolValue(obDict[ResourceStrings.DecryptResourceString(40818)]))
+			if (obDict[ResourceStrings.DecryptResourceString(40818)] != null)
 			{
 				bool flag = ExtensionMethods.MyExtensions.BoolValue(obDict[ResourceStrings.DecryptResourceString(40818)]);
 				if (flag != Open)
