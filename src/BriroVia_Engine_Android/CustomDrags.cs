@@ -58,8 +58,11 @@ namespace BriroVia
 				b2MouseJoint3.SetMaxForce(0f);
 				objectView.Object.BoolValue("held_by", true);
 				ObjectView balloonholder2 = objectView.RoomView.FindObjectView(objectView.Object.String("held_by"));
-				balloonholder2.RoomView.StopSound("Hot_Air_Balloon/Charging");
-				balloonholder2.Object.ValueValue("Charging", 0.0);
+				if (balloonholder2 != null)
+				{
+					balloonholder2.RoomView.StopSound("Hot_Air_Balloon/Charging");
+					balloonholder2.Object.ValueValue("Charging", 0.0);
+				}
 				body.SetFixedRotation(false);
 				objectView.Object.StopMoving();
 				return false;
