@@ -192,7 +192,8 @@ namespace BriroVia
                     break;
                 below = pholder.FindObjectView(next);
             }
-            below.SetPendingRemoval(true);
+            if (below != null)
+                below.SetPendingRemoval(true);
             pholder.ApplyPosition(new CCPoint(pholder.GetPositionValue().X, pholder.GetPositionValue().Y - 10));
             UiView.Animate(0.2, state.Run);
             ((ObjectView)cup.GetSuperview()).PlaySound();
