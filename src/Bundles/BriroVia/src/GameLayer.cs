@@ -51,10 +51,11 @@ namespace App.DragInteraction
 				placedOnFetcher = true;
 				Banner.RebuildObjectViews(state.View);
 				foreach (UiView child in state.View.CollectDescendants()) {
-					ObjectView childView = (ObjectView)child;
-					childView.SetContentOnlyFlag(false);
-					if (childView != null)
+					ObjectView childView = child as ObjectView;
+					if (childView != null) {
+						childView.SetContentOnlyFlag(false);
 						childView.SetNameTag(childView.Object.uuid);
+					}
 				}
 
 				if (!state.View.Object.IsType(ResourceStrings.DecryptResourceString(10768))) {
