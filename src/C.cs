@@ -44,7 +44,7 @@ namespace BriroVia
 					newObj.UpdateImage (newObj.CurrentImageFile ());
 					
 					RectObject p = GetRectForFetcher (s, false);
-					if (s.IsEqualToString ("onbase"))
+					if (p != null && s.IsEqualToString ("onbase"))
 						newObj.Center = new CCPoint (CGRect.GetMidX (p.GetRect ()), CGRect.GetMinY (p.GetRect ()) + newObj.Height / 2);
 					else if (p != null && p.GetRect ().size.Width > 0)
 						newObj.Center = new CCPoint (CGRect.GetMidX (p.GetRect ()), CGRect.GetMidY (p.GetRect ()));
