@@ -87,7 +87,7 @@ namespace BriroVia
 
             outsideView.Children[0].Opacity = (byte)0;
             UiView rainLayer = (UiView)outsideView.Object.TempObject("rainLayer");
-            rainLayer.SetOpacityValue(ResourceCache.GetGlobalVolume());
+            rainLayer?.SetOpacityValue(ResourceCache.GetGlobalVolume());
 
             if (ResourceCache.GetIsRecording())
             {
