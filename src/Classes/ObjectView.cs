@@ -137,15 +137,15 @@ namespace BriroVia
 				}
 
 				foreach (ValueFactory entry in (ObjectList)(object)Object.ObjectValue (ResourceStrings.DecryptResourceString (41632))) {
-					ResourceCache.LoadResource (entry.ToString ());
+					SpriteCache entryImage = ResourceCache.LoadResource (entry.ToString ());
 					FrameNode entryFrame = new FrameNode ();
-					entryFrame.SetContent (image.GetSprite ());
+					entryFrame.SetContent (entryImage.GetSprite ());
 					entryFrame.SetContentBounds (GetContentRect ());
 					if (Object.BoolValue (ResourceStrings.DecryptResourceString (41612))) {
 						entryFrame.SetPinned (true);
 					}
-					frame.SetHidden (true);
-					Pivot.AddFrame (frame);
+					entryFrame.SetHidden (true);
+					Pivot.AddFrame (entryFrame);
 				}
 			}
 
