@@ -158,6 +158,10 @@ namespace BriroVia
                     BackgroundSound.Play();
                     return BackgroundSound;
                 }
+
+                BackgroundSound.Stop();
+                BackgroundSound.Release();
+                BackgroundSound = null;
             }
 
             BackgroundSoundFile = file;
