@@ -283,7 +283,11 @@ namespace BriroVia
 
             if (push_distance_avoid)
             {
-                objectView.PlaySound().Volume = (float)Math.Sqrt(block.Vector_squared) / 50f;
+                var sound = objectView.PlaySound();
+                if (sound != null)
+                {
+                    sound.Volume = (float)Math.Sqrt(block.Vector_squared) / 50f;
+                }
             }
         }
     }
