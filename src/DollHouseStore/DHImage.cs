@@ -126,7 +126,7 @@ namespace BriroVia
 
             CCSpriteFrameCache.SharedSpriteFrameCache.AddSpriteFrames(plistfilename);
 
-            return null;
+            return CCSpriteFrameCache.SharedSpriteFrameCache[name];
         }
         public void LoadSprite(CCSprite3D tex)
         {
