@@ -1,5 +1,6 @@
 using CocosSharp;
 using System;
+using System.Linq;
 using Nodes;
 using Randomness;
 using Scheduling;
@@ -228,7 +229,7 @@ namespace BriroVia
 
 		public static bool Replace_iv_bag(ObjectView bag, ObjectView holder)
 		{
-			var iv_bag = holder.GetSubviewList()[0] as ObjectView;
+			var iv_bag = holder.GetSubviewList().FirstOrDefault() as ObjectView;
 			if (iv_bag != null)
 			{
 				holder.Drop(iv_bag);
