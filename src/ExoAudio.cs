@@ -119,7 +119,11 @@ namespace ExoAudio {
         }
         ~ExoPlayerWrapper()
         {
-            Release();
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+            {
+                if (player != null && player.Handle != IntPtr.Zero)
+                    Release();
+            });
         }
         private SimpleExoPlayer player;
         private IDataSourceFactory dataSourceFactory;

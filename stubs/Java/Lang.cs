@@ -3,11 +3,15 @@ using System;
 
 namespace Java.Lang
 {
-    // Base of the bound Java types and of the app's listener classes. There is no Java peer to release.
+    // Base of the bound Java types and of the app's listener classes. There is no Java peer; the handle stands
+    // for one, non-zero until the object is disposed.
     public class Object : IDisposable
     {
+        public IntPtr Handle { get; private set; } = new IntPtr(1);
+
         public void Dispose()
         {
+            Handle = IntPtr.Zero;
         }
     }
 
