@@ -123,7 +123,7 @@ namespace UccuobJueCRamR7FGBS
             {
                 result.Insert(result.Count - 5, ResourceStrings.DecryptResourceString(38356));
             }
-            if (GetFlag(ResourceStrings.DecryptResourceString(5530)))
+            if (GetFlag(ResourceStrings.DecryptResourceString(9518)))
             {
                 result.Insert(result.Count - 3, ResourceStrings.DecryptResourceString(38356));
             }
