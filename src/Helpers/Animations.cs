@@ -72,8 +72,8 @@ namespace BriroVia
                     if (suspended != null)
                     {
                         suspended.Position_state = "horse_rear";
-                        suspendedView.SetRotationValue((float)-12);
-                        if (suspendedView.Object.PersonType.Equals("child") || suspendedView.Object.PersonType.Equals("child_fat"))
+                        suspendedView?.SetRotationValue((float)-12);
+                        if (suspendedView != null && (suspendedView.Object.PersonType.Equals("child") || suspendedView.Object.PersonType.Equals("child_fat")))
                         {
                             objectbb.Object.NumberValue("horizontal_offset", 124.0);
                         }
@@ -88,11 +88,11 @@ namespace BriroVia
                     if (suspended != null)
                     {
                         suspended.Position_state = "horse_head";
-                        if (suspendedView.Object.PersonType.Equals("child") || suspendedView.Object.PersonType.Equals("child_fat"))
+                        if (suspendedView != null && (suspendedView.Object.PersonType.Equals("child") || suspendedView.Object.PersonType.Equals("child_fat")))
                         {
                             objectbb.Object.NumberValue("horizontal_offset", (float)objectbb.Object.Width - 124);
                         }
-                        suspendedView.SetRotationValue((float)12);
+                        suspendedView?.SetRotationValue((float)12);
                     }
                     balloon.Object.Center = new CCPoint(objectbb.Object.Width - 55, 131);
                     passenger.Object.Center = new CCPoint(objectbb.Object.Width - 89, 102);
