@@ -141,7 +141,7 @@ namespace BriroVia
         {
             if (obview.Object.Held) return false;
 
-            obview.SetScaleXValue(1.2f);
+            obview.SetScaleXValue(1);
 
             obview.Object.Position_state = "awake";
             obview.Object.Drop_position_state = "";
