@@ -34,7 +34,7 @@ namespace BriroVia
 				int result;
 				if (flag)
 				{
-					result = -1;
+					result = (value2 == null) ? 0 : -1;
 				}
 				else
 				{
@@ -60,12 +60,12 @@ namespace BriroVia
 				int result;
 				if (flag)
 				{
-					result = 1;
+					result = (value == null) ? 0 : 1;
 				}
 				else
 				{
 					DateTime value3 = value2.Value;
-					result = value3.CompareTo(value);
+					result = (value == null) ? -1 : value3.CompareTo(value);
 				}
 				return result;
 			}
