@@ -748,7 +748,7 @@ namespace Nodes
 			float savedY = view.ScaleY;
 			if (view.GetSkewX() != 0)
 			{
-				view.ScaleX = (float)(view.ScaleX * Math.Cos(2.0943951023931953));
+				view.ScaleX = (float)(view.ScaleX * Math.Cos(view.GetSkewX() / 180d * Math.PI));
 			}
 			if (view.GetSkewY() != 0)
 			{
@@ -762,8 +762,8 @@ namespace Nodes
 				chain.Add(ancestor);
 			}
 
-			UiView common = null;
-			UiView current = this;
+			UiView common = chain.Contains(this) ? this : null;
+			UiView current = common == null ? this : null;
 			while (current != null && current.FindSuperview() != null)
 			{
 				point = current.ConvertPointToParent(point);
@@ -1137,7 +1137,6 @@ namespace Nodes
 					CCFiniteTimeAction skewBack = new DualFloatActions.DualFloatAction((float)duration, view.SavedSkewX, view.SavedSkewY);
 					view.SkewTweenAction = ApplyEasing(skewTo, options, skewBack);
 					view.SkewAnimation = view.RunAction(view.SkewTweenAction);
-					view.RunAction(skewTo);
 				}
 
 				if (view.IsOpacityAnimating)

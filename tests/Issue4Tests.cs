@@ -28,7 +28,7 @@ namespace BriroVia.Tests
         {
             var run = new HostRun().Run(Play + "tap 150 725\nshow\n" +
                 "tap 60 220\ntap 250 80\ndrag 500 80 600 100\ntap 675 200\ntap 755 200\nwait 1\nshow\n" +
-                "tap 10 220\nwait 1\nshow\n");
+                "tap 258 220\nwait 1\nshow\n");
             Assert.Equal(0, run.ExitCode);
             Assert.Contains(run.Screens[0], l => l.StartsWith("sound: SoundEffectInstance playing"));
             Assert.Contains("Load sfx: ball.bin", AppLog(run));
