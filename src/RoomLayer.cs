@@ -256,7 +256,7 @@ internal class RoomLayer : UiView
 
 	private void ShowNextLayer() {
 		int p = this.page + 1;
-		if (p >= this.LayerViews.Count) {
+		if (LayerViews == null || p >= this.LayerViews.Count) {
 			p = 0;
 		}
 		this.SelectLayer(p);
@@ -506,6 +506,7 @@ internal class RoomLayer : UiView
 	public override UiView HitTest(CocosSharp.CCPoint point) {
 		UiView ret;
 
+		if (LayerViews != null)
 		foreach (UiView aView in LayerViews[page].GetSubviewList())
 		{
 			ret = aView.HitTest(aView.ConvertPointFromView(point, this));
