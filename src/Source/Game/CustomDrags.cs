@@ -210,7 +210,7 @@ namespace BriroVia {
                 sender.RemoveFromSuperview();
                 currentRoomView.AddSubview(sender);
             }
-            else if (touch.State() == TouchPhase.TouchPhase.TouchMoved)
+            else if (touch.State() == TouchPhase.TouchPhase.TouchEnded || touch.State() == TouchPhase.TouchPhase.TouchCancelled)
             {
                 if (holder == null) return false;
 
