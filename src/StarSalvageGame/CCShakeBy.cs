@@ -13,7 +13,7 @@ namespace WaitActions {
         }
 
         public override CocosSharp.CCFiniteTimeAction Reverse() {
-            return new WaitAction();
+            return new WaitAction(Duration);
         }
     }
 
