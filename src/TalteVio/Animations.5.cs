@@ -41,7 +41,7 @@ namespace BriroVia
             {
                 if (animator.LeftView != null)
                 {
-                    var toast_copy = toaster.Object.GetObjectOn("overlay").Copy();
+                    var toast_copy = toaster.Object.GetObjectOn("toast").Copy();
                     toast_copy.Position_state = animator.LeftView.Object.Position_state;
                     toast_copy.State = animator.LeftView.Object.State;
                     toaster.Object.HoldOn(toast_copy, "toast");
@@ -57,7 +57,7 @@ namespace BriroVia
 
                 if (animator.RightView != null)
                 {
-                    var overlay_copy = toaster.Object.GetObjectOn("overlay").Copy();
+                    var overlay_copy = toaster.Object.GetObjectOn("toast_overlay").Copy();
                     overlay_copy.Position_state = animator.RightView.Object.Position_state;
                     overlay_copy.State = animator.RightView.Object.State;
                     toaster.Object.HoldOn(overlay_copy, "toast_overlay");
@@ -326,12 +326,12 @@ namespace BriroVia
             {
                 bbq.Object.BoolValue("fire", true);
                 fire.Start();
-                smoke.Start();
+                smoke?.Start();
                 return;
             }
 
             fire.Stop();
-            smoke.Stop();
+            smoke?.Stop();
             bbq.Object.BoolValue("fire", false);
         }
 
