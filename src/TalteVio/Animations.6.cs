@@ -123,6 +123,8 @@ namespace BriroVia
             state.view.SetOpacityValue(0f);
 
             var originalx = view.Object.GetObjectsOn("Photocopier_Original") as ObjectList;
+            if (originalx == null || originalx.Count == 0)
+                return;
             var o = originalx[0] as DHObject;
             state.frame = o.Copy();
             state.label = new ObjectView(state.frame);
