@@ -251,7 +251,7 @@ namespace BriroVia
             ObjectView objectView2 = objectView.RoomView.NodeByName(ResourceStrings.DecryptResourceString(12510));
             ObjectView objectView3 = objectView.RoomView.NodeByName(ResourceStrings.DecryptResourceString(12530));
             ObjectView objectView4 = objectView.RoomView.NodeByName(ResourceStrings.DecryptResourceString(12444));
-            if (objectView4 == null)
+            if (objectView2 == null || objectView4 == null)
             {
                 return;
             }
