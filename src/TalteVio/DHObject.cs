@@ -306,7 +306,7 @@ namespace BriroVia
                         parts[DecryptResourceString(13804)] = new RectObject(CGRect.Make(data.GetValue(DecryptResourceString(40236)).FloatValue() - 15, data.GetValue(DecryptResourceString(40248)).FloatValue() + 47, 30, 30));
                     }
                 }
-                if (!(partValues.GetValue(DecryptResourceString(40278)) is BoolFlag))
+                if (partValues.GetValue(DecryptResourceString(40278)) is BoolFlag)
                 {
                     parts[DecryptResourceString(13804)] = new RectObject(CGRect.Make(partValues.GetValue(DecryptResourceString(40278)).FloatValue() - 15, partValues.GetValue(DecryptResourceString(40292)).FloatValue() - 15, 30, 30));
                 }
