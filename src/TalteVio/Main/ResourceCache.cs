@@ -287,6 +287,7 @@ namespace UccuobJueCRamR7FGBS
             catch (Exception)
             {
                 AppUtilities.InitializeLogging(ResourceStrings.DecryptResourceString(38926));
+                ResourceCache.flagSet = false;
                 return false;
             }
             return true;
