@@ -57,6 +57,9 @@ namespace BriroVia.Tests
             Assert.Equal((660, 725), (Image(run.Screens[0], "ball.png").X, Image(run.Screens[0], "ball.png").Y));
             // dropped above the table it stands on the table's top (y 420)
             Assert.Equal((450, 395, 60, 50), Image(run.Screens[1], "ball.png"));
+            // dragged upwards through the beach ball it throws the ball up and away
+            run = new HostRun().Run(Play + "drag 150 767 760 700\nwait 0.1\nshow\n");
+            Assert.True(Image(run.LastScreen, "beachball.png").X > 700);
         }
 
         // Room2.FindLanding: a stackable box lands on another; the pencil box's landing rule (return_pencil_test) lets

@@ -318,7 +318,7 @@ namespace App.DragInteraction {
 									other.Object.Vector_x = state.View.Object.Vector_x;
 
 								if (Math.Abs(other.Object.Vector_y) < Math.Abs(state.View.Object.Vector_y))
-									other.Object.Vector_y = -state.View.Object.Vector_y;
+									other.Object.Vector_y = state.View.Object.Vector_y;
 							}
 						} catch {
 						}
