@@ -54,6 +54,7 @@ namespace AudioPlayback3
                 players[i].SetDataSource(descriptor.FileDescriptor, descriptor.StartOffset, descriptor.Length);
                 players[i].Prepare();
                 players[i].SetOnCompletionListener(this);
+                players[i].SetVolume(volume, volume);
             }
             players[0].SetNextMediaPlayer(players[1]);
             players[1].SetNextMediaPlayer(players[2]);
@@ -71,6 +72,7 @@ namespace AudioPlayback3
             {
                 players[i] = MediaPlayer.Create(context, resourceId);
                 players[i].SetOnCompletionListener(this);
+                players[i].SetVolume(volume, volume);
             }
             players[0].SetNextMediaPlayer(players[1]);
             players[1].SetNextMediaPlayer(players[2]);
