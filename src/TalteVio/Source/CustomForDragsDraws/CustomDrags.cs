@@ -255,6 +255,9 @@ namespace BriroVia
 				return true;
 			}
 
+			if (touch.State() == TouchPhase.TouchPhase.Ended || touch.State() == TouchPhase.TouchPhase.Cancelled)
+				objectView.Object.StopMoving();
+
 			return false;
 		}
 	}
