@@ -117,7 +117,8 @@ namespace BriroVia
 				direction = straw_stack.FindObjectView(obj);
 			}
 
-			direction.SetPendingRemoval(true);
+			if (direction != null)
+				direction.SetPendingRemoval(true);
 
 			List<DHObject> source = straw.RoomView.Player().OfObjectName(straw.Object.Name)
 												   .OrderBy<DHObject, object>(SortKeys.Shared.GetObjectValueI)
