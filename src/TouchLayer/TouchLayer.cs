@@ -123,7 +123,7 @@ namespace TouchRouting
 			{
 				touchTargets[tracker.Touch()] = target;
 				touchBegins[tracker.Touch()] = true;
-				pendingTouches[tracker.Touch()] = tracker;
+				pendingTouches.Remove(tracker.Touch());
 				touchStarts[tracker.Touch()] = location;
 				target.TouchesBegan(touchEvent);
 			}
