@@ -49,7 +49,7 @@ namespace BriroVia
                 objv = parent.FindObjectView(o);
             }
 
-            objv.SetPendingRemoval(true);
+            if (objv != null) objv.SetPendingRemoval(true);
 
             var os = straw.RoomView.GetRoom().ObjectsNamed(straw.Object.Name).OrderBy<DHObject, object>(SortKeys.Shared.GetObjectValueE).ToList();
 
