@@ -108,7 +108,7 @@ namespace BriroVia
 
 											if (clothee is FetcherObject)
 												myClothee = score.Object.PersonType.IsEqualToString(clothee.ToString());
-											else
+											else if (clothee is ObjectList)
 											{
 												foreach (FetcherObject cl in clothee as ObjectList)
 												{
