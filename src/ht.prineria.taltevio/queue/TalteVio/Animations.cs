@@ -49,8 +49,7 @@ namespace BriroVia
 				float level = AppUtilities.NextRandomNumber() % 10 + 10f;
 				if (patient != null)
 				{
-					period += (int)patient.Value(ResourceStrings.DecryptResourceString(25100));
-					int phase = tick % period;
+					int phase = tick % (period + (int)patient.Value(ResourceStrings.DecryptResourceString(25100)));
 					if (phase == 0)
 					{
 						light.SetOpacityValue(1f);
