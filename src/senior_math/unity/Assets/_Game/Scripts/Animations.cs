@@ -132,7 +132,7 @@ namespace BriroVia
                 return;
             }
 
-            bt.Emitter = bt.Sprite.Object.TempObject("juicer") as ParticleEmitter;
+            bt.Emitter = bt.FlagObject.TempObject("juicer") as ParticleEmitter;
             if (bt.Emitter == null) return;
 
             bt.Emitter.Start();
