@@ -219,8 +219,11 @@ namespace BriroVia
                 return;
 
             AudioPlayer sound = objectView.PlaySound();
-            sound.Volume = (float)Math.Sqrt(o.Vector_squared) / 50f;
-            sound.Position = 0.5f + (float)(AppUtilities.NextRandomNumber() % 100 / 200d);
+            if (sound != null)
+            {
+                sound.Volume = (float)Math.Sqrt(o.Vector_squared) / 50f;
+                sound.Position = 0.5f + (float)(AppUtilities.NextRandomNumber() % 100 / 200d);
+            }
 
             ParticleEmitter pe = new ParticleEmitter(CGRect.Make(0f, 0f, 400f, 400f));
             pe.StartAtParticle(new CCPoint(200f, 200f), typeof(FadeParticle), 50, 50f, (string)null, objectView);

@@ -151,7 +151,7 @@ namespace BriroVia
 			{
 				var sound = objectView.PlaySound();
 
-				sound.Volume = (float)Math.Sqrt(o.Vector_squared) / 50f; 		
+				if (sound != null) sound.Volume = (float)Math.Sqrt(o.Vector_squared) / 50f; 		
 			} 
 		}
 		
