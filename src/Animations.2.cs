@@ -42,7 +42,7 @@ namespace BriroVia
                 image.Items(images);
                 image.Offset(-1);
                 image.Duration(ResourceCache.GetDefaultCount() == 0 ? 60 : 3);
-                image.SetPendingRemoval(false);
+                image.SetUserInteractionEnabled(false);
                 objectView.AddSubview(image);
 
                 if (objectView.Object.Bool("toggle"))
@@ -56,7 +56,7 @@ namespace BriroVia
             ObjectView speaker = objectView.RoomView.FindObjectView(objectView.Object.String("MIDIFile"));
             speaker.ApplyPosition(speaker.GetSuperview().ConvertPointBetweenViews(speaker.GetPositionValue(), objectView));
             objectView.AddSubview(speaker);
-            speaker.SetPendingRemoval(false);
+            speaker.SetUserInteractionEnabled(false);
             speaker.ApplyPosition(new CCPoint(objectView.Object.Width / 2f, -20f));
         }
 
@@ -236,7 +236,7 @@ namespace BriroVia
             o.State = "Move";
             objectView.UpdateImage();
             objectView.SetRotationValue(0f);
-            objectView.SetPendingRemoval(false);
+            objectView.SetUserInteractionEnabled(false);
             if (hitView != null)
                 objectView.attachment.SetDepth(hitView.attachment.GetDepth() + 100);
 

@@ -28,7 +28,7 @@ namespace BriroVia
             }
             person.Object.StartMoving();
             person.StopRotateAnimation();
-            person.SetPendingRemoval(false);
+            person.SetUserInteractionEnabled(false);
             person.Object.Position_state = Strings.ongoingslide;
             person.UpdateImage();
             person.attachment.SetZOrder((int)slide.Object.Z * 200);
@@ -78,7 +78,7 @@ namespace BriroVia
 
         public static bool Tube_slide_hover_stop(ObjectView person)
         {
-            if(!person.GetPendingRemoval())
+            if(!person.GetUserInteractionEnabled())
             {
                 return true;
             }
@@ -115,7 +115,7 @@ namespace BriroVia
                 return false;
             }
             person.Object.StartMoving();
-            person.SetPendingRemoval(false);
+            person.SetUserInteractionEnabled(false);
             person.Object.Position_state = Strings.ontubeslide;
             person.StopRotateAnimation();
             person.UpdateImage();
@@ -356,7 +356,7 @@ namespace BriroVia
             {
                 Target.Object.StopMoving();
                 Target.SetScaleXValue(1f);
-                Target.SetPendingRemoval(true);
+                Target.SetUserInteractionEnabled(true);
                 Target.Object.Center = Target.GetPositionValue();
             }
         }
@@ -376,7 +376,7 @@ namespace BriroVia
                 Target.Object.StopMoving();
                 Target.Object.Position_state = "";
                 Target.UpdateImage();
-                Target.SetPendingRemoval(true);
+                Target.SetUserInteractionEnabled(true);
                 Target.Object.Center = Target.GetPositionValue();
                 UiView.Animate(0.3, Target.ResetTransform);
             }

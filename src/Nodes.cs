@@ -74,7 +74,7 @@ namespace Nodes
 		private float scaleY;
 		private bool contentOnly;
 		private bool cascade;
-		private bool pendingRemoval;
+		private bool userInteractionEnabled;
 		private UiView parentView;
 		private CCRawList<UiView> subviews;
 		public Frames.FrameNode attachment;
@@ -216,15 +216,15 @@ namespace Nodes
 		{
 			cascade = value;
 		}
-		public bool GetPendingRemoval()
+		public bool GetUserInteractionEnabled()
 		{
-			return pendingRemoval;
+			return userInteractionEnabled;
 		}
-		public void SetPendingRemoval(bool value)
+		public void SetUserInteractionEnabled(bool value)
 		{
-			pendingRemoval = value;
+			userInteractionEnabled = value;
 		}
-		public void SetInteractive(bool value) => SetPendingRemoval(value);
+		public void SetInteractive(bool value) => SetUserInteractionEnabled(value);
 		public UiView GetParentView()
 		{
 			return parentView;
@@ -272,10 +272,10 @@ namespace Nodes
 		{
 			nameTag = value;
 		}
-		public bool ReadPendingRemoval()
-			=> GetPendingRemoval();
-		public void WritePendingRemoval(bool value)
-			=> SetPendingRemoval(value);
+		public bool ReadUserInteractionEnabled()
+			=> GetUserInteractionEnabled();
+		public void WriteUserInteractionEnabled(bool value)
+			=> SetUserInteractionEnabled(value);
 		public float GetOpacityValue()
 		=> opacity;
 		public void SetOpacityValue(float value)
@@ -355,7 +355,7 @@ namespace Nodes
 			NeedsDisplay = true;
 			scaleX = scaleY = 1.0f;
 			attachment = new Frames.FrameNode(this);
-			SetPendingRemoval(true);
+			SetUserInteractionEnabled(true);
 			frameRect = new BriroVia.CGRect(0, 0, 0, 0);
 			SetContentRect(new BriroVia.CGRect(0, 0, 0, 0));
 			ApplyPosition(new CCPoint(0, 0));
@@ -1020,7 +1020,7 @@ namespace Nodes
 		public CCPoint Center { get => GetPositionValue(); set => ApplyPosition(value); }
 		public BriroVia.CGRect Bounds { get => GetContentRect(); set => SetContentRect(value); }
 		public float Alpha { get => GetOpacityValue(); set => SetOpacityValue(value); }
-		public bool UserInteractionEnabled { get => GetPendingRemoval(); set => SetPendingRemoval(value); }
+		public bool UserInteractionEnabled { get => GetUserInteractionEnabled(); set => SetUserInteractionEnabled(value); }
 		public CCRawList<UiView> Subviews => GetSubviewList();
 
 		/// <summary>
@@ -1349,7 +1349,7 @@ namespace Nodes
 		}
 		public virtual UiView HitTest(CCPoint p)
         {
-			if (!GetPendingRemoval())
+			if (!GetUserInteractionEnabled())
 			{
 				return null;
 			}

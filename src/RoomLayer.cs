@@ -125,7 +125,7 @@ internal class RoomLayer : UiView
 		this.AddSubview(swipe);
 		this.SendToBack(swipe);
 		swipe.SetFrameRect(CGRect.Make(1024f - swipeImage.GetSize().Width, 0f, swipeImage.GetSize().Width, swipeImage.GetSize().Height));
-		swipe.SetPendingRemoval (false);
+		swipe.SetUserInteractionEnabled (false);
 
 		if (!ResourceCache.IsReady()) {
 			swipe.ApplyPosition (new CCPoint (swipe.GetPositionValue().X, swipe.GetPositionValue().Y - 20));
@@ -169,10 +169,10 @@ internal class RoomLayer : UiView
 
 				if (o.Room == CurrentRoom?.Model || (o.IsHeld && o.held_by.IsType (ResourceStrings.DecryptResourceString(5042)))) {
 					view.SetOpacityValue (0f);
-					view.SetPendingRemoval (false);
+					view.SetUserInteractionEnabled (false);
 				} else {
 					view.SetOpacityValue (1f);
-					view.SetPendingRemoval (true);
+					view.SetUserInteractionEnabled (true);
 				}
 
 				x -= CGRect.GetWidth(view.GetContentRect()) * 0.5f;
@@ -464,7 +464,7 @@ internal class RoomLayer : UiView
 
 		view.SetScaleXValue (view.FetcherScale);
 		view.SetOpacityValue (0f);
-		view.SetPendingRemoval (false);
+		view.SetUserInteractionEnabled (false);
 
 		if (v.GetSuperview () == ActiveLayer) {
 			return;
@@ -498,7 +498,7 @@ internal class RoomLayer : UiView
 			}
 
 			copy.SetOpacityValue (0f);
-			copy.SetPendingRemoval (false);
+			copy.SetUserInteractionEnabled (false);
 			aView.RemoveFromSuperview ();
 		}
 	}
@@ -564,15 +564,15 @@ internal class RoomLayer : UiView
 
 					if (o.Room == Layer.CurrentRoom.Model || o.Room == Room || (firstLayer && o.IsHeld && o.held_by.IsType (ResourceStrings.DecryptResourceString (5042)))) {
 						if (o.Room == Layer.CurrentRoom.Model && o.OverFetcher) {
-							aView.SetPendingRemoval (false);
+							aView.SetUserInteractionEnabled (false);
 							target = 0.7f;
 						} else {
 							target = 0f;
-							aView.SetPendingRemoval (false);
+							aView.SetUserInteractionEnabled (false);
 						}
 					} else {
 						target = 1f;
-						aView.SetPendingRemoval (true);
+						aView.SetUserInteractionEnabled (true);
 					}
 
 					if (current != target && target > 0f) {

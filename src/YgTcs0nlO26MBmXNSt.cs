@@ -49,7 +49,7 @@ namespace BriroVia
                 objv = parent.FindObjectView(o);
             }
 
-            if (objv != null) objv.SetPendingRemoval(true);
+            if (objv != null) objv.SetUserInteractionEnabled(true);
 
             var os = straw.RoomView.GetRoom().ObjectsNamed(straw.Object.Name).OrderBy<DHObject, object>(SortKeys.Shared.GetObjectValueE).ToList();
 

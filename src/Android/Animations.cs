@@ -216,7 +216,7 @@ namespace BriroVia
                 state.Frame.Center = new CCPoint(90, 64);
                 state.Target.StopMoveAnimation();
                 state.Target.ApplyPosition(state.Frame.Center);
-                state.Target.SetPendingRemoval(false);
+                state.Target.SetUserInteractionEnabled(false);
 
                 Nodes.UiView.AnimateInternal(1, 2.1, AnimationOptions.EaseType.CurveLinear | AnimationOptions.EaseType.AllowUserInteraction, state.CenterTarget, state.PlayOnFinish);
             }

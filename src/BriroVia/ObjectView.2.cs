@@ -74,7 +74,7 @@ namespace BriroVia
                         original_view.Ghost.RemoveFromSuperview();
                         original_view.Ghost = null;
                         original_view.SetHidden(false);
-                        original_view.SetPendingRemoval(true);
+                        original_view.SetUserInteractionEnabled(true);
                     }
                 }
             }
@@ -216,7 +216,7 @@ namespace BriroVia
 
     public UiView HitTestWithRadius(CCPoint point, float radius)
     {
-        if (!this.GetPendingRemoval() || this.GetHidden())
+        if (!this.GetUserInteractionEnabled() || this.GetHidden())
         {
             return null;
         }

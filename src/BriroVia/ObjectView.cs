@@ -293,7 +293,7 @@ namespace BriroVia
 				}
 			}
 
-			SetPendingRemoval(false);
+			SetUserInteractionEnabled(false);
 			Object.Destroy();
 			RemoveFromSuperview();
 			if (!wasHeld) { return; }
@@ -436,7 +436,7 @@ namespace BriroVia
 			ForFetcher = false;
 			if (GhostOf != null)
 			{
-				GhostOf.SetPendingRemoval(false);
+				GhostOf.SetUserInteractionEnabled(false);
 				GhostOf.RemoveFromSuperview();
 				if (Ghost != null)
 				{

@@ -50,7 +50,7 @@ namespace BriroVia
 							holdedview.Ghost = null;
 						}
 						holdedview.SetHidden (false);
-						holdedview.SetPendingRemoval (true);
+						holdedview.SetUserInteractionEnabled (true);
 					}
 				}
 			}
@@ -67,7 +67,7 @@ namespace BriroVia
 						otherthingview.Ghost.RemoveFromSuperview ();
 						otherthingview.Ghost = null;
 						otherthingview.ApplyPosition (otherthingview.Object.Center);
-						otherthingview.SetPendingRemoval (true);
+						otherthingview.SetUserInteractionEnabled (true);
 						otherthingview.SetHidden (false);
 					}
 					otherthingview.ApplyPosition (ConvertPointBetweenViews (otherthingview.GetPositionValue (), RoomView));
@@ -220,7 +220,7 @@ namespace BriroVia
 				ghost.GhostOf = original;
 				original.Ghost = ghost;
 				original.SetHidden (true);
-				original.SetPendingRemoval (false);
+				original.SetUserInteractionEnabled (false);
 			}
 		}
 

@@ -233,8 +233,8 @@ namespace GameScreens
             }
             AppUtilities.InitializeLogging(ResourceStrings.DecryptResourceString(8714));
             MainActivity.ApplyImmersiveMode(ResourceCache.CurrentActivity);
-            playButton.WritePendingRemoval(false);
-            parentButton.WritePendingRemoval(false);
+            playButton.WriteUserInteractionEnabled(false);
+            parentButton.WriteUserInteractionEnabled(false);
             leftEmitter?.Freeze();
             rightEmitter?.Freeze();
             if (immediate)
@@ -247,7 +247,7 @@ namespace GameScreens
                 {
                     GetMenuView().ApplyPosition(new CCPoint(280f, 160f));
                     dimView.SetOpacityValue(1f);
-                    dimView.SetPendingRemoval(true);
+                    dimView.SetUserInteractionEnabled(true);
                 }
                 else
                 {
@@ -263,7 +263,7 @@ namespace GameScreens
                     }
                 }
                 ((CCNode)background).Visible = false;
-                GetMenuView().SetPendingRemoval(true);
+                GetMenuView().SetUserInteractionEnabled(true);
                 SetIsInteractive(false);
                 return;
             }
@@ -310,7 +310,7 @@ namespace GameScreens
                 }
             }
             ((CCNode)background).Visible = true;
-            GetMenuView().SetPendingRemoval(false);
+            GetMenuView().SetUserInteractionEnabled(false);
             if (immediate)
             {
                 if (IsTabletLayout())
@@ -322,7 +322,7 @@ namespace GameScreens
                     GetMenuView().ApplyPosition(new CCPoint(358.125f, 110.625f));
                     GetMenuView().SetContentRect(new CGRect(0f, 0f, 480f, 320f));
                     dimView.SetOpacityValue(0f);
-                    dimView.SetPendingRemoval(false);
+                    dimView.SetUserInteractionEnabled(false);
                 }
                 GetMenuView().SetOpacityValue(0f);
                 if (overlaySprite != null)
@@ -331,8 +331,8 @@ namespace GameScreens
                 }
                 GetMenuView().SetRotationValue(3f);
                 GetMenuView().SetScaleXValue(0.5f);
-                playButton.WritePendingRemoval(true);
-                parentButton.WritePendingRemoval(true);
+                playButton.WriteUserInteractionEnabled(true);
+                parentButton.WriteUserInteractionEnabled(true);
                 return;
             }
             SetIsAnimating(true);
@@ -452,7 +452,7 @@ namespace GameScreens
                 dimView = new UiView(new CGRect(0f, 0f, 1500f, 768f));
                 dimView.SetBorderColor(Display2.Colors.Black());
                 dimView.SetOpacityValue(0f);
-                dimView.SetPendingRemoval(false);
+                dimView.SetUserInteractionEnabled(false);
                 GetSceneLayer().AddSubview(dimView);
                 parentButton.SetScaleXValue(1.5f);
                 if (IsWideLayout())
@@ -540,8 +540,8 @@ namespace GameScreens
                 return;
             }
             ClearPress();
-            parentButton.WritePendingRemoval(false);
-            playButton.WritePendingRemoval(false);
+            parentButton.WriteUserInteractionEnabled(false);
+            playButton.WriteUserInteractionEnabled(false);
             HandleTick();
             GetPanel().ResumeGame();
         }
@@ -587,8 +587,8 @@ namespace GameScreens
         private void StartLoading()
         {
             AppUtilities.InitializeLogging(ResourceStrings.DecryptResourceString(9220));
-            parentButton.WritePendingRemoval(false);
-            playButton.WritePendingRemoval(false);
+            parentButton.WriteUserInteractionEnabled(false);
+            playButton.WriteUserInteractionEnabled(false);
             HandleTick();
             AppUtilities.SetBoolSetting(ResourceStrings.DecryptResourceString(9244), true);
             GetPanel().BeginLoad(false);
@@ -616,7 +616,7 @@ namespace GameScreens
             {
                 GetMenuView().ApplyPosition(new CCPoint(280f, 160f));
                 dimView.SetOpacityValue(1f);
-                dimView.SetPendingRemoval(true);
+                dimView.SetUserInteractionEnabled(true);
             }
             else
             {
@@ -640,7 +640,7 @@ namespace GameScreens
                 }
             }
             ((CCNode)background).Visible = false;
-            GetMenuView().SetPendingRemoval(true);
+            GetMenuView().SetUserInteractionEnabled(true);
             SetIsAnimating(false);
         }
 
@@ -655,7 +655,7 @@ namespace GameScreens
                 GetMenuView().ApplyPosition(new CCPoint(358.125f, 110.625f));
                 GetMenuView().SetContentRect(new CGRect(0f, 0f, 480f, 320f));
                 dimView.SetOpacityValue(0f);
-                dimView.SetPendingRemoval(false);
+                dimView.SetUserInteractionEnabled(false);
             }
             GetMenuView().SetOpacityValue(0f);
             if (overlaySprite != null)
@@ -668,8 +668,8 @@ namespace GameScreens
 
         private void OnBusyFinished(bool finished)
         {
-            playButton.WritePendingRemoval(true);
-            parentButton.WritePendingRemoval(true);
+            playButton.WriteUserInteractionEnabled(true);
+            parentButton.WriteUserInteractionEnabled(true);
             SetIsAnimating(false);
         }
 

@@ -370,7 +370,7 @@ namespace BriroVia
             {
                 if (addedSpeed && obj.Vector_x > 0 && ResourceCache.GetInstance().GetTileAt(obj.Room, (int)(obj.Room.GetWidth() / 1024), 0) != null)
                 {
-                    objectView.SetPendingRemoval(false);
+                    objectView.SetUserInteractionEnabled(false);
                     AnimationQueue.GetInstance().RemoveEntriesFor(objectView);
                     UiView.Schedule(1, 0, AnimationOptions.EaseType.Linear, 
                         () =>
@@ -396,7 +396,7 @@ namespace BriroVia
                 {
                     if (ResourceCache.GetInstance().GetTileAt(obj.Room, -1, 0) != null)
                     {
-                        objectView.SetPendingRemoval(false);
+                        objectView.SetUserInteractionEnabled(false);
                         AnimationQueue.GetInstance().RemoveEntriesFor(objectView);
                         UiView.Schedule(1, 0, AnimationOptions.EaseType.Linear, 
                             () =>

@@ -51,7 +51,7 @@ namespace BriroVia
             CCPoint coords = new CCPoint((1f - (patient.Object.Center.Y - 390f) / 35f) * -(width - context.Target.Object.Width) + width / 2f, (patient.Object.Center.X - 320f) / 270f * -(height - context.Target.Object.Height) + height / 2f);
             context.Target.Object.ValueValue(ResourceStrings.DecryptResourceString(23784), (double)coords.X);
             context.Target.Object.ValueValue(ResourceStrings.DecryptResourceString(23792), (double)coords.Y);
-            context.Target.SetPendingRemoval(false);
+            context.Target.SetUserInteractionEnabled(false);
             context.Target.SetHidden(true);
             UiView.AnimateInternal(0.1, 0d, EaseType.Linear, context.ScaleRoomTarget, null);
             printer.Hold(context.Target, ResourceStrings.DecryptResourceString(25364));

@@ -98,12 +98,12 @@ namespace BriroVia
 
             if (animator.LeftView != null)
             {
-                animator.LeftView.SetPendingRemoval(true);
+                animator.LeftView.SetUserInteractionEnabled(true);
             }
 
             if (animator.RightView != null)
             {
-                animator.RightView.SetPendingRemoval(true);
+                animator.RightView.SetUserInteractionEnabled(true);
             }
 
             toaster.Object.State = "";

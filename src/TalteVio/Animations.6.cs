@@ -137,7 +137,7 @@ namespace BriroVia
             state.label.UpdateImage();
 
             state.frame.Center = new CCPoint(124, 18);
-            state.label.SetPendingRemoval(false);
+            state.label.SetUserInteractionEnabled(false);
             state.label.SetScaleXValue(0.88f);
 
             UiView.AnimateInternal(0.2, 0.3, EaseType.EaseOutQuad, state.Show, SortKeys.Shared.OnFinishedHHandler);
@@ -196,7 +196,7 @@ namespace BriroVia
 
             var tray = view.FindObjectView(original);
             tray.SetHidden(true);
-            tray.SetPendingRemoval(false);
+            tray.SetUserInteractionEnabled(false);
 
             var num = (int)view.Object.Value("stack");
             if (num == 0)
@@ -223,7 +223,7 @@ namespace BriroVia
 
             var saucer = view.FindObjectView(original);
             saucer.SetHidden(true);
-            saucer.SetPendingRemoval(false);
+            saucer.SetUserInteractionEnabled(false);
 
             var num = (int)view.Object.Value("stack");
             if (num == 0)
@@ -249,7 +249,7 @@ namespace BriroVia
 
             var plate = view.FindObjectView(original);
             plate.SetHidden(true);
-            plate.SetPendingRemoval(false);
+            plate.SetUserInteractionEnabled(false);
 
             var num = (int)view.Object.Value("stack");
             if (num == 0)
@@ -275,7 +275,7 @@ namespace BriroVia
 
             var cup = view.FindObjectView(original);
             cup.SetHidden(true);
-            cup.SetPendingRemoval(false);
+            cup.SetUserInteractionEnabled(false);
 
             var count = v.Count;
 
@@ -330,7 +330,7 @@ namespace BriroVia
 
             internal void Play(bool f)
             {
-                label.SetPendingRemoval(true);
+                label.SetUserInteractionEnabled(true);
             }
         }
     }

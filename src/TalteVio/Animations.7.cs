@@ -77,7 +77,7 @@ namespace BriroVia
 			if (mouseView.GetHidden ()) {
 				return;
 			}
-			if (!mouseView.GetPendingRemoval ()) {
+			if (!mouseView.GetUserInteractionEnabled ()) {
 				return;
 			}
 			if (Randomness.AppUtilities.NextRandomNumber () % 10 > 8) {
@@ -106,7 +106,7 @@ namespace BriroVia
 			if (animation.Target.Object.Name.IsEqualToString ("mouse")) {
 				animation.Target.RoomView.VideoFinished ("cry", false);
 			}
-			animation.Target.SetPendingRemoval (false);
+			animation.Target.SetUserInteractionEnabled (false);
 			animation.Target.attachment.SetZOrder (140000);
 			animation.Target.Object.State = "catch";
 			animation.Target.UpdateImage ();

@@ -156,7 +156,7 @@ namespace BriroVia
             objectView2.SetHidden(true);
             objectView2.ApplyPosition(new CCPoint(200f, 0f));
             dhobject.Center = objectView2.GetPositionValue();
-            objectView2.SetPendingRemoval(false);
+            objectView2.SetUserInteractionEnabled(false);
             dhobject.Rotation = 40f;
             int num2 = 0;
             using (IEnumerator<GameItems.ValueFactory> enumerator = c.GetEnumerator())
@@ -185,7 +185,7 @@ namespace BriroVia
                         if (flag12)
                         {
                             UiView.AnimateInternal(0.5, num3, AnimationOptions.EaseType.CurveEaseIn, new Action(cp.Slide), null);
-                            cp.View.SetPendingRemoval(flag8);
+                            cp.View.SetUserInteractionEnabled(flag8);
                             flag8 = false;
                             num3 += 0.3f;
                         }
@@ -219,7 +219,7 @@ namespace BriroVia
                         }
                         else
                         {
-                            objectView3.SetPendingRemoval(false);
+                            objectView3.SetUserInteractionEnabled(false);
                         }
                         objectView3.Object.Center = ccpoint;
                         objectView3.ApplyPosition(ccpoint);
@@ -241,7 +241,7 @@ namespace BriroVia
                 DHObject dhobject = objectList[0] as DHObject;
                 ObjectView objectView = view.FindObjectView(dhobject);
                 objectView.SetHidden(true);
-                objectView.SetPendingRemoval(false);
+                objectView.SetUserInteractionEnabled(false);
                 int num = 0;
                 using (IEnumerator<GameItems.ValueFactory> enumerator = objectList.GetEnumerator())
                 {

@@ -43,7 +43,7 @@ namespace BriroVia
             {
                 ObjectView objView = new ObjectView(obj, false, ResourceStrings.DecryptResourceString(12272));
                 mirror.AddSubview(objView);
-                objView.SetPendingRemoval(false);
+                objView.SetUserInteractionEnabled(false);
                 objView.InteractionsDisabled = true;
                 objView.AnimationsDisabled = true;
                 objView.DrawRect(CGRect.Make(0f, 0f, 10f, 10f));

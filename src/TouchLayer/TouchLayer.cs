@@ -166,7 +166,7 @@ namespace TouchRouting
 		private List<UiView> HitChildren(UiView node, CCPoint touchWorldPoint)
 		{
 			List<UiView> list = new List<UiView>();
-			if (!node.GetPendingRemoval() || node.GetHidden() || node.GetOpacityValue() == 0f)
+			if (!node.GetUserInteractionEnabled() || node.GetHidden() || node.GetOpacityValue() == 0f)
 			{
 				return list;
 			}

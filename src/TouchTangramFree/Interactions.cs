@@ -10,7 +10,7 @@ namespace BriroVia {
     partial class Interactions {
         
         public static bool Hold_on_round_tray(ObjectView thing, ObjectView trayView) {
-            if (!trayView.GetPendingRemoval())
+            if (!trayView.GetUserInteractionEnabled())
                 return false;
             
             if (thing.Object.IsType(ResourceStrings.DecryptResourceString(28360))) {
@@ -264,7 +264,7 @@ namespace BriroVia {
         }
 
         public static bool Yellow_slide_hover_stop(ObjectView person) {
-            if (!person.GetPendingRemoval())
+            if (!person.GetUserInteractionEnabled())
                 return true;
             person.Object.Position_state = "";
             person.UpdateImage();

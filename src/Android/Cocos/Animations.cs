@@ -94,7 +94,7 @@ namespace BriroVia
 
             var view2 = view.FindObjectView(firstItem);
             view2.SetHidden(true);
-            view2.SetPendingRemoval(false);
+            view2.SetUserInteractionEnabled(false);
 
             for (int i = items.Count; i < 5; i++)
             {
@@ -112,7 +112,7 @@ namespace BriroVia
 
             var d = view.FindObjectView(firstItem);
             d.SetHidden(true);
-            d.SetPendingRemoval(false);
+            d.SetUserInteractionEnabled(false);
 
             int n = 0;
             foreach (DHObject p in items)
@@ -141,7 +141,7 @@ namespace BriroVia
 
             var d = view.FindObjectView(firstItem);
             d.SetHidden(true);
-            d.SetPendingRemoval(false);
+            d.SetUserInteractionEnabled(false);
 
             for (int r = items.Count; r < 10; r++)
             {
@@ -162,7 +162,7 @@ namespace BriroVia
 
             var d = view.FindObjectView(firstItem);
             d.SetHidden(true);
-            d.SetPendingRemoval(false);
+            d.SetUserInteractionEnabled(false);
 
             for (int r = s.Count; r < 20; r++)
             {

@@ -387,7 +387,7 @@ namespace BriroVia
 				&& Object.StringValue(ResourceStrings.DecryptResourceString(5908)) == null
 				&& Object.String(ResourceStrings.DecryptResourceString(10792)) == null)
 			{
-				SetPendingRemoval(false);
+				SetUserInteractionEnabled(false);
 			}
 
             TransparencyData = null;

@@ -43,7 +43,7 @@ namespace BriroVia
                 return false;
             }
 
-            if (!plate.GetPendingRemoval ())
+            if (!plate.GetUserInteractionEnabled ())
             {
                 return false;
             }
@@ -127,7 +127,7 @@ namespace BriroVia
                 return false;
             }
 
-            if (!plate.GetPendingRemoval())
+            if (!plate.GetUserInteractionEnabled())
             {
                 return false;
             }
@@ -229,7 +229,7 @@ namespace BriroVia
                 return false;
             }
 
-            if (!trayView.GetPendingRemoval())
+            if (!trayView.GetUserInteractionEnabled())
             {
                 return false;
             }
@@ -365,7 +365,7 @@ namespace BriroVia
 			}
 
 			if (fork.Object.Moving) {
-				if (!food.GetPendingRemoval ()) {
+				if (!food.GetUserInteractionEnabled ()) {
 					return false;
 				}
 			} else {

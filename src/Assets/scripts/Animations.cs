@@ -74,7 +74,7 @@ namespace BriroVia
 
                 if (current != null)
                 {
-                    current.SetPendingRemoval(true);
+                    current.SetUserInteractionEnabled(true);
                 }
 
             }
@@ -147,7 +147,7 @@ namespace BriroVia
 
                 if (current != null)
                 {
-                    current.SetPendingRemoval(true);
+                    current.SetUserInteractionEnabled(true);
                 }
 
                 AnimationQueue.GetInstance().Enqueue(cup, cup.Object.Animator_method);
@@ -208,7 +208,7 @@ namespace BriroVia
 
                 ObjectView original = view.FindObjectView(draggables[i] as DHObject);
                 original.SetHidden(true);
-                original.SetPendingRemoval(false);
+                original.SetUserInteractionEnabled(false);
 
             }
 

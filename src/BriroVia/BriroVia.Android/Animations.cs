@@ -34,7 +34,7 @@ namespace BriroVia {
             state.Frame.Center = new CCPoint(state.PuffTarget.Object.Width / 2f, state.PuffTarget.Object.Height / 2f);
             state.Target.ApplyPosition(new CCPoint(state.PuffTarget.Object.Width / 2f, -state.Frame.Height));
             state.Target.attachment.SetPriority(100);
-            state.Target.SetPendingRemoval(false);
+            state.Target.SetUserInteractionEnabled(false);
             view.RoomView.setHidden("vend_coffee", false);
             UiView.AnimateInternal(0.25, 0.15, AnimationOptions.EaseType.CurveEaseIn, state.AlignTargetToFrame, state.StartSequence);
         }

@@ -240,7 +240,7 @@ namespace BriroVia
                     fifth_box.SetRotationValue(4f);
                 }, delegate(bool f2)
                 {
-                    fifth_box.SetPendingRemoval(true);
+                    fifth_box.SetUserInteractionEnabled(true);
                     Nodes.UiView.AnimateInternal(0.1, 0.0, AnimationOptions.EaseType.CurveEaseIn, delegate
                     {
                         second_box.Object.Center = new CCPoint(125f, 19f);
@@ -511,7 +511,7 @@ namespace BriroVia
                     alien11.ApplyPosition(new CCPoint(32f, 168f));
                 }, delegate(bool f2)
                 {
-                    alien11.SetPendingRemoval(true);
+                    alien11.SetUserInteractionEnabled(true);
                 });
             });
         }
@@ -543,7 +543,7 @@ namespace BriroVia
                                 alien12.SetRotationValue(0f);
                             }, delegate
                             {
-                                alien12.SetPendingRemoval(true);
+                                alien12.SetUserInteractionEnabled(true);
                             });
                         });
                         return;
@@ -615,7 +615,7 @@ namespace BriroVia
                                 alien12.SetRotationValue(0f);
                             }, delegate
                             {
-                                alien12.SetPendingRemoval(true);
+                                alien12.SetUserInteractionEnabled(true);
                             });
                         });
                         return;
@@ -864,7 +864,7 @@ namespace BriroVia
 
                 Nodes.UiView.Animate(0.3, delegate
                 {
-                    eparctor.SetPendingRemoval(false);
+                    eparctor.SetUserInteractionEnabled(false);
 
                 }
                 );
@@ -878,7 +878,7 @@ namespace BriroVia
                 Nodes.UiView.Animate(0.1, delegate
                 {
                     eparctor.ApplyPosition(new CCPoint(eparctor.GetPositionValue().X, eparctor.GetPositionValue().Y - 15));
-                    eparctor.SetPendingRemoval(true);
+                    eparctor.SetUserInteractionEnabled(true);
                     broom.SetOpacityValue(0f);
                 }
                 );

@@ -16,7 +16,7 @@ namespace BriroVia
             var obj = objectsOn[0] as DHObject;
             ObjectView fork = view.FindObjectView(obj);
             fork.SetHidden(true);
-            fork.SetPendingRemoval(false);
+            fork.SetUserInteractionEnabled(false);
 
             for (var i = objectsOn.Count; i < 10; i++)
             {
@@ -163,7 +163,7 @@ namespace BriroVia
                 var obj = stack[i] as DHObject;
                 var b = view.FindObjectView(obj);
                 b.SetHidden(true);
-                b.SetPendingRemoval(false);
+                b.SetUserInteractionEnabled(false);
             }
 
             var basket =
@@ -257,7 +257,7 @@ namespace BriroVia
             }
 
             if (otv != null)
-                otv.SetPendingRemoval(true);
+                otv.SetUserInteractionEnabled(true);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace BriroVia
 				return;
 			}
 			ObjectView objectView = oven.GetSubviewList()[0] as ObjectView;
-			objectView.SetPendingRemoval(true);
+			objectView.SetUserInteractionEnabled(true);
 			if (!objectView.Object.State.IsEqualToString("raw"))
 			{
 				return;

@@ -100,7 +100,7 @@ namespace BriroVia
             gumball.view = new ObjectView(c);
             c.State = ResourceStrings.DecryptResourceString(22518) + (AppUtilities.NextRandomNumber() % 6).ToString();
             gumball.dropper.Hold(gumball.view, ResourceStrings.DecryptResourceString(22474));
-            gumball.view.SetPendingRemoval(false);
+            gumball.view.SetUserInteractionEnabled(false);
             gumball.view.ApplyPosition(new CCPoint(32, 100));
             gumball.view.attachment.SetOrder(1);
             gumball.view.SetScaleXValue(0.5f);
@@ -160,7 +160,7 @@ namespace BriroVia
                     }
                     if (prev_view == null)
                         return;
-                    prev_view.SetPendingRemoval(true);
+                    prev_view.SetUserInteractionEnabled(true);
                     prev_view.Object.State = "";
                     prev_view.UpdateImage();
                 }
@@ -193,7 +193,7 @@ namespace BriroVia
                 below = pholder.FindObjectView(next);
             }
             if (below != null)
-                below.SetPendingRemoval(true);
+                below.SetUserInteractionEnabled(true);
             pholder.ApplyPosition(new CCPoint(pholder.GetPositionValue().X, pholder.GetPositionValue().Y - 10));
             UiView.Animate(0.2, state.Run);
             ((ObjectView)cup.GetSuperview()).PlaySound();
@@ -289,7 +289,7 @@ namespace BriroVia
                     if (old != null)
                         old.Destroy();
                 }
-                view.SetPendingRemoval(true);
+                view.SetUserInteractionEnabled(true);
             }
         }
 

@@ -65,7 +65,7 @@ namespace TouchInput {
 
 		public override void TouchesEnded(TouchEvent touchEvent) {
 			if (TouchEnabled()) { SetOpacityValue(1); }
-			if (!GetPendingRemoval()) { return; }
+			if (!GetUserInteractionEnabled()) { return; }
 			TouchTracker touch = touchEvent.GetTouch() as TouchTracker;
 			CCPoint pos = touch.GetLocalTouchPoint(this);
 			AppUtilities.InitializeLogging(ResourceStrings.DecryptResourceString(7830) + pos.ToString());

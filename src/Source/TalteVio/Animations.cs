@@ -29,7 +29,7 @@ namespace BriroVia
             copy.Target.UpdateImage();
             copy.Frame.Center = new CocosSharp.CCPoint(5, -9);
 
-            copy.Target.SetPendingRemoval(false);
+            copy.Target.SetUserInteractionEnabled(false);
             copy.Target.SetHidden(false);
             UiView.AnimateInternal(3.4, 3, AnimationOptions.EaseType.CurveLinear, copy.SnapToFrame, copy.ShowTarget);
             UiView.AnimateInternal(3.4, 3, AnimationOptions.EaseType.CurveLinear, copy.SnapTargetToFrame, copy.ShowAndReveal);

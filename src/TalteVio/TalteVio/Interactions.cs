@@ -151,7 +151,7 @@ namespace BriroVia {
 
             var drop = new PickUpAndDropAction();
             drop.LiftAction = lift;
-            drop.LiftAction.TargetView.SetPendingRemoval(false);
+            drop.LiftAction.TargetView.SetUserInteractionEnabled(false);
             drop.DropTarget = bag.RoomView.ViewForObject(bag.Object.held_by);
 
             Nodes.UiView.AnimateInternal(1.5, 0d,
@@ -324,7 +324,7 @@ namespace BriroVia {
                     return;
                 if (DropTarget.RoomView == null)
                     return;
-                LiftAction.TargetView.SetPendingRemoval(true);
+                LiftAction.TargetView.SetUserInteractionEnabled(true);
                 LiftAction.TargetView.ApplyPosition(LiftAction.TargetView.RoomView.ConvertPointFromView(LiftAction.TargetView.GetPositionValue(), LiftAction.TargetView.GetSuperview()));
                 DropTarget.Drop(LiftAction.TargetView);
                 Game.RoomLayer.Instance.QueueObject(DropTarget.Object);

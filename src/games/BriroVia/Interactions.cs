@@ -113,8 +113,8 @@ namespace BriroVia
 					}
 					else
 					{
-						bool pendingRemoval = food.GetPendingRemoval();
-						if (!pendingRemoval)
+						bool userInteractionEnabled = food.GetUserInteractionEnabled();
+						if (!userInteractionEnabled)
 						{
 							return false;
 						}

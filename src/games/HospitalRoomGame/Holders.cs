@@ -27,7 +27,7 @@ foreach (ObjectView p in holder.GetSubviewList()) {
 if(p==null)continue;
 if(p.Object.State.IsEqualToString("gumball")){
 p.SetHidden(true);
-p.SetPendingRemoval(false);
+p.SetUserInteractionEnabled(false);
 }
 p.SetScaleXValue(0.5f);
 }
@@ -57,13 +57,13 @@ if(ar.Count>(a?1:2))
 else
 	nv.UpdatePosition();
 nv.attachment.SetDepth(200-i*10);
-nv.SetPendingRemoval(false);
+nv.SetUserInteractionEnabled(false);
 dho.State=ResourceStrings.DecryptResourceString(20066);
 nv.UpdateImage();
 nv.GetSuperview().SendToBack(nv);
 }
 if(nv!=null){
-	nv.SetPendingRemoval(true);
+	nv.SetUserInteractionEnabled(true);
 	nv.Object.State="";
 	nv.UpdateImage();
 }
@@ -81,13 +81,13 @@ nv=trayholder.FindObjectView(dho);
 dho.Center=new CCPoint(50,-7*i-(a?7:0));
 nv.UpdatePosition();
 nv.attachment.SetDepth(i*10);
-nv.SetPendingRemoval(false);
+nv.SetUserInteractionEnabled(false);
 dho.State=ResourceStrings.DecryptResourceString(20344);
 nv.UpdateImage();
 nv.GetSuperview().SendToBack(nv);
 }
 if(nv!=null)
-nv.SetPendingRemoval(true);
+nv.SetUserInteractionEnabled(true);
 }
 public static void Platestack (ObjectView trayholder){
 var o=trayholder.Object;
@@ -105,10 +105,10 @@ nv.UpdatePosition();
 nv.UpdatePosition();
 }
 nv.attachment.SetDepth(i*10);
-nv.SetPendingRemoval(false);
+nv.SetUserInteractionEnabled(false);
 nv.GetSuperview().SendToBack(nv);
 }
-nv.SetPendingRemoval(true);
+nv.SetUserInteractionEnabled(true);
 }
 public static void Cupstack (ObjectView cupholder){
 var o=cupholder.Object;
@@ -122,11 +122,11 @@ nv=cupholder.FindObjectView(dho);
 dho.Center=new CCPoint(28, i*-4);
 nv.UpdatePosition();
 nv.attachment.SetDepth(i*10);
-nv.SetPendingRemoval(false);
+nv.SetUserInteractionEnabled(false);
 nv.GetSuperview().SendToBack(nv);
 nv.SetRotationValue(180);
 }
-nv.SetPendingRemoval(true);
+nv.SetUserInteractionEnabled(true);
 }
 public static void Forkstack (ObjectView cupholder){
 var o=cupholder.Object;
@@ -146,7 +146,7 @@ nv.UpdatePosition();
 nv.attachment.SetDepth(i*10);
 nv.SetRotationValue(AppUtilities.NextRandomNumber()%30-15);
 }
-nv.SetPendingRemoval(true);
+nv.SetUserInteractionEnabled(true);
 }
 public static void Cupholder (ObjectView cone){
 var ar=cone.Object.GetObjectsOn("Cup");
@@ -160,11 +160,11 @@ nv=cone.FindObjectView(dho);
 dho.Center=new CCPoint(12,n*5);
 nv.ApplyPosition(dho.Center);
 nv.attachment.SetDepth(200+n*10);
-nv.SetPendingRemoval(false);
+nv.SetUserInteractionEnabled(false);
 n++;
 }
 if(nv!=null)
-nv.SetPendingRemoval(true);
+nv.SetUserInteractionEnabled(true);
 }
 public static void Conveyer (ObjectView trolley){
 foreach(ObjectView subview in trolley.GetSubviewList()){
@@ -781,7 +781,7 @@ continue;
 if(view.Object.Name.IsEqualToString("toaster2/reflection"))continue;
 view.attachment.SetDepth(view.Object.Center.X > 26 ? -30:-10);
 if(view.Object.Center.Y > 10){
-view.SetPendingRemoval(false);
+view.SetUserInteractionEnabled(false);
 }
 }
 }

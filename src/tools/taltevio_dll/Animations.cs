@@ -291,12 +291,12 @@ namespace BriroVia
 
             if (a.FirstView != null)
             {
-                a.FirstView.SetPendingRemoval(false);
+                a.FirstView.SetUserInteractionEnabled(false);
             }
 
             if (a.SecondView != null)
             {
-                a.SecondView.SetPendingRemoval(false);
+                a.SecondView.SetUserInteractionEnabled(false);
             }
 
             toaster.Object.ObjectValue(ResourceStrings.DecryptResourceString(18898), DateTime.UtcNow);

@@ -69,10 +69,10 @@ namespace BriroVia {
 			stereo.Object.BoolValue ("changing", true);
 			Animations.Stereo (stereo);
 			UiView.Schedule (1.2, 0d, AnimationOptions.EaseType.Spring, state.PositionTop, state.PlayStereo);
-			newcd.SetPendingRemoval (false);
+			newcd.SetUserInteractionEnabled (false);
 
 			ObjectView old = stereo.RoomView.GetObjectViewById (stereo.Object.String ("cd"));
-			old.SetPendingRemoval (true);
+			old.SetUserInteractionEnabled (true);
 			old.ApplyPosition (stereo.RoomView.ConvertPointFromView (old.GetPositionValue (), stereo));
 			stereo.RoomView.AddSubview (old);
 			stereo.Object.StringValue ("cd", newcd.Object.Name);

@@ -60,7 +60,7 @@ namespace BriroVia {
             internal void Shake() {
                 View.ApplyPosition(new CCPoint(View.GetPositionValue().X - 7 * Offset,
                     View.GetPositionValue().Y + 14 * Offset));
-                View.SetPendingRemoval(Offset == 3);
+                View.SetUserInteractionEnabled(Offset == 3);
             }
         }
 

@@ -280,7 +280,7 @@ namespace BriroVia
 		public static bool Hold_on_saucer(ObjectView thing, ObjectView plateView)
 		{
 
-			if (!plateView.GetPendingRemoval())
+			if (!plateView.GetUserInteractionEnabled())
 				return false;
 
 			//check for more plates
@@ -310,7 +310,7 @@ namespace BriroVia
 			if (!thing.Object.IsType(DHGameConstants.kSCENDEMO_ATTR_SUSHI))
 				return false;
 
-			if (!plateView.GetPendingRemoval())
+			if (!plateView.GetUserInteractionEnabled())
 				return false;
 
 			if ((plateView.Object.GetObjectsOn(DHGameConstants.kSUSHIO_NODE) as Collections2.ObjectList).Count > 5)

@@ -69,7 +69,7 @@ namespace BriroVia
 			{
 				var transfer = new BagTransfer();
 				transfer.Center = holder;
-				transfer.Center.Target.SetPendingRemoval(false);
+				transfer.Center.Target.SetUserInteractionEnabled(false);
 				transfer.Source = transfer.Center.Target.RoomView.ViewForObject(transfer.Center.Target.Object.Held_by);
 				UiView.AnimateInternal(1.5, 0d, AnimationOptions.EaseType.EaseOut, new Action(transfer.Center.NudgeTargetAboveAnchor), new Action<bool>(transfer.Execute));
 			}

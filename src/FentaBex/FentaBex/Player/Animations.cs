@@ -55,7 +55,7 @@ namespace BriroVia {
 
 			view.ApplyPosition(new CCPoint(view.GetContentRect().Size.Width / 2.0f, view.GetContentRect().Size.Height / 2.0f));
 			view.Object.Bool("rain_active", true);
-			view.SetPendingRemoval(false);
+			view.SetUserInteractionEnabled(false);
 
 			if (emitter == null) {
 				int count = 150;

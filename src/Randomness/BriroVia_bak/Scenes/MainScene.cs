@@ -80,7 +80,7 @@ namespace GameScenes
 			}
 
 			foreach (var a in touches) {
-				if (ResourceCache.GetCurrentHandler ().HasActiveController () && ResourceCache.GetCurrentHandler ().GetActiveController ().GetView ().GetPendingRemoval ()) {
+				if (ResourceCache.GetCurrentHandler ().HasActiveController () && ResourceCache.GetCurrentHandler ().GetActiveController ().GetView ().GetUserInteractionEnabled ()) {
 					AppUtilities.InitializeLogging (ResourceStrings.DecryptResourceString (7714));
 
 					continue;
@@ -110,10 +110,10 @@ namespace GameScenes
 					if (g is TouchSprite) {
 						var h = g;
 
-						h.SetPendingRemoval (false);
+						h.SetUserInteractionEnabled (false);
 						b = GetRootNode ().HitTest (c);
 
-						h.SetPendingRemoval (true);
+						h.SetUserInteractionEnabled (true);
 						if (!(b is ObjectView)) {
 							b = h;
 						}

@@ -46,7 +46,7 @@ namespace BriroVia
             {
                 ItemHolder carrier = new ItemHolder();
                 carrier.Helper = holder;
-                carrier.Helper.Bag.SetPendingRemoval(false);
+                carrier.Helper.Bag.SetUserInteractionEnabled(false);
                 carrier.Target = carrier.Helper.Bag.RoomView.ViewForObject(carrier.Helper.Bag.Object.Held_by);
                 Nodes.UiView.AnimateInternal(1.5, 0, AnimationOptions.EaseType.CurveEaseIn | AnimationOptions.EaseType.AllowUserInteraction, carrier.Helper.MoveTargetAboveAnchor, carrier.UpdateTargetDrop);
             }
@@ -297,7 +297,7 @@ namespace BriroVia
                     return;
                 if (Target.RoomView == null)
                     return;
-                Helper.Bag.SetPendingRemoval(true);
+                Helper.Bag.SetUserInteractionEnabled(true);
                 Helper.Bag.ApplyPosition(Helper.Bag.RoomView.ConvertPointFromView(Helper.Bag.GetPositionValue(), Helper.Bag.GetSuperview()));
                 Target.Drop(Helper.Bag);
                 Game.RoomLayer.Instance.QueueObject(Target.Object);

@@ -245,15 +245,15 @@ namespace App.DragInteraction
             if (ResourceCache.GetInstance().GetTileAt(PlayerData, -1, 0) != null || Backdrop2.CurrentIndex() > 0)
             {
                 LeftButton.SetOpacityValue(1f);
-                LeftButton.WritePendingRemoval(true);
+                LeftButton.WriteUserInteractionEnabled(true);
             }
             else
             {
                 LeftButton.SetOpacityValue(0f);
-                LeftButton.WritePendingRemoval(false);
+                LeftButton.WriteUserInteractionEnabled(false);
             }
 
-            CenterButton.WritePendingRemoval(true);
+            CenterButton.WriteUserInteractionEnabled(true);
             CenterButton.SetOpacityValue(1f);
         }
 
@@ -262,15 +262,15 @@ namespace App.DragInteraction
             if (ResourceCache.GetInstance().GetTileAt(PlayerData, 1 + Backdrop2.MaxIndex() / 2, 0) != null || Backdrop2.CurrentIndex() < Backdrop2.MaxIndex())
             {
                 CenterButton.SetOpacityValue(1f);
-                CenterButton.WritePendingRemoval(true);
+                CenterButton.WriteUserInteractionEnabled(true);
             }
             else
             {
                 CenterButton.SetOpacityValue(0f);
-                CenterButton.WritePendingRemoval(false);
+                CenterButton.WriteUserInteractionEnabled(false);
             }
 
-            LeftButton.WritePendingRemoval(true);
+            LeftButton.WriteUserInteractionEnabled(true);
             LeftButton.SetOpacityValue(1f);
         }
 
@@ -280,7 +280,7 @@ namespace App.DragInteraction
 
             foreach (SequenceState slot in PrimarySlots)
             {
-                slot.SetPendingRemoval(true);
+                slot.SetUserInteractionEnabled(true);
                 slot.SetOpacityValue(1f);
                 slot.ApplyPosition(new CCPoint(column * 75f, ResourceCache.GetIsMuted() ? 0f : 67.5f));
                 slot.SetScaleXValue(0.9f);
@@ -291,7 +291,7 @@ namespace App.DragInteraction
 
             foreach (SequenceState slot in SecondarySlots)
             {
-                slot.SetPendingRemoval(true);
+                slot.SetUserInteractionEnabled(true);
                 slot.SetOpacityValue(1f);
                 slot.ApplyPosition(new CCPoint(column * 75f, ResourceCache.GetIsMuted() ? 67.5f : 0f));
                 slot.SetScaleXValue(0.9f);

@@ -22,7 +22,7 @@ namespace BriroVia
 			DHObject obj = subviews[0] as DHObject;
 			ObjectView templateView = view.FindObjectView(obj);
 			templateView.SetHidden(true);
-			templateView.SetPendingRemoval(false);
+			templateView.SetUserInteractionEnabled(false);
 
 			int count = (int)view.Object.Value("Object_qty");
 			if (count == 0)
@@ -118,7 +118,7 @@ namespace BriroVia
 			}
 
 			if (direction != null)
-				direction.SetPendingRemoval(true);
+				direction.SetUserInteractionEnabled(true);
 
 			List<DHObject> source = straw.RoomView.Player().OfObjectName(straw.Object.Name)
 												   .OrderBy<DHObject, object>(SortKeys.Shared.GetObjectValueI)
@@ -147,7 +147,7 @@ namespace BriroVia
 			DHObject template = (DHObject)sushi[0];
 			ObjectView templateView = view.FindObjectView(template);
 			templateView.SetHidden(true);
-			templateView.SetPendingRemoval(false);
+			templateView.SetUserInteractionEnabled(false);
 			show.View = null;
 
 			int slots = 24;
@@ -220,7 +220,7 @@ namespace BriroVia
 			DHObject template = (DHObject)sticks[0];
 			ObjectView objectView = view.FindObjectView(template);
 			objectView.SetHidden(true);
-			objectView.SetPendingRemoval(false);
+			objectView.SetUserInteractionEnabled(false);
 
 			for (int num = sticks.Count; num < 10; num++)
 			{

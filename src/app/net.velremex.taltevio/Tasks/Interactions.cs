@@ -106,7 +106,7 @@ namespace BriroVia
             bread.ApplyPosition(cCPoint);
             bread.Object.Center = cCPoint;
             bread.attachment.RaiseLower((int) num2);
-            bread.SetPendingRemoval(true);
+            bread.SetUserInteractionEnabled(true);
             return true;
         }
 

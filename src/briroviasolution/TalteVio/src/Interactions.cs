@@ -48,7 +48,7 @@ namespace BriroVia
 
         public static bool Hold_on_plate(ObjectView thing, ObjectView plateView) // something is holding another object and dropping it on a plate
         {
-            if (!plateView.GetPendingRemoval())
+            if (!plateView.GetUserInteractionEnabled())
             {
                 return false;
             }
@@ -142,7 +142,7 @@ namespace BriroVia
                 return false;
             }
 
-            if (!plate.GetPendingRemoval())
+            if (!plate.GetUserInteractionEnabled())
             {
                 return false;
             }

@@ -198,7 +198,7 @@ namespace BriroVia
             {
                 return false;
             }
-            if (!cone.GetPendingRemoval())
+            if (!cone.GetUserInteractionEnabled())
             {
                 return false;
             }

@@ -203,7 +203,7 @@ namespace BriroVia
 
 			internal void PlayOnFinish(bool f)
 			{
-				Target.SetPendingRemoval(true);
+				Target.SetUserInteractionEnabled(true);
 				Player?.SetText(ResourceStrings.DecryptResourceString(23588));
 			}
 		}
@@ -221,7 +221,7 @@ namespace BriroVia
 
 			internal void ShowTarget(bool f)
 			{
-				Target.SetPendingRemoval(true);
+				Target.SetUserInteractionEnabled(true);
 			}
 
 			internal void SnapTargetToFrame()
@@ -231,7 +231,7 @@ namespace BriroVia
 
 			internal void ShowAndReveal(bool f)
 			{
-				Target.SetPendingRemoval(true);
+				Target.SetUserInteractionEnabled(true);
 				RevealTarget.Object.State = "";
 				RevealTarget.UpdateImage();
 			}
@@ -418,7 +418,7 @@ namespace BriroVia
 
 				Owner.Emitter.Stop();
 				Owner.PuffTarget.Object.BoolValue(ResourceStrings.DecryptResourceString(24378), false);
-				Owner.Target.SetPendingRemoval(true);
+				Owner.Target.SetUserInteractionEnabled(true);
 			}
 		}
 
@@ -441,7 +441,7 @@ namespace BriroVia
 
 			internal void ShowTargetOnFinish(bool f)
 			{
-				Target.SetPendingRemoval(true);
+				Target.SetUserInteractionEnabled(true);
 			}
 		}
 

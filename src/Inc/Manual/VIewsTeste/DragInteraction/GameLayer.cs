@@ -166,7 +166,7 @@ namespace App.DragInteraction
             cui.AddSubview(Backdrop2);
             cui.AddSubview(Banner);
             cui.AddSubview(Backdrop);
-            Backdrop.SetPendingRemoval(false);
+            Backdrop.SetUserInteractionEnabled(false);
 
             cui.AnchorPoint = new CocosSharp.CCPoint(0.5f, 0.5f);
             ((CocosSharp.CCNode)Backdrop2).AnchorPoint = new CocosSharp.CCPoint(0.5f, 0.5f);

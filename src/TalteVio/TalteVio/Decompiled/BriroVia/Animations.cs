@@ -239,7 +239,7 @@ namespace BriroVia
 
 		public static void Mirror_init(ObjectView mirror)
 		{
-			mirror.SetPendingRemoval(false);
+			mirror.SetUserInteractionEnabled(false);
 			Mirror(mirror);
 		}
 	}

@@ -33,27 +33,27 @@ namespace App.DragInteraction
 				{
 					Owner.RightButton.SetOpacityValue(0f);
 				}
-				Owner.BottomButton.WritePendingRemoval(Owner.BottomButton.GetOpacityValue() != 0f);
-				Owner.RightButton.WritePendingRemoval(Owner.RightButton.GetOpacityValue() != 0f);
+				Owner.BottomButton.WriteUserInteractionEnabled(Owner.BottomButton.GetOpacityValue() != 0f);
+				Owner.RightButton.WriteUserInteractionEnabled(Owner.RightButton.GetOpacityValue() != 0f);
 				if (ResourceCache.GetShared().GetTileAt(Handle, 1 + Owner.Backdrop2.GetCount() / 2, 0) != null || Owner.Backdrop2.GetCurrentIndex() < Owner.Backdrop2.GetCount())
 				{
 					Owner.CenterButton.SetOpacityValue(1f);
-					Owner.CenterButton.WritePendingRemoval(true);
+					Owner.CenterButton.WriteUserInteractionEnabled(true);
 				}
 				else
 				{
 					Owner.CenterButton.SetOpacityValue(0f);
-					Owner.CenterButton.WritePendingRemoval(false);
+					Owner.CenterButton.WriteUserInteractionEnabled(false);
 				}
 				if (ResourceCache.GetShared().GetTileAt(Handle, -1, 0) != null || Owner.Backdrop2.GetCurrentIndex() > 0)
 				{
 					Owner.LeftButton.SetOpacityValue(1f);
-					Owner.LeftButton.WritePendingRemoval(true);
+					Owner.LeftButton.WriteUserInteractionEnabled(true);
 				}
 				else
 				{
 					Owner.LeftButton.SetOpacityValue(0f);
-					Owner.LeftButton.WritePendingRemoval(false);
+					Owner.LeftButton.WriteUserInteractionEnabled(false);
 				}
 				if (Handle.GetFrozen())
 				{
@@ -84,12 +84,12 @@ namespace App.DragInteraction
 					if (ReferenceEquals(r, Selected))
 					{
 						r.SetOpacityValue(1f);
-						r.SetPendingRemoval(true);
+						r.SetUserInteractionEnabled(true);
 					}
 					else
 					{
 						r.SetOpacityValue(0f);
-						r.SetPendingRemoval(false);
+						r.SetUserInteractionEnabled(false);
 					}
 					r.ApplyPosition(new CocosSharp.CCPoint(0f, 0f));
 					r.SetScaleXValue(1f);

@@ -36,7 +36,7 @@ namespace BriroVia
                     return;
                 if (Source.RoomView == null)
                     return;
-                Center.Target.SetPendingRemoval(true);
+                Center.Target.SetUserInteractionEnabled(true);
                 Center.Target.ApplyPosition(Center.Target.RoomView.ConvertPointFromView(Center.Target.GetPositionValue(), Center.Target.GetSuperview()));
                 Source.Drop(Center.Target);
                 RoomLayer.Instance.QueueObject(Source.Object);

@@ -20,7 +20,7 @@ namespace BriroVia
 			DHObject item = (DHObject)bag[0];
 			ObjectView objectView = view.FindObjectView(item);
 			objectView.SetHidden(true);
-			objectView.SetPendingRemoval(false);
+			objectView.SetUserInteractionEnabled(false);
 			for (int i = bag.Count; i < 8; i++)
 			{
 				ObjectView next = new ObjectView(item.Copy());
