@@ -7,7 +7,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    /// <summary>Reading the host's screen text and the app's log, for the tests of several issues.</summary>
+    /// <summary>Reading the host's screen text and the app's log, for the tests of several jobs.</summary>
     internal static class ScreenText
     {
         // The centre and size of a screen line ("... at (x,y) size wxh ...").

@@ -8,8 +8,8 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    /// <summary>Issue 13: the classes of the older version (AndroidActivity, BriroViaAppDelegate, StageLayer, SetupActivity).</summary>
-    public class Issue13Tests
+    /// <summary>The classes of the older version (AndroidActivity, BriroViaAppDelegate, StageLayer, SetupActivity).</summary>
+    public class OlderVersionTests
     {
         const string OlderLauncher = "BriroVia.AndroidActivity";
 

@@ -7,11 +7,11 @@ using static BriroVia.Tests.ScreenText;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 18: what the house data gives four jobs: the holders of room 900 let their top item be taken out, the
+    /// What the house data gives four jobs: the holders of room 900 let their top item be taken out, the
     /// beachball of the classroom hits with its sound, the ATM of the hall gives its card, and the room at column 202,
     /// row 99 opens when the remembered room is not in the house.
     /// </summary>
-    public class Issue18Tests
+    public class HouseDataTests
     {
         static bool OnTheFloor(List<string> screen, string image, int x)
         {

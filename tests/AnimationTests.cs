@@ -8,11 +8,11 @@ using static BriroVia.Tests.ScreenText;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 5: object animations (part A) through the host, on the objects of tools/house.d/50-issue5.py (rooms of
+    /// Object animations through the host, on the house data's objects (rooms of
     /// columns 50-59): the lift, the animations run once, every frame and on a tap, and the rules of the per-frame
     /// queue (inactive rooms skipped, a failing animation reported while the others go on).
     /// </summary>
-    public class Issue5Tests
+    public class AnimationTests
     {
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
 

@@ -9,11 +9,11 @@ using static BriroVia.Tests.ScreenText;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 4: rooms and touches through the host, on the objects of tools/house.d/10-issue4.py: taps (doors, an
+    /// Rooms and touches through the host, on the house data's objects: taps (doors, an
     /// action, a swing, a sound), drag and drop (surfaces, stacks, landing rules, pushing, the room edges), the arrows,
     /// entrances, the people bar, back, the notice dialog and a room of a sibling app.
     /// </summary>
-    public class Issue4Tests
+    public class RoomTests
     {
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
         const string Left = "tap 30 300\nwait 2\n";

@@ -11,8 +11,8 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    /// <summary>Issue 3: the house data, the plist library, loading; Play enters the first room; the parent button.</summary>
-    public class Issue3Tests
+    /// <summary>The house data, the plist library, loading; Play enters the first room; the parent button.</summary>
+    public class HouseTests
     {
         const string Play = "tap 824 568\nwait 2\n";
         const string Parent = "974 50";

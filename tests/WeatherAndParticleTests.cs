@@ -7,10 +7,10 @@ using Xunit;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 10: the weather and time-of-day panel and the particles, on the rooms of tools/house.d/A0-issue10.py: the
+    /// The weather and time-of-day panel and the particles, on the house data's rooms: the
     /// "weather" room (column 100; darkness, rain, snow, a window) and the "cookout" room (column 101; a barbecue).
     /// </summary>
-    public class Issue10Tests
+    public class WeatherAndParticleTests
     {
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
         // The panel (leftPanel) at the top left: its one button opens it; open, it shows the day row and the night

@@ -6,10 +6,10 @@ using static BriroVia.Tests.ScreenText;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 8: interactions between objects and dressing up, through the host, on the rooms of
-    /// tools/house.d/80-issue8.py (columns 80..86). A dragged object under 100 high rides 45 above the finger.
+    /// Interactions between objects and dressing up, through the host, on the house data's rooms
+    /// of columns 80..86. A dragged object under 100 high rides 45 above the finger.
     /// </summary>
-    public class Issue8Tests
+    public class InteractionTests
     {
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
 

@@ -5,10 +5,10 @@ using static BriroVia.Tests.ScreenText;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 17: coming back to the app from the launcher (the activity resumes, the game comes to the foreground and
+    /// Coming back to the app from the launcher (the activity resumes, the game comes to the foreground and
     /// each delegate undoes what leaving did), and a drag that takes its time (the fork picks food from the pot).
     /// </summary>
-    public class Issue17Tests
+    public class ForegroundAndSlowDragTests
     {
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
 

@@ -7,10 +7,10 @@ using Xunit;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 9: holders, custom drags, physics and drawing, through the host on the rooms of
-    /// /work/tools/house.d/90-issue9.py (columns 90-93: holders, custom drags, the board, physics).
+    /// Holders, custom drags, physics and drawing, through the host on the house data's rooms
+    /// (columns 90-93: holders, custom drags, the board, physics).
     /// </summary>
-    public class Issue9Tests
+    public class HolderDragAndDrawingTests
     {
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
         const string Right = "tap 994 300\nwait 2\n";

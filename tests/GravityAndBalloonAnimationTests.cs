@@ -8,12 +8,12 @@ using static BriroVia.Tests.ScreenText;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 6: object animations (part B) through the host, on the objects of tools/house.d/60-issue6.py (rooms of
-    /// columns 60-64). Part A's tests cover the dispatch and the queue; here the rule of Animations.Gravity that the
+    /// More object animations through the host, on the house data's objects (rooms of
+    /// columns 60-64). AnimationTests cover the dispatch and the queue; here the rule of Animations.Gravity that the
     /// physics job rests on (a falling object bounces on a bounceable surface with the bounce sound and comes to rest
     /// on it), and the balloon tied to its weight (Animations.Balloon: its string, drawn in front of the weight).
     /// </summary>
-    public class Issue6Tests
+    public class GravityAndBalloonAnimationTests
     {
         static int Number(string line, string pattern)
         {

@@ -6,11 +6,11 @@ using static BriroVia.Tests.ScreenText;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 7: object animations, part C, through the host on the objects of tools/house.d/70-issue7.py: the rules
+    /// More object animations, through the host on the house data's objects: the rules
     /// of these files that a job rests on and no other test covers (the arrows to the other locations and the
     /// stores' darkness, the smoke puffs).
     /// </summary>
-    public class Issue7Tests
+    public class ArrowAndSmokeAnimationTests
     {
         const string Play = "wait 2\ntap 824 568\nwait 2\n";
 

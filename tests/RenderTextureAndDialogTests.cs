@@ -6,10 +6,10 @@ using static BriroVia.Tests.ScreenText;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 16: what is drawn into a render texture shows on the screen (the TV's video in its cascaded view, the
+    /// What is drawn into a render texture shows on the screen (the TV's video in its cascaded view, the
     /// clothes in a person's picture), and an open dialog takes the touches.
     /// </summary>
-    public class Issue16Tests
+    public class RenderTextureAndDialogTests
     {
         // The hall's TV (a cascaded view of 160x120) on, three looks at it while it plays, then off: its video frames
         // (NativeCamera stand-in: black over one more top row each frame) show, then nothing.

@@ -11,13 +11,12 @@ using static BriroVia.Tests.ScreenText;
 namespace BriroVia.Tests
 {
     /// <summary>
-    /// Issue 12: the autosave and the load at start (through the app's own provider), the setup reply to the other
+    /// The autosave and the load at start (through the app's own provider), the setup reply to the other
     /// apps, a room opened from another app's link, the logs and crash reports, the install ping and the news banner.
     /// </summary>
-    public class Issue12Tests
+    public class SaveAndSetupTests
     {
-        // The rooms i12_left (column 120) and i12_right (121); a block on the floor of i12_left
-        // (house data: /work/tools/house.d/C0-issue12.py).
+        // The rooms i12_left (column 120) and i12_right (121); a block on the floor of i12_left.
         const string Play = "wait 2\ntap 824 568\nwait 3\n";
         const string MoveBlock = "drag 430 720 700 720\nwait 1\n";
         const string Right = "tap 994 300\nwait 3\n";

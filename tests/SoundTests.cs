@@ -9,11 +9,11 @@ using static BriroVia.Tests.ScreenText;
 
 namespace BriroVia.Tests
 {
-    /// <summary>Issue 11: sound and music, the microphone announcement, the TV video.</summary>
-    public class Issue11Tests
+    /// <summary>Sound and music, the microphone announcement, the TV video.</summary>
+    public class SoundTests
     {
         // Play, then the classroom's bell, the arrows to the hall (right) and from it back (left), the corridor's
-        // microphone and the hall's TV (house data: /work/tools/house.d/60-issue11.py).
+        // microphone and the hall's TV.
         const string Play = "wait 2\ntap 824 568\nwait 3\n";
         const string Bell = "tap 190 640\n";
         const string Right = "tap 994 300\n";
