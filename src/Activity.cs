@@ -23,7 +23,7 @@ using Android.Text;
 using System.Globalization;
 using Object = Java.Lang.Object;
 using Utils = Randomness.AppUtilities;
-using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
+using DHHouse = GameData.ResourceCache;
 using StartViewController = GameScreens.MainScreen;
 using Animator = App.Animation.AnimationQueue;
 

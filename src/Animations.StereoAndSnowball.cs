@@ -11,7 +11,7 @@ using Music;
 using Nodes;
 using Randomness;
 using Sprites2;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

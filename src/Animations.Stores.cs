@@ -5,7 +5,7 @@ using Localization;
 using Randomness;
 using ExtensionMethods;
 using GameItems;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Nodes;
 using AnimationOptions;
 using Collections2;

@@ -8,7 +8,7 @@ using Randomness;
 using Collections2;
 using GameItems;
 using Nodes;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Audio;
 using Localization;
 

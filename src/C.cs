@@ -9,7 +9,7 @@ using PointModels;
 using Localization;
 using Randomness;
 using Fetchers;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Serialization;
 
 namespace BriroVia

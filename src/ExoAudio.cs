@@ -4,7 +4,7 @@ namespace ExoAudio {
     using Com.Google.Android.Exoplayer2.Trackselection;
     using Com.Google.Android.Exoplayer2.Source;
     using Com.Google.Android.Exoplayer2.Upstream;
-    using UccuobJueCRamR7FGBS;
+    using GameData;
     using Localization;
     using Randomness;
     using AudioPlayback4;

@@ -4,7 +4,7 @@ using CocosSharp;
 using BriroVia;
 using ExtensionMethods;
 using Nodes;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Sprites2;
 using GameObjects;
 using TouchInput;

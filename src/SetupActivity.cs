@@ -7,7 +7,7 @@ using Android.OS;
 using Android.Util;
 using Microsoft.AppCenter.Analytics;
 using Utils = Randomness.AppUtilities;
-using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
+using DHHouse = GameData.ResourceCache;
 
 namespace BriroVia
 {

@@ -1,6 +1,6 @@
 using System;
 using App.Animation;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using ExtensionMethods;
 using Localization;

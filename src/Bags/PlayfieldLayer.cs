@@ -59,7 +59,7 @@ namespace Bags
 		public Room2 GetObjectIndex() => Model;
 		public Room2 GetObjectStore() => Model;
 		public Room2 Player() => Model;
-		public Room2 t8sTpBURDi() => Model;
+		public Room2 GetModel() => Model;
 
 		public bool IsPaused
 		{
@@ -135,7 +135,7 @@ namespace Bags
 		public ObjectView GetViewFor(DHObject obj) => FindViewForObject(obj);
 		public ObjectView ImageView(DHObject obj) => FindViewForObject(obj);
 		public ObjectView AudioForObject(DHObject obj) => FindViewForObject(obj);
-		public ObjectView ott6R7Eb10(DHObject obj) => FindViewForObject(obj);
+		public ObjectView ViewOfObject(DHObject obj) => FindViewForObject(obj);
 
 		public ObjectView GetViewByName(string name)
 		{
@@ -190,7 +190,7 @@ namespace Bags
 		public ObjectView CreateImageView(string name) => GetViewByName(name);
 		public ObjectView CreateNewObject(string name) => GetViewByName(name);
 		public ObjectView tryGetSecond(string name) => GetViewByName(name);
-		public ObjectView sMc6cmhKoQ(string name) => GetViewByName(name);
+		public ObjectView ViewNamed(string name) => GetViewByName(name);
 
 		public ObjectView FindFirstViewNamed(string name)
 		{
@@ -343,7 +343,7 @@ namespace Bags
 		public AudioPlayer GetOnMapObjectView(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
 		public AudioPlayer PlayRoomSound(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
 		public AudioPlayer PlayAnimation(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
-		public AudioPlayer eSs6nPxawQ(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
+		public AudioPlayer PlayNamedSound(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
 		public AudioPlayer SoundPlay(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
 		public AudioPlayer PlaySystem(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
 		public AudioPlayer PerformSelector(string name, bool skipIfPlaying) => GetOrLoadSound(name, skipIfPlaying);
@@ -436,7 +436,7 @@ namespace Bags
 		public void AddObjectView(ObjectView view) => AddChildView(view);
 		public void AddView(ObjectView view) => AddChildView(view);
 		public void addSubview(ObjectView view) => AddChildView(view);
-		public void oBQ69FjKC9(ObjectView view) => AddChildView(view);
+		public void AddChildObjectView(ObjectView view) => AddChildView(view);
 
 		public SoundPlayer CreateAnimator(string path)
 		{

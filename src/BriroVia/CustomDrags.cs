@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using Collections2;
 using ExtensionMethods;

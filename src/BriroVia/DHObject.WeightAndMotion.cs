@@ -2,7 +2,7 @@ using System;
 using System.Text;
 using ExtensionMethods;
 using Movement;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using GameItems;
 
 namespace BriroVia {

@@ -1,6 +1,6 @@
 using Box2D.Dynamics;
 using CocosSharp;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using ExtensionMethods;
 using GeometryModels;
 using Localization;

@@ -17,7 +17,7 @@ using System.Runtime.CompilerServices;
 using System.Numerics;
 using AnimationOptions;
 using Bags;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Collections2;
 using Dictionaries;
 using Game;

@@ -6,7 +6,7 @@ using Android.Media;
 using System.Reflection;
 using App.Animation;
 using Bags;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using ExtensionMethods;
 using Game;
 using Localization;

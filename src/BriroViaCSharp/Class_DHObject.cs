@@ -1,5 +1,5 @@
 using System;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Collections2;
 using Dictionaries;
 using Drawing;

@@ -2,7 +2,7 @@ using Box2D.Collision;
 using Box2D.Common;
 using Box2D.Dynamics;
 using Box2D.Dynamics.Joints;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using Input.Touch;
 using Localization;

@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 
 using CocosSharp;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Collections2;
 using Dictionaries;
 using Frames;

@@ -1,4 +1,4 @@
-namespace NnZSmyywIWrWtpdM7pk
+namespace ButtonAlignment
 {
 	/// <summary>How a button's image is fitted to it.</summary>
 	internal enum AlignmentMode

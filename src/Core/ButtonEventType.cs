@@ -1,4 +1,4 @@
-namespace N0L2ngytema2ODqLiKc
+namespace ButtonEvents
 {
 	/// <summary>The touch events a button answers.</summary>
 	internal enum ButtonEventType

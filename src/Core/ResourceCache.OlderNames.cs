@@ -2,7 +2,7 @@ using System;
 using App.DragInteraction;
 using CocosSharp;
 
-namespace UccuobJueCRamR7FGBS
+namespace GameData
 {
 	/// <summary>
 	/// The older version's names for the house and its store (its DHHouse), pointed at this class's own members:

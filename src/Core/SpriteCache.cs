@@ -51,6 +51,6 @@ namespace GameObjects
 
 		public CCSize GetTextureSize() => GetSize();
 
-		public CCSize qbehrCRamR() => GetSize();
+		public CCSize GetPixelSize() => GetSize();
 	}
 }

@@ -16,7 +16,7 @@ namespace Input3
 		{
 			foreach (ValueFactory value in values)
 			{
-				vx8JUG0O5A(value);
+				Add(value);
 			}
 		}
 
@@ -32,19 +32,19 @@ namespace Input3
 
 		public ValueFactory GetTracker() => GetTouch();
 
-		public ValueFactory jEmJCCV4MW() => GetTouch();
+		public ValueFactory GetAnyTouch() => GetTouch();
 
 		/// <summary>Adds a value once.</summary>
-		public void vx8JUG0O5A(ValueFactory value)
+		public void Add(ValueFactory value)
 		{
-			if (value != null && !DlDJRxFCD6(value))
+			if (value != null && !Contains(value))
 			{
 				items.Add(value);
 			}
 		}
 
 		/// <summary>Whether the set holds the value.</summary>
-		public bool DlDJRxFCD6(ValueFactory value)
+		public bool Contains(ValueFactory value)
 		{
 			return items.Contains(value);
 		}

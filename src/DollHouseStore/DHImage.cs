@@ -2,7 +2,7 @@ using System;
 using Xamarin.Essentials;
 using CocosSharp;
 using Utils = Randomness.AppUtilities;
-using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
+using DHHouse = GameData.ResourceCache;
 
 namespace BriroVia
 {

@@ -6,7 +6,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Xamarin.Essentials;
 using Utils = Randomness.AppUtilities;
-using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
+using DHHouse = GameData.ResourceCache;
 using DHView = Nodes.UiView;
 using DHButton = TouchInput.TouchSprite;
 using FakeTouch = Input.Touch.TouchTracker;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using CocosSharp;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Game.Rooms;
 using Localization;
 using Nodes;

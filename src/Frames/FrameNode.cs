@@ -133,7 +133,7 @@ namespace Frames {
 		public void SetDepth (int a) => SetLayer(a);
 		public void SetDrawOrder (int a) => SetLayer(a);
 		public void SetMode (int a) => SetLayer(a);
-		public void riEHubBpqT (int a) => SetLayer(a);
+		public void SetLayerOrder (int a) => SetLayer(a);
 		public int GetDepth () => GetLayer();
 		public int GetZIndex () => GetLayer();
 		public int GetMarkerId () => GetLayer();
@@ -244,7 +244,7 @@ public FrameNode ()
 			return AnchorPoint;
 		}
 		public void SetAnchorPoint (CCPoint a) => SetAnchor(a);
-		public void YkT6QLnM0V (CCPoint a) => SetAnchor(a);
+		public void SetAnchorAt (CCPoint a) => SetAnchor(a);
 		public void ChangeAnchor (CCPoint a) => SetAnchor(a);
 		public CCPoint GetAnchorPoint () => GetAnchor();
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Reflection;
 using App.Animation;
 using Audio;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Interactive;
 using Nodes;
 using Randomness;

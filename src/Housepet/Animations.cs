@@ -39,7 +39,7 @@ namespace BriroVia
             var image=rope_start.Object.String(ResourceStrings.DecryptResourceString(18378));
             if (image==null)
                 image=rope_start.Object.String(ResourceStrings.DecryptResourceString(5206));
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount()<2 && image.IsEqualToString(ResourceStrings.DecryptResourceString(18390))) {
+            if (GameData.ResourceCache.GetDefaultCount()<2 && image.IsEqualToString(ResourceStrings.DecryptResourceString(18390))) {
                 image=ResourceStrings.DecryptResourceString(18422);
                 count/=2;
             }
@@ -207,7 +207,7 @@ namespace BriroVia
             if (names==null) {
                 names=new ParticleEmitter(CGRect.Make(-90,-166,350,380));
                 room.AddSubview(names);
-                if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount()!=0) {
+                if (GameData.ResourceCache.GetDefaultCount()!=0) {
                     names.StartAtParticle(new CCPoint(10,10),typeof(ParticleView), 60, 3.0f, ResourceStrings.DecryptResourceString(14404));
                 }
                 else {

@@ -4,7 +4,7 @@ using ExtensionMethods;
 using Localization;
 using Nodes;
 using Randomness;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using CocosSharp;
 using ExtensionMethods;
 using Localization;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

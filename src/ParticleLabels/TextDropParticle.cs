@@ -19,7 +19,7 @@ namespace ParticleLabels
 
             this.Position = new CocosSharp.CCPoint(this.start.X + Randomness.AppUtilities.NextRandomNumber() % 5, this.start.Y);
 
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount() > 0)
+            if (GameData.ResourceCache.GetDefaultCount() > 0)
             {
                 this.Bounds = new BriroVia.CGRect(0f, 0f, 14f, this.vector_y + 14f);
             }

@@ -30,7 +30,7 @@ namespace Timestamps
 			return ToDateTime();
 		}
 
-		public DateTime gXEeNB473t()
+		public DateTime GetDateTime()
 		{
 			return ToDateTime();
 		}

@@ -192,7 +192,7 @@ namespace GameItems
 			return Unwrap();
 		}
 
-		public object EosJtNjyqq()
+		public object GetUnwrapped()
 		{
 			return Unwrap();
 		}

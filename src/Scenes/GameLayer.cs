@@ -24,7 +24,7 @@ using Sprites2;
 
 using TouchInput;
 
-using WAEG6ZeT0MPTEfonVPs;
+using SlotViews;
 
 namespace App.DragInteraction
 {

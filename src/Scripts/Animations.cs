@@ -10,7 +10,7 @@ using Nodes;
 using AnimationOptions;
 using Collections2;
 using Timestamps;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

@@ -16,7 +16,7 @@ namespace ScrollingParticles
             Vector_y = Randomness.AppUtilities.NextRandomNumber() % 4 + 1;
 
             this.Position = new CCPoint(start.X + Randomness.AppUtilities.NextRandomNumber() % 10, start.Y);
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount() > 0)
+            if (GameData.ResourceCache.GetDefaultCount() > 0)
             {
                 Bounds = new CGRect(0, 0, 14, 14 + vector_y);
             }

@@ -15,7 +15,7 @@ namespace SmallWindParticles
         public override void Reset()
         {
             base.Reset();
-            this.Position = new CCPoint((float)(Randomness.AppUtilities.NextRandomNumber() % ((int)emitter.RoomView().t8sTpBURDi().MGWP2kmXrV() + 200)), 1);
+            this.Position = new CCPoint((float)(Randomness.AppUtilities.NextRandomNumber() % ((int)emitter.RoomView().GetModel().GetRoomWidth() + 200)), 1);
             Bounds = BriroVia.CGRect.Make(0, 0, Bounds.size.Width * 0.5f, Bounds.size.Height * 0.5f);
         }
 

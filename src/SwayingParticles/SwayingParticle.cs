@@ -19,10 +19,10 @@ namespace SwayingParticles
         {
             base.Reset();
 
-            this.Position = new CCPoint((float)(Randomness.AppUtilities.NextRandomNumber() % ((int)emitter.RoomView().t8sTpBURDi().MGWP2kmXrV() + 200)), 1);
+            this.Position = new CCPoint((float)(Randomness.AppUtilities.NextRandomNumber() % ((int)emitter.RoomView().GetModel().GetRoomWidth() + 200)), 1);
 
             float size;
-            if (ExtensionMethods.MyExtensions.BoolValue(Emitter.RoomView().t8sTpBURDi().PJylQ7RmB4()[Localization.ResourceStrings.DecryptResourceString(5512)]))
+            if (ExtensionMethods.MyExtensions.BoolValue(Emitter.RoomView().GetModel().GetRoomProperties()[Localization.ResourceStrings.DecryptResourceString(5512)]))
             {
                 size = Randomness.AppUtilities.NextRandomNumber() % 40 / 20.0f;
             }

@@ -6,9 +6,9 @@ namespace BriroVia
     {
         public static void AnimateCarRoomLight(ObjectView car)
         {
-            var f = car.RoomView.eSs6nPxawQ(Localization.ResourceStrings.DecryptResourceString(12708), true);
+            var f = car.RoomView.PlayNamedSound(Localization.ResourceStrings.DecryptResourceString(12708), true);
             f.Position = car.Object.Value(Localization.ResourceStrings.DecryptResourceString(15352));
-            f.lthojbeMH5(true);
+            f.SetLoop(true);
             var n = f.Volume;
             if (car.Object.Bool(Localization.ResourceStrings.DecryptResourceString(12152)))
             {

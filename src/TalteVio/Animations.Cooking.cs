@@ -216,7 +216,7 @@ namespace BriroVia
 
         public static void Waterfall(ObjectView fire)
         {
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount() == 0)
+            if (GameData.ResourceCache.GetDefaultCount() == 0)
             {
                 return;
             }
@@ -249,7 +249,7 @@ namespace BriroVia
 
             view.AddSubview(particle2);
 
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount() > 1)
+            if (GameData.ResourceCache.GetDefaultCount() > 1)
             {
                 particle2.StartAtParticle(new CCPoint(1024, 768),
                     typeof(SpreadingParticles.SpreadingParticle), 25, 0.01f, null);

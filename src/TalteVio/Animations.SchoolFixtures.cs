@@ -7,7 +7,7 @@ using CocosSharp;
 
 using AnimationOptions;
 using Audio;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Collections2;
 using ExtensionMethods;
 using Music;

@@ -14,7 +14,7 @@ using Timestamps;
 using Notifications;
 using Localization;
 using Randomness;
-using UccuobJueCRamR7FGBS;
+using GameData;
 namespace BriroVia
 {
 	// This is a class reposible for all objects in the game.

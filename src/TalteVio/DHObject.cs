@@ -10,7 +10,7 @@ using GeometryModels;
 using Interactive;
 using Notifications;
 using Fetchers;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Flags;
 using static Localization.ResourceStrings;
 

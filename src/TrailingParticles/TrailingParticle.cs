@@ -14,7 +14,7 @@ namespace TrailingParticles
             start = origin;
             Emitter = particleEmitter;
 
-            if(UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount() > 0)
+            if(GameData.ResourceCache.GetDefaultCount() > 0)
             {
                 Alpha = 0.6f;
             }

@@ -1,7 +1,7 @@
 using BriroVia;
 using Nodes;
 
-namespace WAEG6ZeT0MPTEfonVPs
+namespace SlotViews
 {
 class SequenceState : UiView
 {

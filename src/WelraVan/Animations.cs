@@ -217,7 +217,7 @@ namespace BriroVia
                 return;
             }
             objectView.PlaySound();
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount() == 0)
+            if (GameData.ResourceCache.GetDefaultCount() == 0)
             {
                 return;
             }
@@ -286,7 +286,7 @@ namespace BriroVia
 
         public static void Candle(ObjectView candle)
         {
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount() == 0)
+            if (GameData.ResourceCache.GetDefaultCount() == 0)
             {
                 return;
             }

@@ -19,7 +19,7 @@ namespace WindParticles
         {
             base.Reset();
 
-            this.Position = new CCPoint((float)(Randomness.AppUtilities.NextRandomNumber() % ((int)emitter.RoomView().t8sTpBURDi().MGWP2kmXrV() + 400)), 1);
+            this.Position = new CCPoint((float)(Randomness.AppUtilities.NextRandomNumber() % ((int)emitter.RoomView().GetModel().GetRoomWidth() + 400)), 1);
 
             float size = Randomness.AppUtilities.NextRandomNumber() % 20 / 12.0f;
             size += 0.5f;
@@ -38,7 +38,7 @@ namespace WindParticles
 
         public override void Update()
         {
-            bool isRecording = UccuobJueCRamR7FGBS.ResourceCache.GetIsRecording();
+            bool isRecording = GameData.ResourceCache.GetIsRecording();
             if(isRecording)
             {
                 Alpha *= 0.95f;
@@ -62,7 +62,7 @@ namespace WindParticles
             float verticalFactor = isRecording ? 2 : 1;
             this.Position = new CCPoint(this.Position.X + sway + vector_x * horizontalFactor, this.Position.Y + vector_y * verticalFactor);
 
-            this.Visible = (this.Position.X > 100 && this.PositionX - 100 < emitter.RoomView().t8sTpBURDi().MGWP2kmXrV());
+            this.Visible = (this.Position.X > 100 && this.PositionX - 100 < emitter.RoomView().GetModel().GetRoomWidth());
         }
     }
 }

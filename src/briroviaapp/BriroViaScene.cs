@@ -18,7 +18,7 @@ using Microsoft.AppCenter;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Utils = Randomness.AppUtilities;
-using DHHouse = UccuobJueCRamR7FGBS.ResourceCache;
+using DHHouse = GameData.ResourceCache;
 using DHView = Nodes.UiView;
 using DollHouseViewController = App.DragInteraction.GameLayer;
 using StartViewController = GameScreens.MainScreen;

@@ -1,4 +1,4 @@
-namespace UccuobJueCRamR7FGBS {
+namespace GameData {
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -327,8 +327,8 @@ return cachedSize;
 String extension = Path . GetExtension(path);
 if (!ExtensionMethods . MyExtensions . IsEqualToString(extension,ResourceStrings . DecryptResourceString(11860))) {
 SpriteCache sprite = LoadResource(path);
-imageSizeCache[path] = sprite.qbehrCRamR();
-return sprite.qbehrCRamR();
+imageSizeCache[path] = sprite.GetPixelSize();
+return sprite.GetPixelSize();
 }
 Stream stream = AppUtilities . OpenAssetStream(ResourceStrings . DecryptResourceString(35510) + path);
 if (stream == null) {
@@ -361,7 +361,7 @@ imageSizeCache[path] = size;
 return size;
 }
 SpriteCache fallback = LoadResource(path);
-return fallback.qbehrCRamR();
+return fallback.GetPixelSize();
 }
 
 private static Boolean MatchBytes(Byte[] data,Int32 offset,Byte[] pattern,Int32 length) {

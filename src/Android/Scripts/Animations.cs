@@ -1,7 +1,7 @@
 using System;
 using App.Animation;
 using Audio;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using Collections2;
 using ExtensionMethods;

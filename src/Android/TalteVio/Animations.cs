@@ -1,5 +1,5 @@
 using App.Animation;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using ExtensionMethods;
 using Game;

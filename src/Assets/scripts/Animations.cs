@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using CocosSharp;
 using App.Animation;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Collections2;
 using ExtensionMethods;
 using Nodes;

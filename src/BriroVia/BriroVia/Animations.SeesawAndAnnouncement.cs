@@ -9,7 +9,7 @@ using CocosSharp;
 using NAudio.Wave;
 using RainParticles;
 using Randomness;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using RingBuffers;
 
 namespace BriroVia

@@ -1,7 +1,7 @@
 using Audio;
 using Audio2;
 using Bags;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using Input.Touch;
 using Localization;

@@ -8,7 +8,7 @@ using GameObjects;
 using Localization;
 using Nodes;
 using Randomness;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

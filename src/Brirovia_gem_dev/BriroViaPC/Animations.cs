@@ -6,7 +6,7 @@ using ExtensionMethods;
 using Localization;
 using Nodes;
 using Randomness;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

@@ -8,7 +8,7 @@ using Microsoft.AppCenter.Analytics;
 using BriroVia;
 using Randomness;
 
-namespace UccuobJueCRamR7FGBS {
+namespace GameData {
 internal partial class ResourceCache
 {
     public static bool RestoreHouseFromDiff()

@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 using App.Animation;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using Interactive;
 using Localization;

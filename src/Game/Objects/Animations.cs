@@ -7,7 +7,7 @@ using Randomness;
 using Nodes;
 using Audio;
 using Localization;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

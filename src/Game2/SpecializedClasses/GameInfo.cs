@@ -8,7 +8,7 @@ using Game.Rooms;
 using Localization;
 using Randomness;
 
-namespace UccuobJueCRamR7FGBS
+namespace GameData
 {
     partial class ResourceCache
     {

@@ -4,7 +4,7 @@ using ExtensionMethods;
 using Randomness;
 using Notifications;
 using Localization;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Collections2;
 
 namespace BriroVia

@@ -14,7 +14,7 @@ using BriroVia;
 using Localization;
 using Randomness;
 
-namespace UccuobJueCRamR7FGBS
+namespace GameData
 {
     partial class ResourceCache
     {

@@ -3,7 +3,7 @@ using ExtensionMethods;
 using System;
 using Nodes;
 using Bags;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Timestamps;
 
 using Randomness;

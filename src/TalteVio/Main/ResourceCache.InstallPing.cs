@@ -1,4 +1,4 @@
-namespace UccuobJueCRamR7FGBS {
+namespace GameData {
     using System;
     using System.Net;
     using System.Runtime.CompilerServices;

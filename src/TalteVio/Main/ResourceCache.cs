@@ -14,7 +14,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading;
 
-namespace UccuobJueCRamR7FGBS
+namespace GameData
 {
     internal partial class ResourceCache
     {

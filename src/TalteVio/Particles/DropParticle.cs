@@ -19,7 +19,7 @@ namespace App.Drops
             Emitter.ParentObjectView.Object.NumberValue("deep_scene", a);
             Emitter.Max_particles = (int)(a / 10) + 1;
 
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount() == 0)
+            if (GameData.ResourceCache.GetDefaultCount() == 0)
                 Emitter.Max_particles = Emitter.Max_particles / 3 + 1;
 
             if (Emitter.Max_particles == 1)
@@ -49,7 +49,7 @@ namespace App.Drops
             }
             while (Emitter.ParentObjectView.IsTransparentAtXAndY((int)Position.X, (int)Position.Y) && b-- > 0);
 
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetDefaultCount() > 0)
+            if (GameData.ResourceCache.GetDefaultCount() > 0)
                 Bounds = new BriroVia.CGRect(0, 0, 11, vector_y + 11);
 
             Update();

@@ -183,7 +183,7 @@ namespace BriroVia {
                 return false;
             }
 
-            var cache = UccuobJueCRamR7FGBS.ResourceCache.GetInstance();
+            var cache = GameData.ResourceCache.GetInstance();
 
             int roomY = (int)door.Object.Value(Localization.ResourceStrings.DecryptResourceString(12116));
             int offsetY = (int)door.Object.Value(Localization.ResourceStrings.DecryptResourceString(12030));
@@ -205,7 +205,7 @@ namespace BriroVia {
 
             var p = cache.GetTileAt(door.Object.Room, roomX, roomY);
 
-            if (p.GetRoomName() != null && !UccuobJueCRamR7FGBS.ResourceCache.GetFlagValue(p.GetRoomName(), true)){
+            if (p.GetRoomName() != null && !GameData.ResourceCache.GetFlagValue(p.GetRoomName(), true)){
                 Randomness.AppUtilities.InitializeLogging("CREATE ROOM ERROR" + p.GetRoomName());
                 return false;
             }
@@ -232,7 +232,7 @@ namespace BriroVia {
                 return true;
             }
 
-            UccuobJueCRamR7FGBS.ResourceCache.GetCurrentHandler().LoadRoom(p, (int)door.Object.Value("room_1"), false);
+            GameData.ResourceCache.GetCurrentHandler().LoadRoom(p, (int)door.Object.Value("room_1"), false);
 
             Nodes.UiView.AnimateWithCompletion(0.3, new Action(remove.RaiseToTop), new Action<bool>(remove.OnRemoved));
 

@@ -42,7 +42,7 @@ namespace BouncingScroll
 
         public override void TouchesMoved(TouchEvent touch)
         {
-            TouchTracker tracker = touch.jEmJCCV4MW() as TouchTracker;
+            TouchTracker tracker = touch.GetAnyTouch() as TouchTracker;
             var p0 = tracker.GetLocalTouchPoint(this);
             var p1 = tracker.GetPreviousLocalPoint(this);
             float c = p0.X - p1.X, d = p0.Y - p1.Y;

@@ -39,7 +39,7 @@ namespace BriroVia
                     return 0f;
 
                 if (h.Object.Center.X - deltax + 11f < next.Object.Center.X)
-                    h.RoomView.eSs6nPxawQ(ResourceStrings.DecryptResourceString(34190), false);
+                    h.RoomView.PlayNamedSound(ResourceStrings.DecryptResourceString(34190), false);
 
                 delta2 = h.Object.Center.X + margin - next.Object.Center.X;
                 next.Object.Center = new CCPoint(next.Object.Center.X + delta2, next.Object.Center.Y);
@@ -67,7 +67,7 @@ namespace BriroVia
                     return 0f;
 
                 if (h.Object.Center.X - deltax - margin - 1f > k.Object.Center.X)
-                    h.RoomView.eSs6nPxawQ(ResourceStrings.DecryptResourceString(34190), false);
+                    h.RoomView.PlayNamedSound(ResourceStrings.DecryptResourceString(34190), false);
 
                 delta2 = h.Object.Center.X - margin - k.Object.Center.X;
                 k.Object.Center = new CCPoint(k.Object.Center.X + delta2, k.Object.Center.Y);
@@ -131,15 +131,15 @@ namespace BriroVia
                     o.ApplyPosition(new CCPoint(o.GetPositionValue().X, o.GetPositionValue().Y + o.Object.Height / 2f));
                     o.Object.Held_by.DropFrom(o.Object, "hooks");
                     o.Object.StartMoving();
-                    o.RoomView.oBQ69FjKC9(o);
-                    o.attachment.riEHubBpqT(200000);
-                    o.attachment.YkT6QLnM0V(new CCPoint(0.5f, 0.5f));
+                    o.RoomView.AddChildObjectView(o);
+                    o.attachment.SetLayerOrder(200000);
+                    o.attachment.SetAnchorAt(new CCPoint(0.5f, 0.5f));
                     o.Object.Center = o.GetSuperview().ConvertPointFromView(new CCPoint(tj.X, tj.Y - 30f), from);
                     o.ApplyPosition(o.Object.Center);
                     UiView.AnimateInternal(0.2, 0d, EaseType.EaseOut, state.ScaleUp, null);
                     o.Object.StringValue("hanger_rail_side", null);
                     o.Object.StringValue(ResourceStrings.DecryptResourceString(11404), null);
-                    o.RoomView.eSs6nPxawQ(ResourceStrings.DecryptResourceString(31876), true);
+                    o.RoomView.PlayNamedSound(ResourceStrings.DecryptResourceString(31876), true);
                 }
             }
 
@@ -187,20 +187,20 @@ namespace BriroVia
             to_destroy.ObjectValue("drop_timestamp", DateTime.UtcNow);
 
             var destroyed = new ObjectView(to_destroy);
-            dispenser.RoomView.oBQ69FjKC9(destroyed);
-            dispenser.RoomView.t8sTpBURDi().CdvPoFUAH4(to_destroy);
+            dispenser.RoomView.AddChildObjectView(destroyed);
+            dispenser.RoomView.GetModel().AddRoomObject(to_destroy);
             dispenser.Hold(destroyed, "hand");
 
             dispenser.PlaySound();
 
-            l = o.RoomView.t8sTpBURDi().UgmPThSVt5(o.Object.Name);
+            l = o.RoomView.GetModel().FindObjectsNamed(o.Object.Name);
             l.Sort(DateComparer.Default.CompareDateValues);
             if (l.Count <= 7)
                 return false;
 
             var p = new ItemDropState();
             var r = l[1];
-            p.View = o.RoomView.ott6R7Eb10(r);
+            p.View = o.RoomView.ViewOfObject(r);
             if (p.View != null)
                 UiView.AnimateWithCompletion(0.5, p.ResetAndDestroy, p.DestroyView);
             else
@@ -215,7 +215,7 @@ namespace BriroVia
             o = (ObjectView)touch.TargetNode;
             if (touch.State() == TouchPhase.TouchPhase.Began)
             {
-                knob = o.RoomView.sMc6cmhKoQ("knob");
+                knob = o.RoomView.ViewNamed("knob");
 
                 if (knob != null)
                 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using App.Animation;
 using AnimationOptions;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Collections2;
 using Game;
 using GameItems;

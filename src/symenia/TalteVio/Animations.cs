@@ -19,7 +19,7 @@ namespace BriroVia
             GameItems.ValueFactory extObj;
             Audio.AudioPlayer sound;
 
-            if (!UccuobJueCRamR7FGBS.ResourceCache.GetFlagValue(ResourceStrings.DecryptResourceString(5138), false))
+            if (!GameData.ResourceCache.GetFlagValue(ResourceStrings.DecryptResourceString(5138), false))
             {
                 car.RemoveFromSuperview();
                 return;

@@ -3,7 +3,7 @@ using CocosSharp;
 using Nodes;
 using Randomness;
 using Localization;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia {
 	partial class Interactions {

@@ -4,7 +4,7 @@ using CocosSharp;
 using System.Timers;
 using App.Animation;
 using Audio;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using ExtensionMethods;
 using Localization;
 using Music;

@@ -1,5 +1,5 @@
 using CocosSharp;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using ExtensionMethods;
 using Localization;
 using Randomness;

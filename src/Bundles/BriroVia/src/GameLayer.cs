@@ -9,7 +9,7 @@ using Game.Rooms;
 using Input.Touch;
 using Localization;
 using Randomness;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace App.DragInteraction
 {

@@ -1,6 +1,6 @@
 using Android.Graphics;
 using CameraFrames;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using Display2;
 using Frames;

@@ -148,7 +148,7 @@ namespace Game.Rooms
 		}
 
 		// the room's z: how far the room sits off its row, and how far its floor is raised
-		public float vKalytYlVK() => GetNumber();
+		public float GetRoomZ() => GetNumber();
 
 		public float GetTableSurfaceZ() => GetNumber();
 
@@ -163,7 +163,7 @@ namespace Game.Rooms
 		}
 
 		// the room's app (its kind), as the room navigation asks for it
-		public string H7xPAYDMP5() => GetKind();
+		public string GetLinkedApp() => GetKind();
 
 		public string GetRoomName() => GetKind();
 
@@ -198,7 +198,7 @@ namespace Game.Rooms
 
 		public float ScreenWidth() => GetWidth();
 
-		public float MGWP2kmXrV() => GetWidth();
+		public float GetRoomWidth() => GetWidth();
 
 		public float GetHeight()
 		{
@@ -226,7 +226,7 @@ namespace Game.Rooms
 			return layer;
 		}
 
-		public int U4SPIY1uEF() => GetLayer();
+		public int GetRoomLayer() => GetLayer();
 
 		public int GetRoomKind() => GetLayer();
 
@@ -242,7 +242,7 @@ namespace Game.Rooms
 
 		public PropertyBag Properties() => GetProperties();
 
-		public PropertyBag PJylQ7RmB4() => GetProperties();
+		public PropertyBag GetRoomProperties() => GetProperties();
 
 		private void SetProperties(PropertyBag a)
 		{
@@ -496,7 +496,7 @@ namespace Game.Rooms
 
 		public List<DHObject> OfObjectName(string name) => ObjectsNamed(name);
 
-		public List<DHObject> UgmPThSVt5(string name) => ObjectsNamed(name);
+		public List<DHObject> FindObjectsNamed(string name) => ObjectsNamed(name);
 
 		public List<DHObject> ObjectsNamed(string name)
 		{
@@ -599,7 +599,7 @@ namespace Game.Rooms
 		
 		public void Add(DHObject o) => AddObject(o);
 
-		public void CdvPoFUAH4(DHObject o) => AddObject(o);
+		public void AddRoomObject(DHObject o) => AddObject(o);
 
 		public void AddObject(DHObject o)
 		{

@@ -1,6 +1,6 @@
 using Audio;
 using Audio2;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using Game;
 using Game.Rooms;

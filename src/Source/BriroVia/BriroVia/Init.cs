@@ -16,7 +16,7 @@ using Serialization;
 using Randomness;
 using Localization;
 
-namespace UccuobJueCRamR7FGBS
+namespace GameData
 {
 
     internal partial class ResourceCache

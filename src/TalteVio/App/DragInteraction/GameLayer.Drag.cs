@@ -39,7 +39,7 @@ namespace App.DragInteraction {
 			{
 				bool wasOverFetcher = state.View.Object.OverFetcher;
 
-				float bottomBoundary = (768f - UccuobJueCRamR7FGBS.ResourceCache.GetGravity()) / 2f;
+				float bottomBoundary = (768f - GameData.ResourceCache.GetGravity()) / 2f;
 
 				if (state.View.MPCisLocalTouch
 					&& BriroVia.CGRect.ContainsPoint(

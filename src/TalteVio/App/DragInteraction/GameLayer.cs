@@ -1,7 +1,7 @@
 using System;
 using App.Animation;
 using Bags;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using Game;
 using Game.Rooms;
@@ -15,7 +15,7 @@ using Nodes;
 using BriroVia;
 using Randomness;
 using Sprites2;
-using WAEG6ZeT0MPTEfonVPs;
+using SlotViews;
 
 namespace App.DragInteraction
 {
@@ -62,7 +62,7 @@ namespace App.DragInteraction
         }
 
         /// <summary>The house is left for a linked app: stop it as for a new selection.</summary>
-        public void Yg4KKtqMGF() => BeginSelection();
+        public void StopForLinkedApp() => BeginSelection();
 
         public void BeginSelection()
         {

@@ -16,7 +16,7 @@ using Models;
 using Randomness;
 using Audio2;
 using Bags;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

@@ -39,7 +39,7 @@ namespace Audio
 
         public void SetLooping(bool value) => Looping = value;
         public void SetFliped(bool value) => Looping = value;
-        public void lthojbeMH5(bool value) => Looping = value;
+        public void SetLoop(bool value) => Looping = value;
 
         public float Duration
         {

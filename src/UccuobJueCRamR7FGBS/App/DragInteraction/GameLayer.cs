@@ -10,16 +10,16 @@ using Input.Touch;
 using Input3;
 using Localization;
 using Music;
-using N0L2ngytema2ODqLiKc;
-using NnZSmyywIWrWtpdM7pk;
+using ButtonEvents;
+using ButtonAlignment;
 using BriroVia;
 using Randomness;
 using Sprites2;
 using System;
 using System.Threading;
 using TouchInput;
-using UccuobJueCRamR7FGBS;
-using WAEG6ZeT0MPTEfonVPs;
+using GameData;
+using SlotViews;
 
 namespace App.DragInteraction
 {

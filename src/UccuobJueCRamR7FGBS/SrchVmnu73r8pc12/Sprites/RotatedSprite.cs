@@ -96,7 +96,7 @@ namespace Sprites
 			base.UpdateSpriteTextureQuadsCallback(ref quad);
 			if (screenAspectRatio == 0f)
 			{
-				CCSize screenSize = UccuobJueCRamR7FGBS.ResourceCache.GetScreenSize();
+				CCSize screenSize = GameData.ResourceCache.GetScreenSize();
 				screenAspectRatio = screenSize.Width / screenSize.Height;
 			}
 			double depthScale = screenAspectRatio * screenAspectRatio / 2f;

@@ -1,6 +1,6 @@
 using System;
 using Android.OS;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using CocosSharp;
 using Collections2;
 using Dictionaries;

@@ -17,10 +17,10 @@ namespace Sx5g8ryKRQBOFXbx6FH
         private Action backAction;
 
         /// <summary>The game controller.</summary>
-        public GameLayer NYehND9FdN;
+        public GameLayer GameController;
 
         /// <summary>Keeps what the Back key does.</summary>
-        public void ClWhwS4nEt(Action action)
+        public void SetBackAction(Action action)
         {
             backAction = action;
         }
@@ -34,7 +34,7 @@ namespace Sx5g8ryKRQBOFXbx6FH
         /// A sibling app's setup activity has answered. The older version cleared the lock of its setup request
         /// here; this one makes no such request, so nothing waits for the answer.
         /// </summary>
-        public static void MjbhbyNcyc()
+        public static void OnSetupAnswered()
         {
         }
 
@@ -51,15 +51,15 @@ namespace Sx5g8ryKRQBOFXbx6FH
             MainScreen screen = new MainScreen();
             root.AddSubview(screen.GetSceneLayer());
 
-            NYehND9FdN = new GameLayer();
-            NYehND9FdN.SetLayout(screen);
-            screen.SetPanel(NYehND9FdN);
-            ResourceCache.SetCurrentHandler(NYehND9FdN);
+            GameController = new GameLayer();
+            GameController.SetLayout(screen);
+            screen.SetPanel(GameController);
+            ResourceCache.SetCurrentHandler(GameController);
 
             screen.BuildMainUi();
-            NYehND9FdN.BuildScene();
+            GameController.BuildScene();
             OpenLinkedRoom();
-            NYehND9FdN.BeginLoad(false);
+            GameController.BeginLoad(false);
             // Once per install, the app tells the server it is installed (the older delegate's RegisterAppWithServer).
             ResourceCache.RunSyncAsync();
         }
@@ -88,7 +88,7 @@ namespace Sx5g8ryKRQBOFXbx6FH
                 {
                     AppUtilities.SetIntSetting(ResourceStrings.DecryptResourceString(6680), Convert.ToInt32(bits[3]));
                 }
-                NYehND9FdN.IsEditable = true;
+                GameController.IsEditable = true;
             }
             intent.RemoveExtra(ResourceStrings.DecryptResourceString(6704));
         }
@@ -110,11 +110,11 @@ namespace Sx5g8ryKRQBOFXbx6FH
             string last = ResourceCache.FindLatestCacheFile(0).Item1;
             if (last != null && last != Android.Net.Uri.Parse(ResourceStrings.DecryptResourceString(35348)).Authority)
             {
-                NYehND9FdN.GetLayout().ShowWaiting();
-                NYehND9FdN.BeginLoad(false);
+                GameController.GetLayout().ShowWaiting();
+                GameController.BeginLoad(false);
                 return;
             }
-            NYehND9FdN.EndSelection();
+            GameController.EndSelection();
         }
     }
 }

@@ -9,7 +9,7 @@ namespace App.Launcher
     using Randomness;
     using System;
     using U23y4wQVsxHPwCQ23jo;
-    using UccuobJueCRamR7FGBS;
+    using GameData;
 
     [Activity(Label = "@string/app_name", 
         Theme = "@style/AppTheme.NoActionBar",
@@ -21,7 +21,7 @@ namespace App.Launcher
     {
         protected override void OnCreate(Bundle savedInstanceState)
         {
-            PlatformInitializer.ipOk3OxpRmlNE(this);
+            PlatformInitializer.Initialize(this);
 
             base.OnCreate(savedInstanceState);
 

@@ -19,7 +19,7 @@ namespace App.Main
     using System.Collections.Generic;
     using System.Globalization;
     using System.IO;
-    using UccuobJueCRamR7FGBS;
+    using GameData;
 
     [Activity(
         Label = "TalteVio",
@@ -102,7 +102,7 @@ namespace App.Main
             }
             base.OnActivityResult(request, result, data);
 
-            AppDelegate.MjbhbyNcyc();
+            AppDelegate.OnSetupAnswered();
         }
         protected override void OnNewIntent(Intent intent)
         {
@@ -115,7 +115,7 @@ namespace App.Main
 
         private void OnGameBackRequested()
         {
-            MainScreen screen = ((AppDelegate)application.ApplicationDelegate).NYehND9FdN.GetLayout();
+            MainScreen screen = ((AppDelegate)application.ApplicationDelegate).GameController.GetLayout();
 
             if (!screen.GetIsInteractive())
             {
@@ -216,7 +216,7 @@ namespace App.Main
                 application = new CCApplication();
                 application.ApplicationDelegate = new AppDelegate();
 
-                ((AppDelegate)application.ApplicationDelegate).ClWhwS4nEt(OnGameBackRequested);
+                ((AppDelegate)application.ApplicationDelegate).SetBackAction(OnGameBackRequested);
 
                 SetContentView(application.AndroidContentView);
 

@@ -11,7 +11,7 @@ namespace U23y4wQVsxHPwCQ23jo
     /// </summary>
     internal static class PlatformInitializer
     {
-        public static void ipOk3OxpRmlNE(LauncherActivity activity)
+        public static void Initialize(LauncherActivity activity)
         {
             CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("en-US");
             CrossCurrentActivity.Current.Init(activity, null);

@@ -21,20 +21,20 @@ namespace App.DragInteraction
                 LeftButton = new TouchInput.TouchSprite();
 
                 var tv_e = GameObjects.SpriteCache.Create("IMAGENS/Development/tv_front.png");
-                LeftButton.ConfigureSprite(tv_e, NnZSmyywIWrWtpdM7pk.AlignmentMode.Default);
+                LeftButton.ConfigureSprite(tv_e, ButtonAlignment.AlignmentMode.Default);
                 cui.AddSubview(LeftButton);
 
-                LeftButton.AddHandler(AdjustScroll, N0L2ngytema2ODqLiKc.ButtonEventType.TouchUpInside);
+                LeftButton.AddHandler(AdjustScroll, ButtonEvents.ButtonEventType.TouchUpInside);
                 LeftButton.SetOpacityValue(0);
 
                 // ------------------------ BACKGROUND_BOTTOM
                 CenterButton = new TouchInput.TouchSprite();
 
                 var back_bottom  = GameObjects.SpriteCache.Create("IMAGENS/Development/background.png");
-                CenterButton.ConfigureSprite(back_bottom, NnZSmyywIWrWtpdM7pk.AlignmentMode.Default);
+                CenterButton.ConfigureSprite(back_bottom, ButtonAlignment.AlignmentMode.Default);
                 cui.AddSubview(CenterButton);
 
-                CenterButton.AddHandler(CenterSelection, N0L2ngytema2ODqLiKc.ButtonEventType.TouchUpInside);
+                CenterButton.AddHandler(CenterSelection, ButtonEvents.ButtonEventType.TouchUpInside);
                 CenterButton.SetOpacityValue(0);
 
                 // ------------------------ BACKGROUND_TOP
@@ -43,10 +43,10 @@ namespace App.DragInteraction
                 var back_top = GameObjects.SpriteCache.Create("IMAGENS/Development/background_top.png");
                 if (back_top.GetTextureSize().Width > 0f)
                 {
-                    BottomButton.ConfigureSprite(back_top, NnZSmyywIWrWtpdM7pk.AlignmentMode.Default);
+                    BottomButton.ConfigureSprite(back_top, ButtonAlignment.AlignmentMode.Default);
                     cui.AddSubview(BottomButton);
 
-                    BottomButton.AddHandler(ShowNextObject, N0L2ngytema2ODqLiKc.ButtonEventType.TouchUpInside);
+                    BottomButton.AddHandler(ShowNextObject, ButtonEvents.ButtonEventType.TouchUpInside);
                     BottomButton.SetOpacityValue(0);
                 }
 
@@ -54,10 +54,10 @@ namespace App.DragInteraction
                 RightButton = new TouchInput.TouchSprite();
 
                 var I_close = GameObjects.SpriteCache.Create("IMAGENS/Development/steve_02.png");
-                RightButton.ConfigureSprite(I_close, NnZSmyywIWrWtpdM7pk.AlignmentMode.Default);
+                RightButton.ConfigureSprite(I_close, ButtonAlignment.AlignmentMode.Default);
                 cui.AddSubview(RightButton);
 
-                RightButton.AddHandler(HandleRightButton, N0L2ngytema2ODqLiKc.ButtonEventType.TouchUpInside);
+                RightButton.AddHandler(HandleRightButton, ButtonEvents.ButtonEventType.TouchUpInside);
                 RightButton.SetOpacityValue(0);
                 RightButton.SetLayerIndex(23);
 
@@ -85,8 +85,8 @@ namespace App.DragInteraction
                 cornerBottomRight = CreateSlot(false, false, true);
                 leftPanel.AddSubview(cornerBottomRight);
 
-                PrimarySlots = new List<WAEG6ZeT0MPTEfonVPs.SequenceState>() { firstSlot, handleBottom, handleLeft };
-                SecondarySlots = new List<WAEG6ZeT0MPTEfonVPs.SequenceState>() { fourthSlot, cornerTopLeft, cornerBottomRight };
+                PrimarySlots = new List<SlotViews.SequenceState>() { firstSlot, handleBottom, handleLeft };
+                SecondarySlots = new List<SlotViews.SequenceState>() { fourthSlot, cornerTopLeft, cornerBottomRight };
 
                 RefreshSlots();
 
@@ -94,11 +94,11 @@ namespace App.DragInteraction
                 ResetButton = new TouchInput.TouchSprite();
 
                 var bdl = GameObjects.SpriteCache.Create("IMAGENS/Development/panel_2_front.png");
-                ResetButton.ConfigureSprite(bdl, NnZSmyywIWrWtpdM7pk.AlignmentMode.Default);
+                ResetButton.ConfigureSprite(bdl, ButtonAlignment.AlignmentMode.Default);
                 cui.AddSubview(ResetButton);
                 ResetButton.ApplyPosition(new CocosSharp.CCPoint(160, 40));
 
-                ResetButton.AddHandler(StopAudio, N0L2ngytema2ODqLiKc.ButtonEventType.TouchUpInside);
+                ResetButton.AddHandler(StopAudio, ButtonEvents.ButtonEventType.TouchUpInside);
 
                 if (ShouldAnimate())
                 {
@@ -125,7 +125,7 @@ namespace App.DragInteraction
                 if (Director.GetScaleXValue() > 1f)
                 {
                     GetRootView();
-                    var scale = new CocosSharp.CCPoint(0, (768f - UccuobJueCRamR7FGBS.ResourceCache.GetGravity()) / 2f);
+                    var scale = new CocosSharp.CCPoint(0, (768f - GameData.ResourceCache.GetGravity()) / 2f);
 
                     BottomButton.ApplyPosition(new CocosSharp.CCPoint(BottomButton.GetPositionValue().X, BottomButton.GetPositionValue().Y + 30));
                     RightButton.ApplyPosition(new CocosSharp.CCPoint(RightButton.GetPositionValue().X, RightButton.GetPositionValue().Y - 25));
@@ -137,8 +137,8 @@ namespace App.DragInteraction
                         leftPanel.ApplyPosition(new CocosSharp.CCPoint(leftPanel.GetPositionValue().X, leftPanel.GetPositionValue().Y + 3 + scale.Y));
 
                     ((CocosSharp.CCNode)Banner).AnchorPoint = new CocosSharp.CCPoint(1f, 0f);
-                    Banner.ApplyPosition(new CocosSharp.CCPoint(1024, (768f - UccuobJueCRamR7FGBS.ResourceCache.GetGravity()) / 2f));
-                    Banner.SetScaleXValue(UccuobJueCRamR7FGBS.ResourceCache.GetGravity() / 768f);
+                    Banner.ApplyPosition(new CocosSharp.CCPoint(1024, (768f - GameData.ResourceCache.GetGravity()) / 2f));
+                    Banner.SetScaleXValue(GameData.ResourceCache.GetGravity() / 768f);
                 }
 
                 BottomButton.SetHidden(true);
@@ -160,7 +160,7 @@ namespace App.DragInteraction
             // BACKGROUND
             Banner = new Game.RoomLayer(BriroVia.CGRect.Make(0, 0, 1024, 768));
             Backdrop = new Nodes.UiView(BriroVia.CGRect.Make(0, 0, 1024, 768));
-            UccuobJueCRamR7FGBS.ResourceCache.SetRenderer(Banner);
+            GameData.ResourceCache.SetRenderer(Banner);
 
             // 
             cui.AddSubview(Backdrop2);
@@ -210,7 +210,7 @@ namespace App.DragInteraction
             BuildButtons();
         }
 
-        public void HandleSlotSelected(WAEG6ZeT0MPTEfonVPs.SequenceState a)
+        public void HandleSlotSelected(SlotViews.SequenceState a)
         {
             if (!IsPendingUpdate)
             {
@@ -219,9 +219,9 @@ namespace App.DragInteraction
             }
 
             //
-            UccuobJueCRamR7FGBS.ResourceCache.SetIsRecording(a.IsComplete);
-            UccuobJueCRamR7FGBS.ResourceCache.SetIsMuted(a.IsLooping);
-            UccuobJueCRamR7FGBS.ResourceCache.SetIsPlaying(a.IsCancelled);
+            GameData.ResourceCache.SetIsRecording(a.IsComplete);
+            GameData.ResourceCache.SetIsMuted(a.IsLooping);
+            GameData.ResourceCache.SetIsPlaying(a.IsCancelled);
 
             RefreshSlots();
         }
@@ -233,9 +233,9 @@ namespace App.DragInteraction
             //
             IsPendingUpdate = false;
 
-            if (UccuobJueCRamR7FGBS.ResourceCache.GetIsMuted())
+            if (GameData.ResourceCache.GetIsMuted())
             {
-                a.Selected = UccuobJueCRamR7FGBS.ResourceCache.GetIsRecording() ? handleBottom : UccuobJueCRamR7FGBS.ResourceCache.GetIsPlaying() ? handleLeft : firstSlot;
+                a.Selected = GameData.ResourceCache.GetIsRecording() ? handleBottom : GameData.ResourceCache.GetIsPlaying() ? handleLeft : firstSlot;
 
                 PrimarySlots.Remove(a.Selected);
                 PrimarySlots.Insert(0, a.Selected);
@@ -244,7 +244,7 @@ namespace App.DragInteraction
             }
             else
             {
-                a.Selected = UccuobJueCRamR7FGBS.ResourceCache.GetIsRecording() ? cornerTopLeft : UccuobJueCRamR7FGBS.ResourceCache.GetIsPlaying() ? cornerBottomRight : fourthSlot;
+                a.Selected = GameData.ResourceCache.GetIsRecording() ? cornerTopLeft : GameData.ResourceCache.GetIsPlaying() ? cornerBottomRight : fourthSlot;
 
                 SecondarySlots.Remove(a.Selected);
                 SecondarySlots.Insert(0, a.Selected);
@@ -263,9 +263,9 @@ namespace App.DragInteraction
             Nodes.UiView.Animate(0.5, LayoutColumns);
         }
 
-        private void ReorderSlots(List<WAEG6ZeT0MPTEfonVPs.SequenceState> a, List<WAEG6ZeT0MPTEfonVPs.SequenceState> b)
+        private void ReorderSlots(List<SlotViews.SequenceState> a, List<SlotViews.SequenceState> b)
         {
-            var away = new List<WAEG6ZeT0MPTEfonVPs.SequenceState>(b.Count);
+            var away = new List<SlotViews.SequenceState>(b.Count);
             for (int f = 0; f < b.Count; f++)
             {
                 var p2 = b[f];

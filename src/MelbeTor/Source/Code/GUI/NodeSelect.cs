@@ -14,7 +14,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using Timestamps;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 #nullable disable
 namespace Music
@@ -154,19 +154,19 @@ namespace Music
     private void LaunchLinkedApp(Room2 room)
     {
       ResourceCache.StartWorkerThread();
-      ResourceCache.GetCurrentHandler().Yg4KKtqMGF();
+      ResourceCache.GetCurrentHandler().StopForLinkedApp();
       int flags = 0;
-      if (ExtensionMethods.MyExtensions.IsEqualToString(room.H7xPAYDMP5(), ResourceStrings.DecryptResourceString(5530)))
+      if (ExtensionMethods.MyExtensions.IsEqualToString(room.GetLinkedApp(), ResourceStrings.DecryptResourceString(5530)))
         flags = 1;
-      var position = room.ReadItemPosition(room.H7xPAYDMP5());
+      var position = room.ReadItemPosition(room.GetLinkedApp());
       string filename = "";
-      if (ExtensionMethods.MyExtensions.IsEqualToString(room.H7xPAYDMP5(), ResourceStrings.DecryptResourceString(7052)))
+      if (ExtensionMethods.MyExtensions.IsEqualToString(room.GetLinkedApp(), ResourceStrings.DecryptResourceString(7052)))
         filename = ResourceStrings.DecryptResourceString(7086);
-      if (ExtensionMethods.MyExtensions.IsEqualToString(room.H7xPAYDMP5(), ResourceStrings.DecryptResourceString(6412)))
+      if (ExtensionMethods.MyExtensions.IsEqualToString(room.GetLinkedApp(), ResourceStrings.DecryptResourceString(6412)))
         filename = ResourceStrings.DecryptResourceString(7156);
-      if (ExtensionMethods.MyExtensions.IsEqualToString(room.H7xPAYDMP5(), ResourceStrings.DecryptResourceString(5138)))
+      if (ExtensionMethods.MyExtensions.IsEqualToString(room.GetLinkedApp(), ResourceStrings.DecryptResourceString(5138)))
         filename = ResourceStrings.DecryptResourceString(7114);
-      if (ExtensionMethods.MyExtensions.IsEqualToString(room.H7xPAYDMP5(), ResourceStrings.DecryptResourceString(5530)))
+      if (ExtensionMethods.MyExtensions.IsEqualToString(room.GetLinkedApp(), ResourceStrings.DecryptResourceString(5530)))
         filename = ResourceStrings.DecryptResourceString(7198);
       filename = filename ?? "";
       string str = ResourceStrings.DecryptResourceString(9346) + position.LightLevel.ToString() + ResourceStrings.DecryptResourceString(4786) + position.Index.ToString() + ResourceStrings.DecryptResourceString(4786) + flags.ToString();
@@ -199,7 +199,7 @@ namespace Music
         this.SetContentRect(new CGRect(1024 * room.GetLightLevel(), (float) (-768 * room.GetIndex() + (room.GetHeight() * room.GetScale() - room.GetHeight()) / 2.0), 1024f, 768f));
       AppUtilities.InitializeLogging(ResourceStrings.DecryptResourceString(9394));
       AppUtilities.InitializeLogging(ResourceStrings.DecryptResourceString(9484) + room.GetTitle());
-      if (room.H7xPAYDMP5() != null && !room.H7xPAYDMP5().Equals(ResourceStrings.DecryptResourceString(5138)))
+      if (room.GetLinkedApp() != null && !room.GetLinkedApp().Equals(ResourceStrings.DecryptResourceString(5138)))
       {
         PlayfieldLayer pulseView = this.FindViewFor(this.currentView);
         if (pulseView != null)
@@ -220,11 +220,11 @@ namespace Music
       foreach (UiView subview in this.GetSubviewList())
       {
         if (subview is PlayfieldLayer)
-          knownRooms.vx8JUG0O5A(((PlayfieldLayer) subview).Model);
+          knownRooms.Add(((PlayfieldLayer) subview).Model);
       }
-      if (room.GetBounds() == null || (room.GetBounds().gXEeNB473t() - DateTime.Now).TotalSeconds < -30.0)
+      if (room.GetBounds() == null || (room.GetBounds().GetDateTime() - DateTime.Now).TotalSeconds < -30.0)
         room.SaveState();
-      if (this.currentView != room && !knownRooms.DlDJRxFCD6(room))
+      if (this.currentView != room && !knownRooms.Contains(room))
         this.AddViewFor(room);
       previousItem = this.currentView;
       if (this.currentView != null)
@@ -276,10 +276,10 @@ namespace Music
         previousCeilingOffset = 0.0f;
       itemOffset = 0.0f;
       float previousItemOffset = 0.0f;
-      if (!this.UseDefaultOffsets() && room.vKalytYlVK() != 0)
-        itemOffset = room.vKalytYlVK();
-      if (!this.UseDefaultOffsets() && previousItem.vKalytYlVK() != 0)
-        previousItemOffset = previousItem.vKalytYlVK();
+      if (!this.UseDefaultOffsets() && room.GetRoomZ() != 0)
+        itemOffset = room.GetRoomZ();
+      if (!this.UseDefaultOffsets() && previousItem.GetRoomZ() != 0)
+        previousItemOffset = previousItem.GetRoomZ();
       bool bounced = false;
       int rowDistance = 100;
       if (previousItem != null)
@@ -291,13 +291,13 @@ namespace Music
         if (columnDistance > 0 && (previousItem.GetWidth() * previousItem.GetScale() > 1024.0 || this.currentView.GetWidth() * this.currentView.GetScale() > 1024.0))
           --columnDistance;
       }
-      if (view != null && (rowDistance + columnDistance > 1 || previousItem.U4SPIY1uEF() != room.U4SPIY1uEF() || (rowDistance != 0 && !this.currentView.H7xPAYDMP5().Equals(ResourceStrings.DecryptResourceString(7052)) && !this.currentView.H7xPAYDMP5().Equals(ResourceStrings.DecryptResourceString(9518)) && !this.currentView.H7xPAYDMP5().Equals(ResourceStrings.DecryptResourceString(9550)) && !this.currentView.GetPaused())))
+      if (view != null && (rowDistance + columnDistance > 1 || previousItem.GetRoomLayer() != room.GetRoomLayer() || (rowDistance != 0 && !this.currentView.GetLinkedApp().Equals(ResourceStrings.DecryptResourceString(7052)) && !this.currentView.GetLinkedApp().Equals(ResourceStrings.DecryptResourceString(9518)) && !this.currentView.GetLinkedApp().Equals(ResourceStrings.DecryptResourceString(9550)) && !this.currentView.GetPaused())))
       {
         bounced = true;
         PlayfieldLayer animated = this.FindViewFor(previousItem);
         if (animated != null)
         {
-          animated.attachment.YkT6QLnM0V(new CCPoint((float) ((previousIndex + 1) / (previousMaxIndex + 2.0)), 0.5f));
+          animated.attachment.SetAnchorAt(new CCPoint((float) ((previousIndex + 1) / (previousMaxIndex + 2.0)), 0.5f));
           animated.SetFrameRect(CGRect.Make(1024 * room.GetLightLevel() - (previousIndex - this.CurrentIndex()) * 512, -768 * room.GetIndex() - previousItemOffset - previousCeilingOffset, (previousMaxIndex + 2) * 512, 768f));
           animated.SetScaleXValue(1f);
           animated.SetCascade(false);
@@ -305,8 +305,8 @@ namespace Music
         view.SetCascade(false);
         this.ApplyPosition(new CCPoint((float) (1024 * -room.GetLightLevel() - this.CurrentIndex() * 512 + 512), (float) (-768 * -room.GetIndex() + 384)));
         if (animated != null)
-          animated.attachment.riEHubBpqT(100);
-        view.attachment.YkT6QLnM0V(new CCPoint((float) ((index + 1) / (this.MaxIndex() + 2.0)), 0.5f));
+          animated.attachment.SetLayerOrder(100);
+        view.attachment.SetAnchorAt(new CCPoint((float) ((index + 1) / (this.MaxIndex() + 2.0)), 0.5f));
         view.SetFrameRect(CGRect.Make(1024 * room.GetLightLevel(), -768 * room.GetIndex() - itemOffset - ceilingOffset, (this.MaxIndex() + 2) * 512, 768f));
         if (previousItem != null && previousItem.GetIndex() > room.GetIndex())
           view.SetScaleXValue((float) (1.8 * room.GetScale()));

@@ -4,7 +4,7 @@ using Box2D.Collision.Shapes;
 using System.Timers;
 using Serilog;
 using Localization;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {
@@ -28,8 +28,8 @@ namespace BriroVia
 
 			internal int CompareObjects(object b, object a)
 			{
-				DateTime? value = ((DHObject)a).ObjectValue(ResourceStrings.DecryptResourceString(12388)).EosJtNjyqq() as DateTime?;
-				DateTime? value2 = ((DHObject)b).ObjectValue(ResourceStrings.DecryptResourceString(12388)).EosJtNjyqq() as DateTime?;
+				DateTime? value = ((DHObject)a).ObjectValue(ResourceStrings.DecryptResourceString(12388)).GetUnwrapped() as DateTime?;
+				DateTime? value2 = ((DHObject)b).ObjectValue(ResourceStrings.DecryptResourceString(12388)).GetUnwrapped() as DateTime?;
 				bool flag = value == null;
 				int result;
 				if (flag)
@@ -54,8 +54,8 @@ namespace BriroVia
 
 			internal int CompareDateValues(DHObject b, DHObject a)
 			{
-				DateTime? value = a.ObjectValue(ResourceStrings.DecryptResourceString(12388)).EosJtNjyqq() as DateTime?;
-				DateTime? value2 = b.ObjectValue(ResourceStrings.DecryptResourceString(12388)).EosJtNjyqq() as DateTime?;
+				DateTime? value = a.ObjectValue(ResourceStrings.DecryptResourceString(12388)).GetUnwrapped() as DateTime?;
+				DateTime? value2 = b.ObjectValue(ResourceStrings.DecryptResourceString(12388)).GetUnwrapped() as DateTime?;
 				bool flag = value2 == null;
 				int result;
 				if (flag)
@@ -88,7 +88,7 @@ namespace BriroVia
 				}
 				((CCNode)this.View).ScaleY = 1f;
 				this.View.Object.Z = this.View.Object.Center.Y + this.View.Object.Height / 2f;
-				this.View.attachment.riEHubBpqT((int)(200f * this.View.Object.Z));
+				this.View.attachment.SetLayerOrder((int)(200f * this.View.Object.Z));
 			}
 
 			public ObjectView View;

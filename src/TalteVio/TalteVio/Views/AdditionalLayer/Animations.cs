@@ -7,7 +7,7 @@ using FallingParticles;
 using Game.Rooms;
 using Nodes;
 using Randomness;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

@@ -3,7 +3,7 @@ using ExtensionMethods;
 using Localization;
 using Nodes;
 using Particles;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

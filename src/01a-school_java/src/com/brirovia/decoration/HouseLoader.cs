@@ -6,8 +6,8 @@ using Nodes;
 using BriroVia;
 using Randomness;
 using Scheduling;
-using UccuobJueCRamR7FGBS;
-using WAEG6ZeT0MPTEfonVPs;
+using GameData;
+using SlotViews;
 
 namespace App.DragInteraction
 {

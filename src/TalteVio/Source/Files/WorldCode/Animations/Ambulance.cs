@@ -4,7 +4,7 @@ using System;
 using System.Linq;
 using CocosSharp;
 using Localization;
-using UccuobJueCRamR7FGBS;
+using GameData;
 
 namespace BriroVia
 {

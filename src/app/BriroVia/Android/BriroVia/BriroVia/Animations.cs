@@ -2,7 +2,7 @@ using System;
 using System.IO;
 
 using CocosSharp;
-using UccuobJueCRamR7FGBS;
+using GameData;
 using Dictionaries;
 using Frames;
 using GameItems;
