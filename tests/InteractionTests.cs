@@ -1,5 +1,9 @@
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 using static BriroVia.Tests.ScreenText;
 
@@ -49,6 +53,25 @@ namespace BriroVia.Tests
             Assert.Contains(room, l => l.Contains("\"cup8_orange.png\" at (610,575)"));
             // the donut on the tray
             Assert.StartsWith("RotatedSprite \"tray8.png\"", Holder(room, "\"donut8.png\""));
+        }
+
+        // The boy eats the apple, is taken away and brought back to it 5 s later (by the clock) to eat again: a bite
+        // takes 30 from his hunger (100 at first), which grows a point a second in between; the house saved as the app
+        // leaves keeps it.
+        [Fact]
+        public void HungerGrowsAPointASecondBetweenTwoBites()
+        {
+            var run = new HostRun().StartIn(81, 0).Run(Play + "drag 80 650 445 620\nwait 1\ndrag 445 700 150 700\nwait 1\nsleep 5\n" +
+                "drag 150 700 445 670\nwait 1\nsleep 16\nback\nwait 1\nback\nwait 1\n");
+            Assert.Equal(0, run.ExitCode);
+            string save;
+            using (var reader = new StreamReader(new GZipStream(File.OpenRead(Path.Combine(run.DataDir, "files", "savegame", "Content.dmp")),
+                CompressionMode.Decompress)))
+            {
+                save = reader.ReadToEnd();
+            }
+            string hunger = Regex.Match(save, @"<key>hunger</key>\s*<real>([\d.]+)</real>").Groups[1].Value;
+            Assert.InRange(double.Parse(hunger, CultureInfo.InvariantCulture), 45, 50);
         }
 
         // TryOn while the T-shirt passes over the girl and TryOn_stop after; Wear on the drop; a hat in her hat slot

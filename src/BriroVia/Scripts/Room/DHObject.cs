@@ -382,7 +382,7 @@ namespace BriroVia
 		public float GetHunger ()
 		{
 			float seconds = (float)NumberValue ("hunger");
-			var hungerValue = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds () - (float)NumberValue ("hunger_time");
+			var hungerValue = (float)((DateTimeOffset.UtcNow.ToUnixTimeMilliseconds () - NumberValue ("hunger_time")) / 1000.0);
 			seconds += hungerValue;
 			if (seconds > 100.0f) {
 				seconds = 100.0f;
