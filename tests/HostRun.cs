@@ -23,6 +23,19 @@ namespace BriroVia.Tests
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "briroVia-test-" + Guid.NewGuid().ToString("N"));
         }
 
+        /// <summary>A copy of the build output, for a run on changed assets (its HostDir).</summary>
+        public static string CopyHost()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "briroVia-host-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
+            {
+                string to = Path.Combine(dir, Path.GetRelativePath(AppContext.BaseDirectory, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to);
+            }
+            return dir;
+        }
+
         /// <summary>
         /// Makes the next start open the room at that column and row of the house, as the app does with the room it
         /// remembers in its preferences from the last run.

@@ -98,13 +98,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ABrokenHouseAssetIsLoggedAndTheFallbackReadEndsTheApp()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "briroVia-host-" + Guid.NewGuid().ToString("N"));
-            foreach (string file in Directory.GetFiles(AppContext.BaseDirectory, "*", SearchOption.AllDirectories))
-            {
-                string to = Path.Combine(dir, Path.GetRelativePath(AppContext.BaseDirectory, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(to));
-                File.Copy(file, to);
-            }
+            string dir = HostRun.CopyHost();
             File.WriteAllText(Path.Combine(dir, "Assets", "house.plist"), "<plist><dict><key>rooms</key>");
             var run = new HostRun { HostDir = dir }.Run("wait 2\nshow\n");
             Directory.Delete(dir, true);

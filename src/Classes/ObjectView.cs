@@ -61,6 +61,7 @@ namespace BriroVia
 						ExtensionMethods.MyExtensions.AddEntriesFromDictionary (wearing, TryWearing);
 					}
 
+					var clothes = new System.Collections.Generic.List<CCSprite> ();
 					if (wearing != null) {
 						foreach (string slot in wearing.Keys) {
 							DHObject garment = (object)wearing.GetValue (slot) as DHObject;
@@ -85,6 +86,7 @@ namespace BriroVia
 
 							SpriteCache garmentImage = ResourceCache.LoadResource (imageName);
 							Clothing = garmentImage.GetSprite ();
+							clothes.Add (Clothing);
 							Clothing.Position = new CCPoint (ResourceCache.GetDefaultRotation () + Clothing.ContentSize.Width / 2f, ResourceCache.GetDefaultRotation () + Clothing.ContentSize.Height / 2f);
 
 							if (!Object.Bool (ResourceStrings.DecryptResourceString (33590))) {
@@ -106,8 +108,8 @@ namespace BriroVia
 						render.BeginWithClear (0, 0, 0, 0, 1f, 0);
 						p.Position = new CCPoint (ResourceCache.GetDefaultRotation () + p.ContentSize.Width / 2f, ResourceCache.GetDefaultRotation () + p.ContentSize.Height / 2f);
 						p.Visit ();
-						if (Clothing != null) {
-							Clothing.Visit ();
+						foreach (CCSprite garmentSprite in clothes) {
+							garmentSprite.Visit ();
 						}
 						render.End ();
 						render.ForceRender ();
