@@ -619,7 +619,7 @@ namespace Game.Rooms
 				worn.Room = this;
 			}
 			ResetCaches();
-			Notifications.EventRelay.NotifyObjectRemoved(o);
+			Notifications.EventRelay.NotifyObjectAdded(o);
 		}
 
 		public void ResetCaches()
