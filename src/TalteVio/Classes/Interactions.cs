@@ -333,7 +333,7 @@ namespace BriroVia
 
 			sausage.Destroy();
 
-			DHObject sausObj = ResourceCache.GetCachedObject("mustard_bottle").Copy();
+			DHObject sausObj = ResourceCache.GetCachedObject("hotdog").Copy();
 			bun.RoomView.Model.AddObject(sausObj);
 
 			ObjectView sausageView = new ObjectView(sausObj);
